@@ -1,0 +1,11 @@
+namespace AuthLiteManagementUI.Task
+{
+    /// <summary>
+    /// Direction of an import or export task.
+    /// </summary>
+    internal enum ImportExportOperationType
+    {
+        Import,
+        Export
+    }
+}

@@ -1,0 +1,9 @@
+namespace Melvator.AuthLite.Service.MessageHandlers
+{
+	/// <summary>
+	/// Creates new key request message handlers.
+	/// </summary>
+	public class KeyRequestMessageHandlerFactory : SimpleMessageHandlerFactory<KeyRequestMessageHandler>
+	{
+	}
+}
