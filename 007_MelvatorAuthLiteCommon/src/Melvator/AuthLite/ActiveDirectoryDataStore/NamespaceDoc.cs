@@ -1,0 +1,9 @@
+namespace Melvator.AuthLite.ActiveDirectoryDataStore
+{
+    /// <summary>
+    /// Holds no types of its own; the namespace is imported by the programs.
+    /// </summary>
+    public static class NamespaceDoc
+    {
+    }
+}
