@@ -119,11 +119,15 @@ namespace Melvator.AuthLite.DataStore.WindowsRegistry
 
 			// We need to do this because the RegistryKeyPermissionCheck.ReadWriteSubTree creates
 			// keys that use the current process's security, not the supplied security on creation
-			// and will continue to use the current process's security until explicitly set like we do
-			storeKey.SetAccessControl(systemRights);
-			hashKey.SetAccessControl(systemRights);
-			dpapiKey.SetAccessControl(systemRights);
-			cacheKeyMapping.SetAccessControl(systemRights);
+			// and will continue to use the current process's security until explicitly set like we do.
+			// Registry access control exists only on Windows (Mono's file registry throws here).
+			if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+			{
+				storeKey.SetAccessControl(systemRights);
+				hashKey.SetAccessControl(systemRights);
+				dpapiKey.SetAccessControl(systemRights);
+				cacheKeyMapping.SetAccessControl(systemRights);
+			}
 		}
 
 		/// <summary>
@@ -250,9 +254,9 @@ namespace Melvator.AuthLite.DataStore.WindowsRegistry
 				key = RetrieveAuthLiteKey(id, requestedFields);
 				// Both comparisons use the current culture and ignore case, so "ALICE" matches
 				// "alice". string.Compare treats two nulls as equal, so a null username matches
-				// only a key with no Username value.
+				// only a key with no Username value. A null domain matches any domain.
 				if (string.Compare(username, key.Username, StringComparison.CurrentCultureIgnoreCase) == 0 &&
-					string.Compare(domain, key.Domain, StringComparison.CurrentCultureIgnoreCase) == 0)
+					(domain == null || string.Compare(domain, key.Domain, StringComparison.CurrentCultureIgnoreCase) == 0))
 				{
 					retVal.Add(key);
 				}
@@ -624,9 +628,7 @@ namespace Melvator.AuthLite.DataStore.WindowsRegistry
 				case AuthLiteKey.Fields.PublicId:
 					// PublicId has no stored value. It comes from the last segment of the subkey's
 					// full name, so "...\LocalAuthenticationData\ab12" gives "ab12".
-					// Path.GetFileNameWithoutExtension also drops the last dot and what follows,
-					// so an ID "ab.12" reads back as "ab".
-					data.PublicId = Path.GetFileNameWithoutExtension(key.Name);
+					data.PublicId = key.Name.Substring(key.Name.LastIndexOf('\\') + 1);
 					break;
 				case AuthLiteKey.Fields.SecretId:
 					data.SecretId = ConvertToStringOrNull(value);
@@ -639,6 +641,25 @@ namespace Melvator.AuthLite.DataStore.WindowsRegistry
 					break;
 				case AuthLiteKey.Fields.SerialNumber:
 					data.SerialNumber = ConvertToInt32OrNull(value);
+					break;
+				case AuthLiteKey.Fields.OathSecret:
+					data.OathSecret = ConvertToStringOrNull(value);
+					break;
+				case AuthLiteKey.Fields.OathInterval:
+					data.OathInterval = ConvertToInt32OrNull(value);
+					break;
+				case AuthLiteKey.Fields.OathDrift:
+					data.OathDrift = ConvertToInt32OrNull(value);
+					break;
+				case AuthLiteKey.Fields.DescriptiveID:
+					data.DescriptiveID = ConvertToStringOrNull(value);
+					break;
+				case AuthLiteKey.Fields.CounterUpdateTimeStamp:
+					// Kept as DateTime.ToBinary, so the kind (UTC or local) comes back too.
+					if (value != null)
+					{
+						data.CounterUpdateTimestamp = DateTime.FromBinary(Convert.ToInt64(value));
+					}
 					break;
 			}
 		}
@@ -771,6 +792,21 @@ namespace Melvator.AuthLite.DataStore.WindowsRegistry
 					break;
 				case AuthLiteKey.Fields.SerialNumber:
 					value = data.SerialNumber;
+					break;
+				case AuthLiteKey.Fields.OathSecret:
+					value = data.OathSecret;
+					break;
+				case AuthLiteKey.Fields.OathInterval:
+					value = data.OathInterval;
+					break;
+				case AuthLiteKey.Fields.OathDrift:
+					value = data.OathDrift;
+					break;
+				case AuthLiteKey.Fields.DescriptiveID:
+					value = data.DescriptiveID;
+					break;
+				case AuthLiteKey.Fields.CounterUpdateTimeStamp:
+					value = data.CounterUpdateTimestamp.ToBinary().ToString(System.Globalization.CultureInfo.InvariantCulture);
 					break;
 				default:
 					value = null;
