@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.DirectoryServices;
 using System.Security.Principal;
 using System.Text;
 using Melvator.Configuration;
+using Novell.Directory.Ldap;
 
 namespace Melvator.Util
 {
@@ -46,69 +46,70 @@ namespace Melvator.Util
         /// <summary>
         /// The SIDs of every group the account or group with the given SID belongs to, directly
         /// or through other groups, joined by commas. It asks the domain controller named in the
-        /// local settings (DomainControllerName, DomainControllerUsername,
-        /// DomainControllerPassword), in the domain above DomainControllerPartition.
+        /// local settings (DomainControllerName as host or host:port, DomainControllerUsername,
+        /// DomainControllerPassword), in the domain above DomainControllerPartition. The search
+        /// goes through Mono's LDAP client, because System.DirectoryServices on Mono returns
+        /// binary values such as objectSid as text and loses them.
         /// </summary>
         public static string GetTransitiveMembershipsForSidString(string sid)
         {
+            string dc = RegistryUtilities.GetRegistrySetting("DomainControllerName");
             string partition = RegistryUtilities.GetRegistrySetting("DomainControllerPartition");
-            string path = string.Format("LDAP://{0}/{1}", RegistryUtilities.GetRegistrySetting("DomainControllerName"),
-                partition.Substring(partition.IndexOf(',') + 1));
-            List<string> sids = new List<string>();
-            using (DirectoryEntry root = new DirectoryEntry(path,
-                RegistryUtilities.GetRegistrySetting("DomainControllerUsername"),
-                ProtectedConfiguration.Unprotect(RegistryUtilities.GetRegistrySetting("DomainControllerPassword"))))
+            string domainDn = partition.Substring(partition.IndexOf(',') + 1);
+            int colon = dc.LastIndexOf(':');
+            LdapConnection connection = new LdapConnection();
+            try
             {
-                byte[] sidBytes = new byte[new SecurityIdentifier(sid).BinaryLength];
-                new SecurityIdentifier(sid).GetBinaryForm(sidBytes, 0);
-                Queue<string> pending = new Queue<string>(FindNames(root, "(objectSid=" + LdapEscape(sidBytes) + ")", null));
-                List<string> seen = new List<string>(pending);
+                connection.Connect(colon < 0 ? dc : dc.Substring(0, colon),
+                    colon < 0 ? LdapConnection.DEFAULT_PORT : int.Parse(dc.Substring(colon + 1)));
+                connection.Bind(RegistryUtilities.GetRegistrySetting("DomainControllerUsername"),
+                    ProtectedConfiguration.Unprotect(RegistryUtilities.GetRegistrySetting("DomainControllerPassword")));
+
+                SecurityIdentifier account = new SecurityIdentifier(sid);
+                byte[] accountSid = new byte[account.BinaryLength];
+                account.GetBinaryForm(accountSid, 0);
+                List<string> sids = new List<string>();
+                List<string> seen = new List<string>();
+                Queue<string> pending = new Queue<string>();
+                FindEntries(connection, domainDn, "(objectSid=" + LdapEscape(accountSid) + ")", seen, pending, null);
                 while (pending.Count > 0)
                 {
-                    string dn = pending.Dequeue();
-                    foreach (string group in FindNames(root, "(member=" + LdapEscape(Encoding.UTF8.GetBytes(dn)) + ")", sids))
-                    {
-                        if (!seen.Contains(group))
-                        {
-                            seen.Add(group);
-                            pending.Enqueue(group);
-                        }
-                    }
+                    string member = pending.Dequeue();
+                    FindEntries(connection, domainDn, "(member=" + LdapEscape(Encoding.UTF8.GetBytes(member)) + ")", seen, pending, sids);
                 }
-            }
 
-            return string.Join(",", sids);
+                return string.Join(",", sids);
+            }
+            finally
+            {
+                connection.Disconnect();
+            }
         }
 
         /// <summary>
-        /// The distinguished names of the entries the filter finds; their SIDs are added to
-        /// <paramref name="sids"/> when it is given.
+        /// Queues the entries the filter finds that were not seen before; their SIDs are added
+        /// to <paramref name="sids"/> when it is given.
         /// </summary>
-        private static List<string> FindNames(DirectoryEntry root, string filter, List<string> sids)
+        private static void FindEntries(LdapConnection connection, string baseDn, string filter,
+            List<string> seen, Queue<string> pending, List<string> sids)
         {
-            List<string> names = new List<string>();
-            using (DirectorySearcher searcher = new DirectorySearcher(root, filter, new[] { "distinguishedName", "objectSid" }))
-            using (SearchResultCollection results = searcher.FindAll())
+            LdapSearchResults results = connection.Search(baseDn, LdapConnection.SCOPE_SUB, filter, new[] { "objectSid" }, false);
+            while (results.hasMore())
             {
-                foreach (SearchResult result in results)
+                LdapEntry entry = results.next();
+                if (seen.Contains(entry.DN))
                 {
-                    names.Add(result.Properties.Contains("distinguishedName")
-                        ? Convert.ToString(result.Properties["distinguishedName"][0])
-                        : result.Path.Substring(result.Path.IndexOf('/', "LDAP://".Length) + 1));
-                    if (sids != null && result.Properties.Contains("objectSid"))
-                    {
-                        object value = result.Properties["objectSid"][0];
-                        byte[] bytes = value as byte[];
-                        string groupSid = bytes != null ? new SecurityIdentifier(bytes, 0).ToString() : Convert.ToString(value);
-                        if (!sids.Contains(groupSid))
-                        {
-                            sids.Add(groupSid);
-                        }
-                    }
+                    continue;
+                }
+
+                seen.Add(entry.DN);
+                pending.Enqueue(entry.DN);
+                LdapAttribute objectSid = entry.getAttribute("objectSid");
+                if (sids != null && objectSid != null)
+                {
+                    sids.Add(new SecurityIdentifier((byte[])(Array)objectSid.ByteValue, 0).ToString());
                 }
             }
-
-            return names;
         }
 
         /// <summary>
