@@ -969,9 +969,10 @@ namespace Melvator.AuthLite.DataStore.WindowsRegistry
 			foreach (string sn in ListDpapiKeys())
 			{
 				AuthLiteDpapiKey           dpapiKey = RetrieveDpapiKey(sn);
-				// The match ignores case through ToLower, which follows the current culture.
-				if (dpapiKey.Domain.ToLower() == domain.ToLower()
-						&& dpapiKey.Username.ToLower() == username.ToLower())
+				// The match ignores case in the current culture. A request without a domain (a
+				// user of this computer's domain) is kept with an empty domain.
+				if (string.Compare(dpapiKey.Domain, domain ?? "", true) == 0
+						&& string.Compare(dpapiKey.Username, username, true) == 0)
 				{
 					// "this." is required because the local variable dpapiKey hides the field of
 					// the same name.
@@ -987,7 +988,7 @@ namespace Melvator.AuthLite.DataStore.WindowsRegistry
 				{
 					if (regKeyForSerialNumber != null)
 					{
-						regKeyForSerialNumber.SetValue("Domain", domain);
+						regKeyForSerialNumber.SetValue("Domain", domain ?? "");
 						regKeyForSerialNumber.SetValue("Username", username);
 						// Every serial number in one call is stored with the same commonChallenge.
 						regKeyForSerialNumber.SetValue("Challenge", commonChallenge);

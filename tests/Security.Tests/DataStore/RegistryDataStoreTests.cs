@@ -149,7 +149,8 @@ namespace Security.Tests.DataStore
                 new KeyValuePair<string, string>("1001", "aa"),
                 new KeyValuePair<string, string>("1002", "bb")
             });
-            store.SetDpapiKeysForUser("CORP", "bob", "beef", new List<KeyValuePair<string, string>>
+            // A request without a domain stands for this computer's domain.
+            store.SetDpapiKeysForUser(null, "bob", "beef", new List<KeyValuePair<string, string>>
             {
                 new KeyValuePair<string, string>("2001", "cc")
             });
@@ -159,8 +160,9 @@ namespace Security.Tests.DataStore
             });
 
             CollectionAssert.AreEqual(new[] { "1003" }, store.ListDpapiKeys(null, "alice"));
-            CollectionAssert.AreEqual(new[] { "2001" }, store.ListDpapiKeys("corp", "bob"));
-            CollectionAssert.IsEmpty(store.ListDpapiKeys("OTHER", "bob"));
+            CollectionAssert.AreEqual(new[] { "2001" }, store.ListDpapiKeys("", "bob"));
+            CollectionAssert.IsEmpty(store.ListDpapiKeys("CORP", "bob"));
+            CollectionAssert.IsEmpty(store.ListDpapiKeys("OTHER", "alice"));
             AuthLiteDpapiKey read = store.RetrieveDpapiKey("1003");
             Assert.AreEqual("f00d", read.Challenge);
             Assert.AreEqual("dd", read.EncryptedKey);
