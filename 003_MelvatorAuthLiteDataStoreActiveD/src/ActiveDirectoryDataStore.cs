@@ -4,6 +4,7 @@ using Melvator.Configuration;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
 using System.DirectoryServices;
 using System.Security.AccessControl;
 using System.Security.Principal;
@@ -11,6 +12,7 @@ using System.Text;
 using ActiveDs;
 using Melvator.Util;
 using log4net;
+using LdapException = Novell.Directory.Ldap.LdapException;
 
 namespace Melvator.AuthLite.DataStore.ActiveDirectory
 {
@@ -29,6 +31,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
         public const string PARTITION_RN = "DC=AuthLite";
         public const string KEY_CONTAINER_RN = "CN=AuthLiteKeys";
         public const string SETTINGS_CONTAINER_RN = "CN=AuthLiteSettings";
+        public const string SECURE_SETTINGS_CONTAINER_RN = "CN=AuthLiteSecureSettings";
         public const string HASH_CONTAINER_RN = "CN=AuthLiteHashes";
         public const string COMPUTER_CONTAINER_RN = "CN=AuthLiteComputers";
 
@@ -45,6 +48,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
         const string SCHEMA_PROP_OATHINTERVAL = "melvatorAuthLiteOathInterval";
         public const string SCHEMA_PROP_OATHDRIFT = "melvatorAuthLiteOathDrift";
         const string SCHEMA_PROP_MODIFY_TIMESTAMP = "modifyTimeStamp";
+        const string SCHEMA_PROP_ENTRY_CSN = "entryCSN";
         const string SCHEMA_PROP_CHALLENGESECRET = "melvatorAuthLiteChallengeSecret";
         const string SCHEMA_PROP_SERIALNUMBER = "melvatorAuthLiteSerialNumber";
         const string SCHEMA_PROP_DESCRIPTIVEID = "melvatorAuthLiteDescriptiveID";
@@ -59,6 +63,8 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
         #endregion
         
         private static readonly ILog log = LogManager.GetLogger(typeof(ActiveDirectoryDataStore));
+
+        private static readonly string[] GENERALIZED_TIME_FORMATS = { "yyyyMMddHHmmss'Z'", "yyyyMMddHHmmss.FFFFFFF'Z'" };
 
         private ActiveDirectoryDataStoreConfiguration config;
 
@@ -132,8 +138,9 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
                 {
                     using (var newDataEntry = keyContainerEntry.Children.Add("CN=" + publicId, SCHEMA_KEY_CLASS))
                     {
-                        newDataEntry.Properties[SCHEMA_PROP_OTPCOUNTER].Value = 0;
-                        newDataEntry.Properties[SCHEMA_PROP_TIMESTAMP].Value = 0;
+                        newDataEntry.Properties["objectClass"].Value = SCHEMA_KEY_CLASS;
+                        newDataEntry.Properties[SCHEMA_PROP_OTPCOUNTER].Value = "0";
+                        newDataEntry.Properties[SCHEMA_PROP_TIMESTAMP].Value = "0";
                         newDataEntry.Properties[SCHEMA_PROP_PUBLICID].Value = publicId;
                         newDataEntry.Properties[SCHEMA_PROP_AESKEY].Value = new String('0', 32);
                         // The object has to exist in the directory before its security descriptor
@@ -143,7 +150,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
 
                         //Hide entries from everyone except domain admins
                         SecurityIdentifier authenticatedUsers = new SecurityIdentifier(WellKnownSidType.AuthenticatedUserSid, null);
-                        newDataEntry.ObjectSecurity.RemoveAccess(authenticatedUsers, AccessControlType.Allow);
+                        RemoveAccess(newDataEntry, authenticatedUsers);
                         newDataEntry.CommitChanges();
                     }
 
@@ -155,10 +162,22 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
                 string message = string.Format("Could not create entry for id: {0} ({1})", publicId, e.ExtendedErrorMessage);
                 throw new DataStoreException(message, e);
             }
+            catch (LdapException e)
+            {
+                throw new DataStoreException(string.Format("Could not create entry for id: {0} ({1})", publicId, e.Message), e);
+            }
 
-            // Runs outside the try block, so the license check in StoreAuthLiteKey runs after the
-            // entry has already been created. Its exceptions reach the caller unwrapped.
-            StoreAuthLiteKey(publicId, dataToStore, fieldsToStore);
+            // The license check in StoreAuthLiteKey runs after the entry has been created; a
+            // refused license takes the placeholder entry away again.
+            try
+            {
+                StoreAuthLiteKey(publicId, dataToStore, fieldsToStore);
+            }
+            catch (LicenseException)
+            {
+                RemoveAuthLiteKey(publicId);
+                throw;
+            }
         }
 
         /// <summary>
@@ -286,7 +305,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
                         if (keyToStore[propertyNameMap[property]] != null)
                         {
                             log.DebugFormat("Storing property {0}", property);
-                            dirEntry.Properties[property].Value = keyToStore[propertyNameMap[property]];
+                            dirEntry.Properties[property].Value = ToDirectoryValue(keyToStore[propertyNameMap[property]]);
 
                             //Need a license check if this is a registration
                             if (property == SCHEMA_PROP_DOMAIN || property == SCHEMA_PROP_USERNAME)
@@ -359,6 +378,10 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
             {
                 string message = string.Format("Could not store key for ID hash: {0} ({1})", publicIdHash, e.ExtendedErrorMessage);
                 throw new DataStoreException(message, e);
+            }
+            catch (LdapException e)
+            {
+                throw new DataStoreException(string.Format("Could not store key for ID hash: {0} ({1})", publicIdHash, e.Message), e);
             }
         }
 
@@ -484,25 +507,117 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
                 string message = string.Format("Could not remove data for ID: {0} ({1})", publicId, e.ExtendedErrorMessage);
                 throw new DataStoreException(message, e);
             }
+            catch (LdapException e)
+            {
+                throw new DataStoreException(string.Format("Could not remove data for ID: {0} ({1})", publicId, e.Message), e);
+            }
         }
 
         #region setting
+
+        public virtual void CreateSetting(AuthLiteSetting setting)
+        {
+            CreateSetting(setting, SETTINGS_CONTAINER_RN);
+        }
+
+        public virtual AuthLiteSetting RetrieveSetting(string name)
+        {
+            return RetrieveSetting(name, SETTINGS_CONTAINER_RN);
+        }
+
+        public virtual void StoreSetting(AuthLiteSetting setting)
+        {
+            StoreSetting(setting, SETTINGS_CONTAINER_RN);
+        }
+
+        public virtual IList<string> ListSettings()
+        {
+            return ListSettings(SETTINGS_CONTAINER_RN);
+        }
+
+        public virtual void RemoveSetting(string name)
+        {
+            RemoveSetting(name, SETTINGS_CONTAINER_RN);
+        }
+
+        /// <summary>
+        /// Secure settings are settings kept in their own container, CN=AuthLiteSecureSettings.
+        /// </summary>
+        public virtual void CreateSecureSetting(AuthLiteSetting setting)
+        {
+            CreateSetting(setting, SECURE_SETTINGS_CONTAINER_RN);
+        }
+
+        public virtual AuthLiteSetting RetrieveSecureSetting(string name)
+        {
+            return RetrieveSetting(name, SECURE_SETTINGS_CONTAINER_RN);
+        }
+
+        public virtual void StoreSecureSetting(AuthLiteSetting setting)
+        {
+            StoreSetting(setting, SECURE_SETTINGS_CONTAINER_RN);
+        }
+
+        public virtual IList<string> ListSecureSettings()
+        {
+            return ListSettings(SECURE_SETTINGS_CONTAINER_RN);
+        }
+
+        public virtual void RemoveSecureSetting(string name)
+        {
+            RemoveSetting(name, SECURE_SETTINGS_CONTAINER_RN);
+        }
+
+        /// <summary>
+        /// Changes whenever a setting is created, changed or removed: the number of settings and
+        /// the newest change stamp (entryCSN) among them.
+        /// </summary>
+        public virtual string GetSettingsLocalCommitNumber()
+        {
+            return GetLocalCommitNumber(SETTINGS_CONTAINER_RN);
+        }
+
+        public virtual string GetSecureSettingsLocalCommitNumber()
+        {
+            return GetLocalCommitNumber(SECURE_SETTINGS_CONTAINER_RN);
+        }
+
+        private string GetLocalCommitNumber(string containerRN)
+        {
+            int count = 0;
+            string newest = "";
+
+            using (DirectoryEntry settingsContainerEntry = GetAuthLiteSettingsContainerEntry(false, containerRN))
+            using (DirectorySearcher searcher = new DirectorySearcher(settingsContainerEntry, string.Format("(objectClass={0})", SCHEMA_SETTING_CLASS), new string[] { SCHEMA_PROP_ENTRY_CSN }))
+            using (SearchResultCollection searchResults = searcher.FindAll())
+            {
+                foreach (SearchResult searchResult in searchResults)
+                {
+                    count++;
+                    string csn = GetPropertyString(searchResult, SCHEMA_PROP_ENTRY_CSN) ?? "";
+                    if (string.CompareOrdinal(csn, newest) > 0) newest = csn;
+                }
+            }
+
+            return count + "/" + newest;
+        }
 
         /// <summary>
         /// The setting value attribute is only set when the value is non-null, so a setting can be
         /// created with no value at all.
         /// </summary>
-        public virtual void CreateSetting(AuthLiteSetting setting)
+        private void CreateSetting(AuthLiteSetting setting, string containerRN)
         {
             log.InfoFormat("Creating setting with name: {0}", setting.Name);
 
             try
             {
                 // create the entry
-                using (DirectoryEntry settingContainerEntry = GetAuthLiteSettingsContainerEntry(true))
+                using (DirectoryEntry settingContainerEntry = GetAuthLiteSettingsContainerEntry(true, containerRN))
                 {
                     using (DirectoryEntry newDataEntry = settingContainerEntry.Children.Add("CN=" + setting.Name, SCHEMA_SETTING_CLASS))
                     {
+                        newDataEntry.Properties["objectClass"].Value = SCHEMA_SETTING_CLASS;
                         newDataEntry.Properties[SCHEMA_PROP_CN].Value = setting.Name;
                         if (setting.Value != null) newDataEntry.Properties[SCHEMA_PROP_SETTINGVALUE].Value = setting.Value;
                         newDataEntry.CommitChanges();
@@ -516,13 +631,17 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
                 string message = string.Format("Could not create setting for name: {0} ({1})", setting.Name, e.ExtendedErrorMessage);
                 throw new DataStoreException(message, e);
             }
+            catch (LdapException e)
+            {
+                throw new DataStoreException(string.Format("Could not create setting for name: {0} ({1})", setting.Name, e.Message), e);
+            }
         }
 
         /// <summary>
         /// Matches on CN anywhere under the settings container. Returns null when no setting by
         /// that name exists.
         /// </summary>
-        public virtual AuthLiteSetting RetrieveSetting(string name)
+        private AuthLiteSetting RetrieveSetting(string name, string containerRN)
         {
             log.InfoFormat("Retrieving setting with name: {0}", name);
 
@@ -532,7 +651,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
             string filter = string.Format("(CN={0})", LdapFilterEscape(name));
             
             // search with the filter and parse results into setting
-            using (DirectoryEntry authLiteSettingsContainerEntry = GetAuthLiteSettingsContainerEntry(false))
+            using (DirectoryEntry authLiteSettingsContainerEntry = GetAuthLiteSettingsContainerEntry(false, containerRN))
             using (DirectorySearcher searcher = new DirectorySearcher(authLiteSettingsContainerEntry, filter))
             {
                 searcher.PropertiesToLoad.Add(SCHEMA_PROP_SETTINGVALUE);
@@ -540,7 +659,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
                 SearchResult searchResult = searcher.FindOne();
                 if (searchResult != null)
                 {
-                    setting = new AuthLiteSetting(name, searchResult.Properties[SCHEMA_PROP_SETTINGVALUE][0].ToString());
+                    setting = new AuthLiteSetting(name, GetPropertyString(searchResult, SCHEMA_PROP_SETTINGVALUE));
                 }
             }
 
@@ -551,7 +670,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
         /// The setting must already exist. This binds straight to its DN on the writeable
         /// controller and does not create it.
         /// </summary>
-        public virtual void StoreSetting(AuthLiteSetting setting)
+        private void StoreSetting(AuthLiteSetting setting, string containerRN)
         {
             log.InfoFormat("Storing setting with name: {0}", setting.Name);
 
@@ -559,7 +678,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
             {
                 // get the entry
                 string relativeName = "CN=" + setting.Name;
-                string distinguishedName = MakeDistinguished(relativeName, SETTINGS_CONTAINER_RN);
+                string distinguishedName = MakeDistinguished(relativeName, containerRN);
                 string uri = MakeUri(distinguishedName, true);
 
                 using (DirectoryEntry dirEntry = GetAuthLiteDirectoryEntry(uri))
@@ -574,16 +693,20 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
                 string message = string.Format("Could not store setting with name: {0} ({1})", setting.Name, e.ExtendedErrorMessage);
                 throw new DataStoreException(message, e);
             }
+            catch (LdapException e)
+            {
+                throw new DataStoreException(string.Format("Could not store setting with name: {0} ({1})", setting.Name, e.Message), e);
+            }
         }
 
-        public virtual IList<string> ListSettings()
+        private IList<string> ListSettings(string containerRN)
         {
             log.InfoFormat("Listing all settings.");
 
             IList<string> results;
             
             // search with the filter and parse results into data
-            using (DirectoryEntry authLiteSettingsContainerEntry = GetAuthLiteSettingsContainerEntry(false))
+            using (DirectoryEntry authLiteSettingsContainerEntry = GetAuthLiteSettingsContainerEntry(false, containerRN))
             {
                 // build the filter
                 string filter = string.Format("(objectClass={0})", SCHEMA_SETTING_CLASS);
@@ -607,7 +730,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
             return results;
         }
 
-        public virtual void RemoveSetting(string name)
+        private void RemoveSetting(string name, string containerRN)
         {
             log.InfoFormat("Removing setting with name: {0}", name);
 
@@ -615,7 +738,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
             {
                 // get uri
                 string relativeName = "CN=" + name;
-                string distinguishedName = MakeDistinguished(relativeName, SETTINGS_CONTAINER_RN);
+                string distinguishedName = MakeDistinguished(relativeName, containerRN);
                 string uri = MakeUri(distinguishedName, true);
 
                 // remove the entry
@@ -628,6 +751,10 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
             {
                 string message = string.Format("Could not remove setting for name: {0} ({1})", name, e.ExtendedErrorMessage);
                 throw new DataStoreException(message, e);
+            }
+            catch (LdapException e)
+            {
+                throw new DataStoreException(string.Format("Could not remove setting for name: {0} ({1})", name, e.Message), e);
             }
         }
 
@@ -663,10 +790,8 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
                             domainContainerEntry = child;
                             break;
                         }
-                        // Entries that don't match are disposed as the loop goes. The matching one
-                        // is kept and disposed by the using block below, together with a newly
-                        // created one.
-                        child.Dispose();
+                        // Entries that don't match are left undisposed: enumerated children share
+                        // the container's connection, and disposing one closes it.
                     }
 
                     if (domainContainerEntry == null)
@@ -675,6 +800,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
                         // A plain "container" object only groups the hash entries of one domain.
                         // It holds no AuthLite attributes of its own.
                         domainContainerEntry = hashContainerEntry.Children.Add("CN=" + hash.Domain, "container");
+                        domainContainerEntry.Properties["objectClass"].Value = "container";
                         domainContainerEntry.CommitChanges();
                     }
                     using (domainContainerEntry)
@@ -684,6 +810,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
                         log.DebugFormat("Adding {0} entry for data: {1}", SCHEMA_HASH_CLASS, hash);
                         using (DirectoryEntry newDataEntry = domainContainerEntry.Children.Add("CN=" + hash.Username, SCHEMA_HASH_CLASS))
                         {
+                            newDataEntry.Properties["objectClass"].Value = SCHEMA_HASH_CLASS;
                             newDataEntry.Properties[SCHEMA_PROP_CN].Value = hash.Username;
                             newDataEntry.Properties[SCHEMA_PROP_USERNAME].Value = hash.Username;
                             newDataEntry.Properties[SCHEMA_PROP_DOMAIN].Value = hash.Domain;
@@ -692,7 +819,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
 
                             //Hide entries from everyone except domain admins
                             SecurityIdentifier authenticatedUsers = new SecurityIdentifier(WellKnownSidType.AuthenticatedUserSid, null);
-                            newDataEntry.ObjectSecurity.RemoveAccess(authenticatedUsers, AccessControlType.Allow);
+                            RemoveAccess(newDataEntry, authenticatedUsers);
                             newDataEntry.CommitChanges();
                         }
                     }
@@ -702,6 +829,10 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
             {
                 string message = string.Format("Unable to create hash for for user: {0}\\{1}", hash.Domain, hash.Username);
                 throw new DataStoreException(message, e);
+            }
+            catch (LdapException e)
+            {
+                throw new DataStoreException(string.Format("Unable to create hash for for user: {0}\\{1}", hash.Domain, hash.Username), e);
             }
         }
 
@@ -815,6 +946,10 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
             {
                 string message = string.Format("Could not store hash: {0} ({1})", hash, e.ExtendedErrorMessage);
                 throw new DataStoreException(message, e);
+            }
+            catch (LdapException e)
+            {
+                throw new DataStoreException(string.Format("Could not store hash: {0} ({1})", hash, e.Message), e);
             }
         }
 
@@ -1115,6 +1250,43 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
             }
         }
 
+        #region not held in the directory
+
+        /// <summary>
+        /// Cached key mappings are kept by the machine-local store only; callers treat
+        /// NotImplementedException as "no cached mapping".
+        /// </summary>
+        public virtual void CacheKeyMapping(string publicIdHash, string domain, string username)
+        {
+            throw new NotImplementedException();
+        }
+
+        public virtual AuthLiteKey RetrieveCachedKeyMapping(string publicIdHash)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// This store keeps no DPAPI bootstrap keys, so every DPAPI key operation throws
+        /// NotSupportedException.
+        /// </summary>
+        public virtual IList<string> ListDpapiKeys(string domain, string username)
+        {
+            throw new NotSupportedException();
+        }
+
+        public virtual AuthLiteDpapiKey RetrieveDpapiKey(string serialNumber)
+        {
+            throw new NotSupportedException();
+        }
+
+        public virtual void SetDpapiKeysForUser(string domain, string username, string commonChallenge, IList<KeyValuePair<string, string>> serialNumbersAndKeys)
+        {
+            throw new NotSupportedException();
+        }
+
+        #endregion
+
         public virtual void Configure(IConfiguration config)
         {
             Config = new ActiveDirectoryDataStoreConfiguration(config);
@@ -1190,12 +1362,46 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
 
         /// <summary>
         /// Convert.ToDateTime(null) returns DateTime.MinValue, so a missing timestamp reads as
-        /// MinValue rather than throwing.
+        /// MinValue rather than throwing. Mono's LDAP client hands times over as generalized-time
+        /// strings ("20261213115033Z"), read here as UTC.
         /// </summary>
         private DateTime GetPropertyDateTime(SearchResult result, string name)
         {
             object value = GetProperty(result, name);
+            if (value is string)
+            {
+                return DateTime.ParseExact((string)value, GENERALIZED_TIME_FORMATS, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
+            }
             return Convert.ToDateTime(value);
+        }
+
+        /// <summary>
+        /// Mono's LDAP client writes strings only: numbers go as invariant text, times as
+        /// generalized time in UTC.
+        /// </summary>
+        private static string ToDirectoryValue(object value)
+        {
+            if (value is DateTime)
+            {
+                return ((DateTime)value).ToUniversalTime().ToString("yyyyMMddHHmmss'.0Z'", CultureInfo.InvariantCulture);
+            }
+            return Convert.ToString(value, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// Mono's DirectoryEntry has no ObjectSecurity (NotImplementedException); there the
+        /// directory server's own access rules hide the entry.
+        /// </summary>
+        private static void RemoveAccess(DirectoryEntry entry, SecurityIdentifier sid)
+        {
+            try
+            {
+                entry.ObjectSecurity.RemoveAccess(sid, AccessControlType.Allow);
+            }
+            catch (NotImplementedException)
+            {
+                log.Debug("No security descriptor support; the entry keeps the directory's access rules.");
+            }
         }
 
         private int? GetPropertyInt32(SearchResult result, string name)
@@ -1275,9 +1481,9 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
             return GetAuthLiteDirectoryEntry(uri);
         }
 
-        private DirectoryEntry GetAuthLiteSettingsContainerEntry(bool writeable)
+        private DirectoryEntry GetAuthLiteSettingsContainerEntry(bool writeable, string containerRN)
         {
-            string uri = MakeUri(MakeDistinguished(SETTINGS_CONTAINER_RN), writeable);
+            string uri = MakeUri(MakeDistinguished(containerRN), writeable);
             return GetAuthLiteDirectoryEntry(uri);
         }
         

@@ -14,6 +14,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
         public const string AUTH_LITE_CLASS_KEY = AUTH_LITE_ROOT_CLASSES + ".1";
         public const string AUTH_LITE_CLASS_SETTING = AUTH_LITE_ROOT_CLASSES + ".2";
         public const string AUTH_LITE_CLASS_HASH = AUTH_LITE_ROOT_CLASSES + ".3";
+        public const string AUTH_LITE_CLASS_COMPUTER = AUTH_LITE_ROOT_CLASSES + ".4";
         public const string AUTH_LITE_ROOT_ATTRIBUTES = AUTH_LITE_ROOT + ".43";
         public const string AUTH_LITE_ATT_USERNAME = AUTH_LITE_ROOT_ATTRIBUTES + ".1";
         public const string AUTH_LITE_ATT_DOMAIN = AUTH_LITE_ROOT_ATTRIBUTES + ".2";
@@ -27,5 +28,14 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
         /// </summary>
         public const string AUTH_LITE_ATT_SETTING_VALUE = AUTH_LITE_ROOT_ATTRIBUTES + ".9";
         public const string AUTH_LITE_ATT_PASSWORD_HASH = AUTH_LITE_ROOT_ATTRIBUTES + ".10";
+        public const string AUTH_LITE_ATT_PUBLIC_ID_READABLE = AUTH_LITE_ROOT_ATTRIBUTES + ".11";
+        public const string AUTH_LITE_ATT_OATH_SECRET = AUTH_LITE_ROOT_ATTRIBUTES + ".12";
+        public const string AUTH_LITE_ATT_OATH_INTERVAL = AUTH_LITE_ROOT_ATTRIBUTES + ".13";
+        public const string AUTH_LITE_ATT_OATH_DRIFT = AUTH_LITE_ROOT_ATTRIBUTES + ".14";
+        public const string AUTH_LITE_ATT_CHALLENGE_SECRET = AUTH_LITE_ROOT_ATTRIBUTES + ".15";
+        public const string AUTH_LITE_ATT_SERIAL_NUMBER = AUTH_LITE_ROOT_ATTRIBUTES + ".16";
+        public const string AUTH_LITE_ATT_DESCRIPTIVE_ID = AUTH_LITE_ROOT_ATTRIBUTES + ".17";
+        public const string AUTH_LITE_ATT_COUNTER_UPDATE_TIMESTAMP = AUTH_LITE_ROOT_ATTRIBUTES + ".18";
+        public const string AUTH_LITE_ATT_IP_ADDRESS = AUTH_LITE_ROOT_ATTRIBUTES + ".19";
     }
 }

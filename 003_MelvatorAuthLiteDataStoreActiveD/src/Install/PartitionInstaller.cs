@@ -15,7 +15,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory.Install
 {
     /// <summary>
     /// Not run by InstallUtil on its own; the caller adds it to the install chain. Installs the
-    /// application partition, its four containers and their access rules, and fails if old
+    /// application partition, its five containers and their access rules, and fails if old
     /// Integrated-user hash records remain.
     /// </summary>
     [RunInstaller(false)]
@@ -148,6 +148,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory.Install
                                 // installer twice is harmless.
                                 CreateContainerFailSafe(dirEnt, "AuthLiteKeys");
                                 CreateContainerFailSafe(dirEnt, "AuthLiteSettings");
+                                CreateContainerFailSafe(dirEnt, "AuthLiteSecureSettings");
                                 CreateContainerFailSafe(dirEnt, "AuthLiteHashes");
                                 CreateContainerFailSafe(dirEnt, "AuthLiteComputers");
                                 // Commits the container adds before the ACL changes are read and
