@@ -5,7 +5,7 @@ using Melvator.AuthLite.DataStore.ActiveDirectory;
 using Melvator.AuthLite.DataStore.ActiveDirectory.Exceptions;
 using NUnit.Framework;
 
-namespace Security.Tests.Directory
+namespace Security.Tests.DirectoryStore
 {
     /// <summary>
     /// The directory data store against the stand-in directory (slapd).

@@ -8,7 +8,7 @@ using Melvator.AuthLite.DataStore.ActiveDirectory;
 using Melvator.Configuration;
 using NUnit.Framework;
 
-namespace Security.Tests.Directory
+namespace Security.Tests.DirectoryStore
 {
     /// <summary>
     /// Starts the stand-in directory (stubs/ldap/start-slapd.sh) on a free port for the tests of
@@ -59,7 +59,7 @@ namespace Security.Tests.Directory
                     slapd.WaitForExit(10000);
                 }
             }
-            System.IO.Directory.Delete(folder, true);
+            Directory.Delete(folder, true);
         }
 
         /// <summary>
