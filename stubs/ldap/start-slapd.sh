@@ -2,7 +2,8 @@
 # Stands in for the domain controller: starts OpenLDAP slapd with the AuthLite schema
 # and the base entries of this folder, on 127.0.0.1 only.
 # Usage: start-slapd.sh [port] [folder]   (defaults: 3891, /tmp/authlite-slapd-<port>)
-# The folder is made afresh; its data starts from base.ldif.
+# The folder (empty, or one this script made before) is made afresh; its data starts
+# from base.ldif.
 set -e
 here="$(cd "$(dirname "$0")" && pwd)"
 port="${1:-3891}"
@@ -10,6 +11,10 @@ dir="${2:-/tmp/authlite-slapd-$port}"
 
 if [ -f "$dir/slapd.pid" ] && kill -0 "$(cat "$dir/slapd.pid")" 2>/dev/null; then
     echo "slapd already runs from $dir (pid $(cat "$dir/slapd.pid"))" >&2
+    exit 1
+fi
+if [ -n "$(ls -A "$dir" 2>/dev/null)" ] && [ ! -f "$dir/slapd.conf" ]; then
+    echo "$dir is not empty and holds no slapd.conf: not reusing it" >&2
     exit 1
 fi
 rm -rf "$dir"
