@@ -35,12 +35,14 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 		{
 			if (lsaHandle != null)
 			{
-				Marshal.ReleaseComObject(lsaHandle);
+				if (Marshal.IsComObject(lsaHandle))
+					Marshal.ReleaseComObject(lsaHandle);
 				lsaHandle = null;
 			}
 			if (csaClient != null)
 			{
-				Marshal.ReleaseComObject(csaClient);
+				if (Marshal.IsComObject(csaClient))
+					Marshal.ReleaseComObject(csaClient);
 				csaClient = null;
 			}
 		}

@@ -9,6 +9,7 @@ using Melvator.AuthLite.Protocol;
 using Melvator.AuthLite.Common;
 using Melvator.AuthLite.Audit;
 using Melvator.AuthLite.SSPI;
+using Melvator.AuthLite.DataStore;
 using Mono.Security.Cryptography;
 
 namespace Melvator.AuthLite.Service.MessageHandlers
@@ -63,7 +64,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 		/// <summary>
 		/// In single-factor mode this is used in place of the user's stored password hash.
 		/// </summary>
-		static readonly byte[] HASH_EMPTY_PASSWORD = Hex.Decode("3125188c8daba47d39b6c5ee641c39e7");
+		static readonly byte[] HASH_EMPTY_PASSWORD = Hex.Decode("31d6cfe0d16ae931b73c59d7e0c089c0");
 
 		bool allowSingleFactorAuthentication = false;
 		#region public variables

@@ -240,8 +240,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 			if (!ValidateTimestamp(response.Timestamp))
 			{
 				AuditLog.Failure(Context, AUDIT_SUBSYSTEM, request.Username, request.Domain, "Authentication response timestamp was too old."); //$NON-NLS-1$ //$NON-NLS-2$
-                string.Format("Authentication response timestamp was too old. Age: {0} Window: {1} seconds", response.Timestamp, validTimestampWindow.TotalSeconds);
-				throw new NtlmValidationException("Authentication response timestamp was too old."); //$NON-NLS-1$ //$NON-NLS-2$
+				throw new NtlmValidationException(string.Format("Authentication response timestamp was too old. Age: {0} Window: {1} seconds", response.Timestamp, validTimestampWindow.TotalSeconds)); //$NON-NLS-1$ //$NON-NLS-2$
 			}
 
 			foreach (NtlmTargetInfoPair pair in request.TargetInfoPairs)

@@ -291,6 +291,8 @@ namespace Melvator.AuthLite.Service.MessageHandlers.NpsRadius
 					ProcessOneFactorPapRequest(username, password);
 					break;
 				case PapMode.TwoFactor:
+				case PapMode.TwoFactorChallenge:
+				case PapMode.OtpAndPin:
 					ProcessTwoFactorPapRequest(username, password);
 					break;
 				default:

@@ -25,11 +25,10 @@ namespace Melvator.AuthLite.Service.SSPI.Tests
 			}
 
 		[Test]
-		[ExpectedException(typeof(ArgumentNullException))]
 		public void ThrowsOnNullArgument()
 			{
 			string identity;
-			EapMessage.TryParseIdentity(null, out identity);
+			Assert.Throws<ArgumentNullException>(() => EapMessage.TryParseIdentity(null, out identity));
 			}
 
 		[Test]

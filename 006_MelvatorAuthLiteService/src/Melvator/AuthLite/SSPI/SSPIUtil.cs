@@ -1,8 +1,6 @@
 using System;
 using System.Security.Principal;
 
-using Melvator.AuthLite.Auth.SSPI;
-
 namespace Melvator.AuthLite.SSPI
 {
     /// <summary>
