@@ -4,15 +4,182 @@
 // registry data store, LookupPublicId and OtpValidate5 from the AuthLite service on this machine
 // (127.0.0.1:7455). Every other call is not supported.
 using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using Melvator.AuthLite.DataStore;
+using Melvator.AuthLite.Protocol;
+using Melvator.Util;
+using Melvator.YubiAuth;
+using Mono.Security.Cryptography;
+using ProtoBuf;
 
 namespace Melvator.AuthLite.Interop
 {
+	using RegistryDataStore = Melvator.AuthLite.DataStore.WindowsRegistry.RegistryDataStore;
+
 	public class ClientClass : Client, IClient
 	{
-		public virtual void CheckChallengeResponse(lsaHandle lsaHandle, string sourceServer, string domain, string username, byte[] challenge, uint challengeSize, byte[] challengeResponse, uint challengeResponseSize, byte[] passwordHashHash, ref uint passwordHashHashSize, out uint Status) { throw new NotSupportedException(); }
-		public virtual void OtpValidate5(lsaHandle lsaHandle, string domain, string otp_entry, ushort validation_strategy, string source_computer, out uint ValidationStatus, out uint ErrorStatus, out string ErrorMessage, out string DomainOut, out string username, out ushort UserType, out uint Status) { throw new NotSupportedException(); }
-		public virtual void GetSettingsBlob(lsaHandle lsaHandle, uint revision, out uint GetSettingsBlobStatus, out uint ErrorStatus, out string ErrorMessage, out byte[] blob, out uint Status) { throw new NotSupportedException(); }
-		public virtual void LookupPublicId(lsaHandle lsaHandle, string domain, string otp_entry, ushort lookup_scope, out uint LookupStatus, out uint ErrorStatus, out string ErrorMessage, out string DomainOut, out string FQDNDomainOut, out string UsernameOut, out ushort UserTypeOut, out uint Status) { throw new NotSupportedException(); }
+		/// <summary>
+		/// NTSTATUS of a failed logon.
+		/// </summary>
+		const uint STATUS_LOGON_FAILURE = 0xC000006D;
+
+		/// <summary>
+		/// The setting that carries the settings revision.
+		/// </summary>
+		const string REVISION_NUMBER = "RevisionNumber";
+
+		/// <summary>
+		/// The service on this machine, which the native client reaches through the LSA.
+		/// </summary>
+		static readonly IPEndPoint SERVICE_ENDPOINT = new IPEndPoint(IPAddress.Loopback, 7455);
+
+		/// <summary>
+		/// The challenge/response check against the account's NT hash as this machine keeps it:
+		/// DESL(hash, challenge) must equal the response; on success MD4(hash) is returned.
+		/// </summary>
+		public virtual void CheckChallengeResponse(lsaHandle lsaHandle, string sourceServer, string domain, string username, byte[] challenge, uint challengeSize, byte[] challengeResponse, uint challengeResponseSize, byte[] passwordHashHash, ref uint passwordHashHashSize, out uint Status)
+		{
+			Status = STATUS_LOGON_FAILURE;
+			AuthLiteHash hash;
+			using (RegistryDataStore store = new RegistryDataStore())
+			{
+				store.Connect();
+				hash = store.RetrieveHash(username, domain);
+			}
+			if (hash == null || string.IsNullOrEmpty(hash.PasswordHash))
+				return;
+
+			byte[] passwordHash = Hex.Decode(hash.PasswordHash);
+			if (ByteUtil.AreEqual(SSPI.Common.DESL(passwordHash, challenge), challengeResponse))
+			{
+				using (MD4 md4 = MD4.Create())
+				{
+					Buffer.BlockCopy(md4.ComputeHash(passwordHash), 0, passwordHashHash, 0, 16);
+				}
+				passwordHashHashSize = 16;
+				Status = 0;
+			}
+		}
+
+		public virtual void OtpValidate5(lsaHandle lsaHandle, string domain, string otp_entry, ushort validation_strategy, string source_computer, out uint ValidationStatus, out uint ErrorStatus, out string ErrorMessage, out string DomainOut, out string username, out ushort UserType, out uint Status)
+		{
+			AuthLiteMessage reply = SendToService(new AuthLiteMessage()
+			{
+				ValidationRequestMessage = new AuthLiteValidationRequest()
+				{
+					OtpString = otp_entry,
+					Strategy = (AuthLiteValidationStrategy)validation_strategy,
+					Source = source_computer
+				}
+			}, out ErrorStatus, out ErrorMessage, out Status);
+
+			AuthLiteValidationResponse response = reply != null ? reply.ValidationResponseMessage : null;
+			ValidationStatus = response != null ? (uint)response.Status : (uint)AuthLiteValidationStatus.Unknown;
+			DomainOut = response != null ? response.Domain : null;
+			username = response != null ? response.Username : null;
+			UserType = response != null ? (ushort)response.UserType : (ushort)0;
+		}
+
+		/// <summary>
+		/// The settings of this machine's data store; status 2 when the caller's revision is
+		/// current, else 1 with the settings as a protobuf AuthLiteSettingsResponse.
+		/// </summary>
+		public virtual void GetSettingsBlob(lsaHandle lsaHandle, uint revision, out uint GetSettingsBlobStatus, out uint ErrorStatus, out string ErrorMessage, out byte[] blob, out uint Status)
+		{
+			ErrorStatus = 0;
+			ErrorMessage = null;
+			blob = null;
+			Status = 0;
+			using (RegistryDataStore store = new RegistryDataStore())
+			{
+				store.Connect();
+				AuthLiteSetting current = store.RetrieveSetting(REVISION_NUMBER);
+				if (current != null && current.Value == revision.ToString())
+				{
+					GetSettingsBlobStatus = 2;
+					return;
+				}
+
+				AuthLiteSettingsResponse settings = new AuthLiteSettingsResponse();
+				foreach (string name in store.ListSettings())
+				{
+					settings.SettingPairs.Add(new AuthLiteSettingPair() { SettingName = name, SettingValue = store.RetrieveSetting(name).Value });
+				}
+				using (MemoryStream stream = new MemoryStream())
+				{
+					Serializer.Serialize(stream, settings);
+					blob = stream.ToArray();
+				}
+				GetSettingsBlobStatus = 1;
+			}
+		}
+
+		public virtual void LookupPublicId(lsaHandle lsaHandle, string domain, string otp_entry, ushort lookup_scope, out uint LookupStatus, out uint ErrorStatus, out string ErrorMessage, out string DomainOut, out string FQDNDomainOut, out string UsernameOut, out ushort UserTypeOut, out uint Status)
+		{
+			AuthLiteMessage reply = SendToService(new AuthLiteMessage()
+			{
+				LookupRequestMessage = new AuthLiteLookupRequest()
+				{
+					OtpString = otp_entry,
+					Scope = (AuthLiteLookupScope)lookup_scope
+				}
+			}, out ErrorStatus, out ErrorMessage, out Status);
+
+			AuthLiteLookupResponse response = reply != null ? reply.LookupResponseMessage : null;
+			// The native client counts 1 as found.
+			LookupStatus = (response != null && response.Status == AuthLiteLookupStatus.Found) ? 1u : 0u;
+			DomainOut = response != null ? response.Domain : null;
+			FQDNDomainOut = response != null ? response.FQDNDomain : null;
+			UsernameOut = response != null ? response.Username : null;
+			UserTypeOut = response != null ? (ushort)response.UserType : (ushort)0;
+		}
+
+		/// <summary>
+		/// One request to the service's socket: a little-endian length, then the message, each way.
+		/// A failed connection gives Status 1; an error reply gives its code and text.
+		/// </summary>
+		static AuthLiteMessage SendToService(AuthLiteMessage request, out uint ErrorStatus, out string ErrorMessage, out uint Status)
+		{
+			ErrorStatus = 0;
+			ErrorMessage = null;
+			Status = 0;
+			AuthLiteProtocol protocol = new AuthLiteProtocol();
+			try
+			{
+				using (TcpClient client = new TcpClient())
+				{
+					client.Connect(SERVICE_ENDPOINT);
+					NetworkStream stream = client.GetStream();
+					BinaryWriter writer = new BinaryWriter(stream);
+					BinaryReader reader = new BinaryReader(stream);
+
+					using (MemoryStream buffer = new MemoryStream())
+					{
+						protocol.WriteMessage(buffer, request);
+						writer.Write((uint)buffer.Length);
+						writer.Write(buffer.ToArray());
+						writer.Flush();
+					}
+
+					int length = (int)reader.ReadUInt32();
+					AuthLiteMessage reply = protocol.ReadMessage(new MemoryStream(reader.ReadBytes(length)));
+					if (reply.ErrorMessage != null)
+					{
+						ErrorStatus = (uint)reply.ErrorMessage.Code;
+						ErrorMessage = reply.ErrorMessage.Message;
+					}
+					return reply;
+				}
+			}
+			catch (Exception ex)
+			{
+				ErrorMessage = ex.Message;
+				Status = 1;
+				return null;
+			}
+		}
 
 		#region not supported by the stand-in
 		public virtual short GetKeyState() { throw new NotSupportedException(); }
