@@ -10,13 +10,14 @@ using log4net;
 
 using Melvator.Configuration;
 using Melvator.AuthLite.Logging;
+using Melvator.AuthLite.Protocol;
 
 namespace Melvator.AuthLite.Service.Connectors {
 #region Delegate Definition
 	/// <summary>
 	/// AuthLiteMessageHandler is the delegate fired when a message is received.
 	/// </summary>	
-	public delegate void AuthLiteMessageHandler(Packets.Message message);
+	public delegate AuthLiteMessage AuthLiteMessageHandler(AuthLiteMessage message);
 #endregion
 
 	/// <summary>
