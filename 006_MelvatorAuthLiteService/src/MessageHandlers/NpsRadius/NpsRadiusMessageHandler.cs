@@ -11,6 +11,7 @@ using Melvator.AuthLite.Audit;
 using Melvator.AuthLite.SSPI;
 using Melvator.Configuration;
 using Melvator.AuthLite.AccessControl;
+using OTPType = Melvator.Util.AuthUtil.OTPType;
 
 namespace Melvator.AuthLite.Service.MessageHandlers.NpsRadius
 {
