@@ -21,8 +21,8 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 	{
 		private static readonly ILog log = LogManager.GetLogger(typeof(KeyRequestMessageHandler));
 
-		private const AuthLiteKey.Fields RETRIEVE_FIELDS = AuthLiteKey.Fields.AES_KEY |
-			AuthLiteKey.Fields.USERNAME | AuthLiteKey.Fields.DOMAIN;
+		private const AuthLiteKey.Fields RETRIEVE_FIELDS = AuthLiteKey.Fields.AesKey |
+			AuthLiteKey.Fields.Username | AuthLiteKey.Fields.Domain;
 
 		/// <summary>
 		/// A hash of the public ID of the key, which is stored within plaintext OTP

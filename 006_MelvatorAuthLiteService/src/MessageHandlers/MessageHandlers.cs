@@ -1,13 +1,9 @@
 using Melvator.AuthLite.Auth;
-using Melvator.AuthLite.Auth.Ntlm;
-using Melvator.AuthLite.Auth.Radius;
 using Melvator.AuthLite.Common;
 using Melvator.AuthLite.Protocol;
 using Melvator.AuthLite.Service.Connectors;
 using Melvator.AuthLite.Settings;
-using Melvator.AuthLite.Utilities;
 using Melvator.AuthLite.Interop;
-using Melvator.AuthLite.Service.Settings;
 
 namespace Melvator.AuthLite.Service.MessageHandlers
 {

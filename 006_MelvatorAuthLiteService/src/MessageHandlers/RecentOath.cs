@@ -20,20 +20,20 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 		private DateTime _ideal;
 		private DateTime expires;
 
-		public RecentOath(string username, string otp, int deviation, DateTime expires)
+		public RecentOath(string username, string otp, int deviation, int interval, DateTime expires)
 		{
 			this._otp = otp;
 			this.username = username;
 			this._ideal = DateTime.Now;
-			// Deviation is counted in 30-second steps around now. For example, 2 gives now plus 60
-			// s, -3 gives now minus 90 s, and 0 gives now.
+			// Deviation is counted in time steps of the token's interval around now. For example,
+			// with 30-second steps 2 gives now plus 60 s, -3 gives now minus 90 s, and 0 gives now.
 			if (deviation > 0)
 			{
-				this._ideal += new TimeSpan(0, 0, 30 * Math.Abs(deviation));
+				this._ideal += new TimeSpan(0, 0, interval * Math.Abs(deviation));
 			}
 			else
 			{
-				this._ideal -= new TimeSpan(0, 0, 30 * Math.Abs(deviation));
+				this._ideal -= new TimeSpan(0, 0, interval * Math.Abs(deviation));
 			}
 			this.expires = expires;
 		}

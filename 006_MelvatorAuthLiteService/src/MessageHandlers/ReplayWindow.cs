@@ -53,7 +53,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 		public bool Check(string currentOtpUniqueID, IAuthContext context, string Source, IPAddress ipSource)
 		{
 			if (log.IsDebugEnabled)
-				log.DebugFormat("{2} Checking replay expiration and source: {0} {1} {3}", this.expires.ToString("F"), Source, spec.name, ipSource.ToString());
+				log.DebugFormat("{2} Checking replay expiration and source: {0} {1} {3}", this.expires.ToString("F"), Source, spec.name, ipSource);
 
 			// Each match stays false unless its input is present. A null or empty Source can only
 			// pass through the IP match.

@@ -61,7 +61,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 		/// <summary>
 		/// Fields to retrieve.
 		/// </summary>
-		private static AuthLiteKey.Fields RETRIEVE_FIELDS = AuthLiteKey.Fields.USERNAME | AuthLiteKey.Fields.DOMAIN;
+		private static AuthLiteKey.Fields RETRIEVE_FIELDS = AuthLiteKey.Fields.Username | AuthLiteKey.Fields.Domain;
 
 		/// <summary>
 		/// Releases the decoded public ID and the retrieved key after base disposal.

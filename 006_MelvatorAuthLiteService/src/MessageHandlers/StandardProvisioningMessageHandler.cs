@@ -261,7 +261,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
                             byte[] data1;
                             using (unprotectedToken)
                             {
-                                data1 = Util.ByteUtil.GetBytes(unprotectedToken.uniqueId);
+                                data1 = ByteUtil.GetBytes(unprotectedToken.uniqueId);
                             }
                             
                             // This represents the private UID for - the OTP...
@@ -597,7 +597,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 					}
 
 					userData.PublicId = publicIdHash;
-					userData.AesKey = Hex.Encode(CryptoUtil.EncryptAes(request.AesKey, new AesKey(request.AesProtectionKey)));
+					userData.AesKey = Hex.Encode(CryptoUtil.EncryptAes(request.AesKey, GetAesProtectionKey()));
 					userData.Username = request.Username;
 					userData.Domain = request.Domain;
 					CreateUserData();
@@ -644,6 +644,11 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 		    
 		    try
 		    {
+			    if (null == userData)
+			    {
+				    throw new AuthenticationException("No token with this public ID.");
+			    }
+
 			    if (0 != string.Compare(request.Username, userData.Username, StringComparison.CurrentCultureIgnoreCase)
 				    || 0 != string.Compare(request.Domain, userData.Domain, StringComparison.CurrentCultureIgnoreCase))
 			    {

@@ -180,7 +180,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 					case AuthUtil.OTPType.YUBI:
 						return userData.Username;
 					case AuthUtil.OTPType.OATH:
-						return userDatas[0].Username;
+						return (userData ?? userDatas[0]).Username;
 					default:
 						throw new NotImplementedException("Can't determine username for this OTP type");
 				}
@@ -199,7 +199,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 					case AuthUtil.OTPType.YUBI:
 						return userData.Domain;
 					case AuthUtil.OTPType.OATH:
-						return userDatas[0].Domain;
+						return (userData ?? userDatas[0]).Domain;
 					default:
 						throw new NotImplementedException("Can't determine domain for this OTP type");
 				}
@@ -251,7 +251,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 				// and comes back as INVALID_OTP.
 				if (parsed.otp_type == AuthUtil.OTPType.NONE)
 				{
-					throw new ArgumentException("Unrecognized or missing OTP string {0}", request.OtpString);
+					throw new ArgumentException(string.Format("Unrecognized or missing OTP string {0}", request.OtpString));
 				}
 
 				// still now the same for both types
@@ -302,8 +302,8 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 
 				response = new AuthLiteValidationResponse();
 
-				// Username and domain come from userData for YUBI and from the first enrolled
-				// record for OATH, even when a later record matched.
+				// Username and domain come from userData: for OATH the record that matched, or the
+				// first enrolled record when a replay window let the code through.
 				response.Username = ResponseUsername;
 				response.Domain = ResponseDomain;
 				try
@@ -544,14 +544,14 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 				this.matchingReplaySpecs = new List<ReplaySpec>();
 				try
 				{
-					// Walks ReplayName_0, ReplayName_1 and so on until a lookup throws
+					// Walks Window_0_Name, Window_1_Name and so on until a lookup throws
 					// KeyNotFoundException, which ends the loop. The indexes must therefore be
 					// consecutive; one gap hides every later window.
 					while (true)
 					{
 						bool permissionMatched = false;
 						bool initiatorMatched = false;
-						string windowName = Context.Settings.GetString("ReplayName_" + i.ToString());
+						string windowName = Context.Settings.GetString("Window_" + i.ToString() + "_Name");
 						// Every access check and range lookup here needs a user name or an IP. A
 						// request with neither still walks the indexes until a setting is missing,
 						// but matches no spec.
@@ -562,7 +562,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 							if (source != null && source.Length > 0)
 							{
 								stat = Context.Security.CheckAccessGranted(
-									"ReplayPermission_" + i.ToString(),
+									"Window_" + i.ToString() + "_sddlPermission",
 									source,
 									Context.PrimaryDomainName,
 									null);
@@ -588,7 +588,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 										Context.PrimaryDomainName,
 										source,
 										stat,
-										"ReplayPermission_" + i.ToString());
+										"Window_" + i.ToString() + "_sddlPermission");
 								}
 
 								// The initiator lookup has its own catch, so a window with no
@@ -597,7 +597,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 								try
 								{
 									stat = Context.Security.CheckAccessGranted(
-										"ReplayInitiator_" + i.ToString(),
+										"Window_" + i.ToString() + "_sddlInitiator",
 										source,
 										Context.PrimaryDomainName,
 										null);
@@ -620,7 +620,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 											Context.PrimaryDomainName,
 											source,
 											stat,
-											"ReplayPermission_" + i.ToString());
+											"Window_" + i.ToString() + "_sddlPermission");
 									}
 								}
 								catch (KeyNotFoundException keyEx) {
@@ -629,11 +629,11 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 							}
 							if (!permissionMatched && sourceIP != null)
 							{
-								permissionMatched = Context.Settings.MatchesIPAddressRangeList("ReplayIPRangesPermission_" + i.ToString(), sourceIP);
+								permissionMatched = Context.Settings.MatchesIPAddressRangeList("Window_" + i.ToString() + "_ipRangePermission", sourceIP);
 							}
 							if (!initiatorMatched && sourceIP != null)
 							{
-								initiatorMatched = Context.Settings.MatchesIPAddressRangeList("ReplayIPRangesInitiator_" + i.ToString(), sourceIP);
+								initiatorMatched = Context.Settings.MatchesIPAddressRangeList("Window_" + i.ToString() + "_ipRangeInitiator", sourceIP);
 							}
 
 							if (permissionMatched || initiatorMatched)
@@ -641,27 +641,27 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 								// The duration is read only for specs that matched. A bad value
 								// fails the whole request with ConfigurationException, which
 								// ValidateRequest does not catch.
-								string strMs = Context.Settings.GetString("ReplayMS_" + i.ToString());
+								string strMs = Context.Settings.GetString("Window_" + i.ToString() + "_Duration");
 								try
 								{
 									long ms = long.Parse(strMs);
 									ReplaySpec spec = new ReplaySpec();
 									spec.name = windowName;
 									spec.duration = TimeSpan.FromMilliseconds(ms);
-									spec.permissionName = "ReplayPermission_" + i.ToString();
+									spec.permissionName = "Window_" + i.ToString() + "_sddlPermission";
 									spec.permissionMatched = permissionMatched;
-									spec.initiatorName = "ReplayInitiator_" + i.ToString();
+									spec.initiatorName = "Window_" + i.ToString() + "_sddlInitiator";
 									spec.initiatorMatched = initiatorMatched;
-									spec.rangePermissionName = "ReplayIPRangesPermission_" + i.ToString();
-									spec.rangeInitiatorName = "ReplayIPRangesInitiator_" + i.ToString();
+									spec.rangePermissionName = "Window_" + i.ToString() + "_ipRangePermission";
+									spec.rangeInitiatorName = "Window_" + i.ToString() + "_ipRangeInitiator";
 									log.DebugFormat("Replay window {1} is {0} ms", ms, windowName);
 									matchingReplaySpecs.Add(spec);
 								}
 								catch (Exception ex)
 								{
 									throw new Melvator.Configuration.ConfigurationException(
-										string.Format("Invalid integer in {0}{1}: {2} ({3})",
-											"ReplayMS_", i, strMs, ex));
+										string.Format("Invalid integer in {0}{1}_Duration: {2} ({3})",
+											"Window_", i, strMs, ex));
 								}
 							}
 						}
@@ -700,7 +700,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 		/// returns true if this is an identical OATH to the last one, or there
 		/// are any going backwards in time (ideal time = OTP time + update drift)
 		/// </summary>
-		bool CheckForRepeatedOath(string username, string otp, int offset)
+		bool CheckForRepeatedOath(string username, string otp, int offset, int interval)
 		{
 			replayWindowsLock.AcquireReaderLock(-1);
 
@@ -709,7 +709,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 				if (recentOaths.ContainsKey(username))
 				{
 					log.Debug("we have the username key");
-					RecentOath ro = new RecentOath(username, otp, offset, DateTime.Now);
+					RecentOath ro = new RecentOath(username, otp, offset, interval, DateTime.Now);
 					RecentOath ro2;
 					recentOaths.TryGetValue(username, out ro2);
 					log.DebugFormat("Check user {0} for repeated oath: {1} == {2}?", username, otp, ro2.otp);
@@ -740,7 +740,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 		/// <summary>
 		/// Save the current OATH as seen, so we don't see it again.
 		/// </summary>
-		void RecordRecentOath(string username, string otp, int offset, int window)
+		void RecordRecentOath(string username, string otp, int offset, int interval, int window)
 		{
 			this.replayWindowsLock.AcquireWriterLock(-1);
 			try
@@ -748,7 +748,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 				// The timestamp is pushed ahead by the window in minutes, so the stored record
 				// sits ahead of any check made on the next request. Example: window 4 stores now
 				// plus 4 minutes.
-				recentOaths[username] = new RecentOath(username, otp, offset, DateTime.Now + new TimeSpan(0, window, 0));
+				recentOaths[username] = new RecentOath(username, otp, offset, interval, DateTime.Now + new TimeSpan(0, window, 0));
 			}
 			finally
 			{
@@ -1050,10 +1050,11 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 						windowToUse, ref testDrift))
 				{
 					log.DebugFormat("Matches");
+					userData = ald;
 					// This reuse check runs only once the code has matched, and it is keyed by the
 					// lowercased username, so all tokens enrolled for one username share a single
 					// recent-code record.
-					if (CheckForRepeatedOath(this.otpLookupID, parsed.otp_string_short, testDrift))
+					if (CheckForRepeatedOath(this.otpLookupID, parsed.otp_string_short, testDrift, intervalToUse))
 					{
 						log.DebugFormat("Repeated OATH for this username, reject as replay");
 						throw new ReplayException();
@@ -1062,12 +1063,10 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 
 					log.DebugFormat("Found matching OATH token {0} for {1}, window {2} dev {3}",
 						ald.PublicId, parsed.otp_string, windowToUse, testDrift);
-					// userData is set only when drift tracking is on. With OathTrackDrift false,
-					// userDataUpdated stays false and StoreUserData skips the write, so it never
-					// reads a null userData.
+					// The drift is stored only when drift tracking is on. With OathTrackDrift false,
+					// userDataUpdated stays false and StoreUserData skips the write.
 					if (trackDrift)
 					{
-						userData = ald;
 						userData.OathDrift = testDrift;
 						userDataUpdated = true;
 					}
@@ -1080,7 +1079,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 						}
 					}
 
-					RecordRecentOath(this.otpLookupID, this.parsed.otp_string_short, testDrift, windowToUse);
+					RecordRecentOath(this.otpLookupID, this.parsed.otp_string_short, testDrift, intervalToUse, windowToUse);
 					return;
 				}
 				else
@@ -1124,26 +1123,28 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 		#endregion Validation Methods
 
 		private static AuthLiteKey.Fields
-			RETRIEVE_FIELDS_YUBIKEY = AuthLiteKey.Fields.YUBIKEY_IDENTITY |
-				AuthLiteKey.Fields.YUBIKEY_IDENTITY_OFFICIAL_USER |
-				AuthLiteKey.Fields.YUBIKEY_IDENTITY_OFFICIAL_USER_DOMAIN |
-				AuthLiteKey.Fields.YUBIKEY_IDENTITY_AES_KEY |
-				AuthLiteKey.Fields.YUBIKEY_IDENTITY_OTP_COUNTER |
-				AuthLiteKey.Fields.YUBIKEY_IDENTITY_TIMESTAMP;
+			RETRIEVE_FIELDS_YUBIKEY = AuthLiteKey.Fields.PublicId |
+				AuthLiteKey.Fields.Username |
+				AuthLiteKey.Fields.Domain |
+				AuthLiteKey.Fields.AesKey |
+				AuthLiteKey.Fields.OtpCounter |
+				AuthLiteKey.Fields.Timestamp |
+				AuthLiteKey.Fields.CounterUpdateTimeStamp;
 
 		private static AuthLiteKey.Fields
-			RETRIEVE_FIELDS_OATH = AuthLiteKey.Fields.YUBIKEY_IDENTITY_PUBLIC_ID |
-				AuthLiteKey.Fields.YUBIKEY_IDENTITY_OFFICIAL_USER |
-				AuthLiteKey.Fields.YUBIKEY_IDENTITY_OFFICIAL_USER_DOMAIN |
-				AuthLiteKey.Fields.YUBIKEY_IDENTITY_OATH_SECRET |
-				AuthLiteKey.Fields.YUBIKEY_IDENTITY_OATH_INTERVAL |
-				AuthLiteKey.Fields.YUBIKEY_IDENTITY_OATH_DRIFT;
+			RETRIEVE_FIELDS_OATH = AuthLiteKey.Fields.PublicId |
+				AuthLiteKey.Fields.Username |
+				AuthLiteKey.Fields.Domain |
+				AuthLiteKey.Fields.OathSecret |
+				AuthLiteKey.Fields.OathInterval |
+				AuthLiteKey.Fields.OathDrift;
 
 		private static AuthLiteKey.Fields
-			STORE_FIELDS_YUBIKEY = AuthLiteKey.Fields.YUBIKEY_IDENTITY_OTP_COUNTER |
-				AuthLiteKey.Fields.YUBIKEY_IDENTITY_TIMESTAMP;
+			STORE_FIELDS_YUBIKEY = AuthLiteKey.Fields.OtpCounter |
+				AuthLiteKey.Fields.Timestamp |
+				AuthLiteKey.Fields.CounterUpdateTimeStamp;
 
 		private static AuthLiteKey.Fields
-			STORE_FIELDS_OATH = AuthLiteKey.Fields.YUBIKEY_IDENTITY_OATH_DRIFT;
+			STORE_FIELDS_OATH = AuthLiteKey.Fields.OathDrift;
 	}
 }
