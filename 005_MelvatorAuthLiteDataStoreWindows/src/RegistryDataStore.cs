@@ -1129,9 +1129,12 @@ namespace Melvator.AuthLite.DataStore.WindowsRegistry
 			throw new NotSupportedException();
 		}
 
+		/// <summary>
+		/// The local store has no new-users (bootstrap) group, so there is nothing to add the
+		/// user to.
+		/// </summary>
 		public void AddUserToBootstrap(string username, string domain)
 		{
-			throw new NotSupportedException();
 		}
 
 		#endregion
