@@ -104,10 +104,12 @@ namespace AuthLiteConfiguration
                 var text = LOCAL_MACHINE_PROTECTED_MARKER + Hex.Encode(ciphertext);
 
                 RegistryUtilities.SetRegistrySetting("Connectors\\Radius", "RadiusGlobalPresharedKey", text);
+                RegistryUtilities.SetRegistrySetting("Connectors\\Radius\\Authenticators\\RadiusOtp", "AuthenticatorType", "Melvator.AuthLite.Service.Connectors.Radius.RadiusOtpAuthenticator, AuthLiteService");
                 RegistryUtilities.SetRegistrySetting("Connectors\\Radius\\Authenticators\\RadiusOtp", "Enabled", RadiusAuthPap.Checked ? "true" : "false");
                 RegistryUtilities.SetRegistrySetting("Connectors\\Radius\\Authenticators\\RadiusOtp", "PermitLaxDomainHandling", PermitLaxDomainHandling.Checked ? "true" : "false");
                 // MS-CHAPv2 is enabled for both one-factor and two-factor modes. The one-factor
                 // choice is written separately as AllowSingleFactorAuthentication below.
+                RegistryUtilities.SetRegistrySetting("Connectors\\Radius\\Authenticators\\MS-CHAPv2", "AuthenticatorType", "Melvator.AuthLite.Service.Connectors.Radius.MsChap2Authenticator, AuthLiteService");
                 RegistryUtilities.SetRegistrySetting("Connectors\\Radius\\Authenticators\\MS-CHAPv2", "Enabled", RadiusAuthTwoFactor.Checked || RadiusAuthOneFactor.Checked ? "true" : "false");
                 RegistryUtilities.SetRegistrySetting("MessageHandlers\\MS-CHAPv2", "AllowSingleFactorAuthentication", RadiusAuthOneFactor.Checked ? "true" : "false");
 

@@ -90,6 +90,8 @@ namespace Melvator.AuthLite.Service.Connectors.Radius
 				}
 			}
 
+		public bool IsRunning => authServer.IsRunning;
+
 		public void Start()
 			{
             log.Debug("Starting RADIUS server.");
@@ -101,13 +103,11 @@ namespace Melvator.AuthLite.Service.Connectors.Radius
 			{
 			lock(this)
 				{
-				// Stop sets authServer to null, so a repeated Stop, e.g. from Dispose, does
-				// nothing.
-				if (authServer != null)
+				// A repeated Stop, e.g. from Dispose, does nothing; a later Start starts the server again.
+				if (authServer.IsRunning)
 					{
 					log.Debug("Stopping RADIUS server.");
 					authServer.StopService();
-					authServer = null;
 					}
 				}
 			}

@@ -114,9 +114,9 @@ namespace Melvator.AuthLite.Service.Connectors.Radius
 			//First 16-octet chunk starts with just request authenticator, so it's simpler to do that on encryption.
 			var buffer = new byte[authenticator.Length + 2];
 			System.Buffer.BlockCopy(authenticator, 0, buffer, 0, authenticator.Length);
-			// Salt bytes follow the authenticator in the machine's byte order, so the first key is
-			// MD5 of secret, authenticator and salt.
-			System.Buffer.BlockCopy(BitConverter.GetBytes(salt), 0, buffer, authenticator.Length, 2);
+			// Salt bytes follow the authenticator as sent, most significant octet first, so the first
+			// key is MD5 of secret, authenticator and salt.
+			System.Buffer.BlockCopy(new byte[] { (byte)(salt >> 8), (byte)salt }, 0, buffer, authenticator.Length, 2);
 
 			return Encipher(paddedData, buffer, sharedSecret, true);
 			}
@@ -128,7 +128,7 @@ namespace Melvator.AuthLite.Service.Connectors.Radius
 
             var buffer = new byte[authenticator.Length + 2];
             Buffer.BlockCopy(authenticator, 0, buffer, 0, authenticator.Length);
-            Buffer.BlockCopy(BitConverter.GetBytes(salt), 0, buffer, authenticator.Length, 2);
+            Buffer.BlockCopy(new byte[] { (byte)(salt >> 8), (byte)salt }, 0, buffer, authenticator.Length, 2);
 
 			var decryptedData = Encipher(encryptedData, buffer, sharedSecret, false);
 
