@@ -11,6 +11,7 @@ using Melvator.AuthLite.Audit;
 using Melvator.AuthLite.SSPI;
 using Melvator.Configuration;
 using Melvator.AuthLite.AccessControl;
+using OTPType = Melvator.Util.AuthUtil.OTPType;
 
 namespace Melvator.AuthLite.Service.MessageHandlers.NpsRadius
 {
@@ -291,6 +292,8 @@ namespace Melvator.AuthLite.Service.MessageHandlers.NpsRadius
 					ProcessOneFactorPapRequest(username, password);
 					break;
 				case PapMode.TwoFactor:
+				case PapMode.TwoFactorChallenge:
+				case PapMode.OtpAndPin:
 					ProcessTwoFactorPapRequest(username, password);
 					break;
 				default:
