@@ -57,6 +57,12 @@ namespace AuthLiteConfiguration
             {
                 dcName = Domain.GetComputerDomain().FindDomainController().Name;
             }
+            catch (NotImplementedException)
+            {
+                // Where Windows cannot be asked for the domain (Mono), the DC configured in the
+                // local Settings is used.
+                dcName = RegistryUtilities.GetRegistrySetting("DomainControllerName", "");
+            }
 
             if (log != null)
                 log.InfoFormat("DC name: {0}", dcName);

@@ -8,29 +8,22 @@ using Melvator.YubiAuth;
 using System.Security.Principal;
 using Melvator.AuthLite.Common;
 using Melvator.Oath;
-using YubicoNEOProvision;
 using Melvator.Util;
 using Tulpep.ActiveDirectoryObjectPicker;
 using Microsoft.Win32;
 using System.DirectoryServices;
-using MOTP;
 using ThoughtWorks.QRCode.Codec;
-using ThoughtWorks.QRCode.Codec.Data;
-using YubiNative;
 using log4net;
-using CSALNative.Oath;
 using Melvator.AuthLite.ActiveDirectoryDataStore;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
-using static YubicoNEOProvision.Device;
 using System.Web;
 using Melvator.AuthLite.Service;
 using Melvator.AuthLite.Service.MessageHandlers;
+using NpsRadius = Melvator.AuthLite.Service.MessageHandlers.NpsRadius;
 
 namespace AuthLiteConfiguration
 {
-    using static CSAL.PcscGen;
-
     public partial class Form1 : Form
     {
         void PopulateRadius()

@@ -14,7 +14,6 @@ using Melvator.AuthLite.Common;
 using Melvator.AuthLite.DataStore;
 using Melvator.AuthLite.Protocol;
 using Melvator.AuthLite.Settings;
-using Melvator.AuthLite.Util;
 using Melvator.Oath;
 using Melvator.Security;
 using Melvator.Util;

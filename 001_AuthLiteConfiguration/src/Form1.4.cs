@@ -9,7 +9,6 @@ using System.DirectoryServices;
 using Microsoft.Win32;
 
 using ThoughtWorks.QRCode.Codec;
-using ThoughtWorks.QRCode.Codec.Data;
 
 using log4net;
 using log4net.Config;

@@ -15,7 +15,6 @@ using Melvator.Oath;
 using System.Web;
 using Melvator.AuthLite;
 using ThoughtWorks.QRCode.Codec;
-using ThoughtWorks.QRCode.Codec.Data;
 
 #endregion
 #pragma warning disable 612

@@ -52,9 +52,8 @@ namespace AuthLiteConfiguration
 
             if (args.Length > 1 && args[1].Contains("="))
             {
-                // Split without a count breaks at every '=', so for "a=b=c" only "a" and "b" are
-                // stored and the remainder is dropped.
-                String[] kv = args[1].Split('=');
+                // Only the first '=' separates the name, so "a=b=c" stores "b=c" under "a".
+                String[] kv = args[1].Split(new[] { '=' }, 2);
                 DataStoreManager ds = new DataStoreManager(log);
                 ds.SetPartitionSetting(kv[0], kv[1], false);
                 // The form is built without being shown, only so that ReloadSettings can run; the

@@ -16,7 +16,7 @@ namespace AuthLiteConfiguration
         /// <summary>
         /// Build from list of items in the allow list
         /// </summary>
-        public static string BuildSDDLFromLists(ListBox allow, ListBox deny)
+        public static string BuildSDDLFromLists(ListBox allow, ListBox deny = null)
         {
             return BuildSDDLFromICollections(allow.Items, deny == null ? null : deny.Items);
         }
@@ -51,9 +51,10 @@ namespace AuthLiteConfiguration
                     }
                 }
             }
-            // The descriptor starts from an empty DACL, which is then replaced by the one built
-            // above.
-            CommonSecurityDescriptor descriptor = new CommonSecurityDescriptor(false, false, "D:AI")
+            // The descriptor is made with the flags "D:AI" gives (Mono cannot parse that string)
+            // and holds the DACL built above.
+            CommonSecurityDescriptor descriptor = new CommonSecurityDescriptor(false, false,
+                ControlFlags.DiscretionaryAclPresent | ControlFlags.DiscretionaryAclAutoInherited, null, null, null, acl)
             {
                 DiscretionaryAcl = acl
             };
@@ -105,7 +106,7 @@ namespace AuthLiteConfiguration
         /// <summary>
         /// Populate two list boxes from an SDDL string
         /// </summary>
-        public static void PopulateListFromSDDL(string sddl, ListBox allow, ListBox deny)
+        public static void PopulateListFromSDDL(string sddl, ListBox allow, ListBox deny = null)
         {
             allow.BeginUpdate();
             allow.Items.Clear();
@@ -131,6 +132,11 @@ namespace AuthLiteConfiguration
         /// </summary>
         public static void PopulateIListsFromSDDL(string sddl, IList allow, IList deny)
         {
+            // A DACL without entries ("D:AI") has nothing to load; Mono cannot parse it.
+            if (!sddl.Contains("("))
+            {
+                return;
+            }
             // The SDDL string is parsed here without a try, so a malformed string throws to the
             // caller.
             CommonSecurityDescriptor sd = new CommonSecurityDescriptor(false, false, sddl);
