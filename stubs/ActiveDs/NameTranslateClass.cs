@@ -9,7 +9,7 @@ using Melvator.Util;
 
 namespace ActiveDs
 {
-    public class NameTranslateClass
+    public class NameTranslateClass : NameTranslate
     {
         private string nt4Name;
 
@@ -40,6 +40,12 @@ namespace ActiveDs
         /// </summary>
         public string Get(int lnFormatType)
         {
+            // "DOMAIN\" (no account) in canonical form: the domain's DNS name.
+            if (lnFormatType == (int)ADS_NAME_TYPE_ENUM.ADS_NAME_TYPE_CANONICAL_EX && nt4Name.EndsWith("\\"))
+            {
+                return DomainConfigUtil.GetDomainInfo().DomainNameDns;
+            }
+
             if (lnFormatType != (int)ADS_NAME_TYPE_ENUM.ADS_NAME_TYPE_1779)
             {
                 throw new ArgumentException("Only distinguished names are supported", "lnFormatType");

@@ -102,7 +102,8 @@ namespace Melvator.AuthLite.Service.Settings
             {
                 if (lsaHandle != null)
                 {
-                    Marshal.ReleaseComObject(lsaHandle);
+                    if (Marshal.IsComObject(lsaHandle))
+                        Marshal.ReleaseComObject(lsaHandle);
                     // The fields are nulled so that a second Dispose, for example from the
                     // finalizer, skips the release.
                     lsaHandle = null;
@@ -110,7 +111,8 @@ namespace Melvator.AuthLite.Service.Settings
 
                 if (csaClient != null)
                 {
-                    Marshal.ReleaseComObject(csaClient);
+                    if (Marshal.IsComObject(csaClient))
+                        Marshal.ReleaseComObject(csaClient);
                     csaClient = null;
                 }
             }
@@ -286,7 +288,7 @@ namespace Melvator.AuthLite.Service.Settings
 
                             log.DebugFormat("Have {0} settings returned in the blob", settingsResponse.SettingPairs.Count);
 
-                            foreach (AuthLiteSettingsResponse settingItem in settingsResponse.SettingPairs)
+                            foreach (AuthLiteSettingPair settingItem in settingsResponse.SettingPairs)
                             {
                                 RegistryUtilities.SetRegistrySetting("Software\\Melvator Software\\AuthLite\\Settings",
                                     CACHE_SUBKEY, settingItem.SettingName, settingItem.SettingValue);
