@@ -261,7 +261,7 @@ namespace Melvator.AuthLite.Service.Connectors
 						catch (Exception ex)
 						{
 							log.Error(string.Format("Caught exception while handling connection from {0}.", connection.Socket.RemoteEndPoint), ex);
-							response = CreateErrorMessage(AuthLiteProtocolCodes.NO_ERROR,
+							response = CreateErrorMessage(AuthLiteProtocolCodes.UNKNOWN_ERROR,
 								string.Format("General failure. (Connection ID: {0}", connection.Id));
 							messageSize = 0;
 						}
@@ -341,7 +341,7 @@ namespace Melvator.AuthLite.Service.Connectors
 
 				response = new AuthLiteMessage();
 				response.ErrorMessage = new AuthLiteErrorMessage();
-				response.ErrorMessage.Code = (long)AuthLiteProtocolCodes.NO_ERROR;
+				response.ErrorMessage.Code = (long)AuthLiteProtocolCodes.UNKNOWN_ERROR;
 				response.ErrorMessage.Message = message;
 
 				log.Error("An unhandled exception occurred while processing the request: " + LogContext.ConnectionId, ex);
