@@ -1,0 +1,85 @@
+using Melvator.AuthLite.DataStore;
+using Melvator.AuthLite.Protocol;
+using Melvator.AuthLite.Service.MessageHandlers;
+using Melvator.Security;
+using Melvator.YubiAuth;
+using NUnit.Framework;
+
+namespace Security.Tests.Handlers
+{
+	[TestFixture]
+	public class ProvisioningHandlerTests
+	{
+		private static readonly byte[] PUBLIC_ID = Hex.Decode("2122232425262728292a2b2c2d2e2f30");
+		private static readonly byte[] AES_KEY = Hex.Decode("404142434445464748494a4b4c4d4e4f");
+		private static readonly byte[] UID = Hex.Decode("c1c2c3c4c5c6");
+
+		private static AuthLiteProvisionStatus Provision(HandlerContext context, AuthLiteProvisionRequest request)
+		{
+			return context.Send(new StandardProvisioningMessageHandlerFactory(), new AuthLiteMessage { ProvisionRequestMessage = request })
+				.ProvisionResponseMessage.Status;
+		}
+
+		[Test]
+		public void NewTokenIsSetUpAndASecondOwnerIsRefused()
+		{
+			using (HandlerContext context = new HandlerContext())
+			{
+				Assert.AreEqual(AuthLiteProvisionStatus.Success, context.Provision(PUBLIC_ID, AES_KEY, "alice"));
+
+				AuthLiteKey stored = context.Store.RetrieveAuthLiteKey(CryptoUtil.ComputeMd5HashString(PUBLIC_ID), AuthLiteKey.Fields.All);
+				Assert.AreEqual("alice", stored.Username);
+				Assert.AreEqual(HandlerContext.DOMAIN, stored.Domain);
+				Assert.AreEqual(0, stored.OtpCounter);
+
+				Assert.AreEqual(AuthLiteProvisionStatus.AuthenticationFailed, Provision(context, new AuthLiteProvisionRequest
+				{
+					PublicId = PUBLIC_ID, AesKey = Hex.Decode("505152535455565758595a5b5c5d5e5f"), Username = "mallory", Domain = HandlerContext.DOMAIN
+				}));
+				Assert.AreEqual("alice", context.Store.RetrieveAuthLiteKey(CryptoUtil.ComputeMd5HashString(PUBLIC_ID), AuthLiteKey.Fields.All).Username);
+			}
+		}
+
+		[Test]
+		public void ExistingTokenIsInitializedFromItsOtpWithoutAProtectionKey()
+		{
+			using (HandlerContext context = new HandlerContext())
+			using (StandardValidationHandlerFactory validation = new StandardValidationHandlerFactory())
+			{
+				string seed = HandlerContext.MakeOtp(PUBLIC_ID, AES_KEY, UID, 7, 3);
+				Assert.AreEqual(AuthLiteProvisionStatus.Success, Provision(context, new AuthLiteProvisionRequest
+				{
+					PublicId = PUBLIC_ID, AesKey = AES_KEY, Otp = ModHex.Decode(seed), Username = "alice", Domain = HandlerContext.DOMAIN
+				}));
+				Assert.AreEqual(AuthLiteProvisionStatus.KeyAlreadyAssociated, Provision(context, new AuthLiteProvisionRequest
+				{
+					PublicId = PUBLIC_ID, AesKey = AES_KEY, Otp = ModHex.Decode(seed), Username = "mallory", Domain = HandlerContext.DOMAIN
+				}));
+
+				// The counter is seeded from the OTP: that one is used up, the next one passes.
+				Assert.AreEqual(AuthLiteValidationStatus.REPLAY_DETECTED, Validate(context, validation, seed));
+				Assert.AreEqual(AuthLiteValidationStatus.OK, Validate(context, validation, HandlerContext.MakeOtp(PUBLIC_ID, AES_KEY, UID, 7, 4)));
+			}
+		}
+
+		[Test]
+		public void PasswordHashUpdateForAnUnknownKeyFails()
+		{
+			using (HandlerContext context = new HandlerContext())
+			{
+				Assert.AreEqual(AuthLiteProvisionStatus.AuthenticationFailed, Provision(context, new AuthLiteProvisionRequest
+				{
+					PublicId = PUBLIC_ID, Otp = new byte[] { 1 }, PasswordHash = new byte[16], Username = "alice", Domain = HandlerContext.DOMAIN
+				}));
+			}
+		}
+
+		private static AuthLiteValidationStatus Validate(HandlerContext context, StandardValidationHandlerFactory factory, string otp)
+		{
+			return context.Send(factory, new AuthLiteMessage
+			{
+				ValidationRequestMessage = new AuthLiteValidationRequest { OtpString = otp }
+			}).ValidationResponseMessage.Status;
+		}
+	}
+}
