@@ -45,8 +45,17 @@ namespace Security.Tests.Handlers
 
 		public string PrimaryDomainName { get { return DOMAIN; } }
 
+		/// <summary>
+		/// The lookups and validations a handler sends on (the NPS handler) go to the handlers of
+		/// the service.
+		/// </summary>
 		public AuthLiteMessage ProcessMessage(AuthLiteMessage message)
 		{
+			if (message.LookupRequestMessage != null)
+				return Send(new Melvator.AuthLite.Service.MessageHandlers.StandardLookupHandlerFactory(), message);
+			if (message.ValidationRequestMessage != null)
+				using (var factory = new Melvator.AuthLite.Service.MessageHandlers.StandardValidationHandlerFactory())
+					return Send(factory, message);
 			throw new NotSupportedException();
 		}
 

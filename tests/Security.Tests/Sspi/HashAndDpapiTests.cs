@@ -1,58 +1,73 @@
 using Melvator.AuthLite.DataStore;
 using Melvator.AuthLite.Protocol;
 using Melvator.AuthLite.Service.MessageHandlers;
+using Melvator.YubiAuth;
 using NUnit.Framework;
+using Security.Tests.Handlers;
 
 namespace Security.Tests.Sspi
 {
     [TestFixture]
     public class HashAndDpapiTests
     {
-        SspiContext context = new SspiContext();
+        HandlerContext context;
+
+        [SetUp]
+        public void SetUp()
+        {
+            context = new HandlerContext();
+        }
+
+        [TearDown]
+        public void TearDown()
+        {
+            context.Dispose();
+        }
 
         AuthLiteGetHashResponse GetHash(string username)
         {
             using (var factory = new GetHashMessageHandlerFactory())
             {
-                var message = new AuthLiteMessage() { GetHashRequestMessage = new AuthLiteGetHashRequest() { Username = username, Domain = "CORP" } };
-                return factory.CreateNewMessageHandler(context).HandleMessage(message, context).GetHashResponseMessage;
+                return context.Send(factory, new AuthLiteMessage()
+                {
+                    GetHashRequestMessage = new AuthLiteGetHashRequest() { Username = username, Domain = HandlerContext.DOMAIN }
+                }).GetHashResponseMessage;
             }
         }
 
         [Test]
         public void GetHashReturnsTheStoredHashAndReportsAMissingOne()
         {
-            context.DataStore.CreateHash(new AuthLiteHash() { Username = "hashuser", Domain = "CORP", PasswordHash = "a4f49c406510bdcab6824ee7c30fd852" });
+            context.DataStore.CreateHash(new AuthLiteHash() { Username = "alice", Domain = HandlerContext.DOMAIN, PasswordHash = "a4f49c406510bdcab6824ee7c30fd852" });
 
-            var found = GetHash("hashuser");
+            var found = GetHash("alice");
             Assert.AreEqual(AuthLiteGetHashStatus.SUCCESS, found.Status);
-            Assert.AreEqual(SspiContext.Bytes("a4f49c406510bdcab6824ee7c30fd852"), found.Hash);
+            Assert.AreEqual(Hex.Decode("a4f49c406510bdcab6824ee7c30fd852"), found.Hash);
 
-            Assert.AreEqual(AuthLiteGetHashStatus.HASH_NOT_FOUND, GetHash("nohashuser").Status);
+            Assert.AreEqual(AuthLiteGetHashStatus.HASH_NOT_FOUND, GetHash("bob").Status);
         }
 
         [Test]
         public void DpapiKeysSetAreRetrieved()
         {
-            var set = new AuthLiteSetDpapiKeysRequest() { Username = "dpapiuser", Domain = "CORP", CommonChallenge = new byte[] { 1, 2, 3, 4 } };
+            var set = new AuthLiteSetDpapiKeysRequest() { Username = "alice", Domain = HandlerContext.DOMAIN, CommonChallenge = new byte[] { 1, 2, 3, 4 } };
             set.SerialNumbersAndKeys.Add(new AuthLiteDpapiKeyPair() { SerialNumber = 4711, EncryptedKey = new byte[] { 9, 8, 7 } });
-            new SetDpapiKeysMessageHandlerFactory().CreateNewMessageHandler(context)
-                .HandleMessage(new AuthLiteMessage() { SetDpapiKeysRequestMessage = set }, context);
+            context.Send(new SetDpapiKeysMessageHandlerFactory(), new AuthLiteMessage() { SetDpapiKeysRequestMessage = set });
 
             var bySerial = Retrieve(new AuthLiteRetrieveDpapiKeyRequest() { SerialNumber = 4711 });
             Assert.AreEqual(AuthLiteRetrieveDpapiKeyStatus.Success, bySerial.Status);
-            Assert.AreEqual("dpapiuser", bySerial.Username);
+            Assert.AreEqual("alice", bySerial.Username);
             Assert.AreEqual(new byte[] { 1, 2, 3, 4 }, bySerial.Challenge);
             Assert.AreEqual(new byte[] { 9, 8, 7 }, bySerial.EncryptedKey);
 
-            Assert.AreEqual(AuthLiteRetrieveDpapiKeyStatus.Success, Retrieve(new AuthLiteRetrieveDpapiKeyRequest() { Username = "dpapiuser", Domain = "CORP" }).Status);
+            Assert.AreEqual(AuthLiteRetrieveDpapiKeyStatus.Success, Retrieve(new AuthLiteRetrieveDpapiKeyRequest() { Username = "alice", Domain = HandlerContext.DOMAIN }).Status);
             Assert.AreEqual(AuthLiteRetrieveDpapiKeyStatus.NotPresent, Retrieve(new AuthLiteRetrieveDpapiKeyRequest() { SerialNumber = 4712 }).Status);
         }
 
         AuthLiteRetrieveDpapiKeyResponse Retrieve(AuthLiteRetrieveDpapiKeyRequest request)
         {
-            return new RetrieveDpapiKeyMessageHandlerFactory().CreateNewMessageHandler(context)
-                .HandleMessage(new AuthLiteMessage() { RetrieveDpapiKeyRequestMessage = request }, context).RetrieveDpapiKeyResponseMessage;
+            return context.Send(new RetrieveDpapiKeyMessageHandlerFactory(), new AuthLiteMessage() { RetrieveDpapiKeyRequestMessage = request })
+                .RetrieveDpapiKeyResponseMessage;
         }
     }
 }

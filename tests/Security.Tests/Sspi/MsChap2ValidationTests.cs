@@ -2,7 +2,9 @@ using System.Text;
 using Melvator.AuthLite.DataStore;
 using Melvator.AuthLite.Protocol;
 using Melvator.AuthLite.Service.MessageHandlers;
+using Melvator.YubiAuth;
 using NUnit.Framework;
+using Security.Tests.Handlers;
 
 namespace Security.Tests.Sspi
 {
@@ -13,32 +15,36 @@ namespace Security.Tests.Sspi
     [TestFixture]
     public class MsChap2ValidationTests
     {
-        SspiContext context;
+        HandlerContext context;
 
         [SetUp]
         public void StoreHash()
         {
-            context = new SspiContext();
-            context.DataStore.CreateHash(new AuthLiteHash() { Username = "User", Domain = "CORP", PasswordHash = "44ebba8d5312b8d611474411f56989ae" });
+            context = new HandlerContext();
+            context.DataStore.CreateHash(new AuthLiteHash() { Username = "User", Domain = HandlerContext.DOMAIN, PasswordHash = "44ebba8d5312b8d611474411f56989ae" });
+        }
+
+        [TearDown]
+        public void TearDown()
+        {
+            context.Dispose();
         }
 
         AuthLiteMsChap2ValidationResponse Validate(string singleFactor, string ntResponse)
         {
-            var factory = new MsChap2ValidationMessageHandlerFactory();
-            factory.Configure(SspiContext.HandlerConfiguration("MS-CHAPv2", "AllowSingleFactorAuthentication", singleFactor));
-            var message = new AuthLiteMessage()
+            using (var factory = new MsChap2ValidationMessageHandlerFactory())
             {
-                MsChap2ValidationRequestMessage = new AuthLiteMsChap2ValidationRequest()
+                factory.Configure(HandlerConfiguration.For("MS-CHAPv2", "AllowSingleFactorAuthentication", singleFactor));
+                return context.Send(factory, new AuthLiteMessage()
                 {
-                    Username = "User", Domain = "CORP", Otp = "User",
-                    AuthenticatorChallenge = SspiContext.Bytes("5B5D7C7D7B3F2F3E3C2C602132262628"),
-                    PeerChallenge = SspiContext.Bytes("21402324255E262A28295F2B3A337C7E"),
-                    NtResponse = SspiContext.Bytes(ntResponse)
-                }
-            };
-            using (factory)
-            {
-                return factory.CreateNewMessageHandler(context).HandleMessage(message, context).MsChap2ValidationResponseMessage;
+                    MsChap2ValidationRequestMessage = new AuthLiteMsChap2ValidationRequest()
+                    {
+                        Username = "User", Domain = HandlerContext.DOMAIN, Otp = "User",
+                        AuthenticatorChallenge = Hex.Decode("5B5D7C7D7B3F2F3E3C2C602132262628"),
+                        PeerChallenge = Hex.Decode("21402324255E262A28295F2B3A337C7E"),
+                        NtResponse = Hex.Decode(ntResponse)
+                    }
+                }).MsChap2ValidationResponseMessage;
             }
         }
 
@@ -48,9 +54,9 @@ namespace Security.Tests.Sspi
             var response = Validate("false", "82309ECD8D708B5EA08FAA3981CD83544233114A3D85D6DF");
 
             Assert.AreEqual(AuthLiteMsChap2ValidationStatus.Valid, response.Status);
-            Assert.AreEqual(SspiContext.Bytes("41C00C584BD2D91C4017A2A12FA59F3F"), response.PasswordHash);
+            Assert.AreEqual(Hex.Decode("41C00C584BD2D91C4017A2A12FA59F3F"), response.PasswordHash);
             Assert.AreEqual("S=407A5589115FD0D6209F510FE9C04566932CDA56", Encoding.ASCII.GetString(response.AuthenticatorResponse));
-            Assert.AreEqual(SspiContext.Bytes("8B7CDC149B993A1BA118CB153F56DCCB"), response.MppeSendingKey);
+            Assert.AreEqual(Hex.Decode("8B7CDC149B993A1BA118CB153F56DCCB"), response.MppeSendingKey);
         }
 
         [Test]

@@ -1,0 +1,60 @@
+using Melvator.AuthLite.Protocol;
+using Melvator.AuthLite.Service.MessageHandlers.NpsRadius;
+using Melvator.YubiAuth;
+using NUnit.Framework;
+using Security.Tests.Handlers;
+
+namespace Security.Tests.Sspi
+{
+    /// <summary>
+    /// The NPS extension's PAP Access-Request in one-factor mode: the OTP in User-Password is looked
+    /// up and validated through the service's handlers.
+    /// </summary>
+    [TestFixture]
+    public class NpsRadiusTests
+    {
+        static readonly byte[] ALICE_ID = Hex.Decode("0102030405060708090a0b0c0d0e0f10");
+        static readonly byte[] BOB_ID = Hex.Decode("1112131415161718191a1b1c1d1e1f20");
+        static readonly byte[] AES_KEY = Hex.Decode("2b7e151628aed2a6abf7158809cf4f3c");
+        static readonly byte[] UID = Hex.Decode("a1a2a3a4a5a6");
+
+        HandlerContext context;
+
+        [SetUp]
+        public void SetUp()
+        {
+            context = new HandlerContext();
+            context.Provision(ALICE_ID, AES_KEY, "alice");
+            context.Provision(BOB_ID, AES_KEY, "bob");
+        }
+
+        [TearDown]
+        public void TearDown()
+        {
+            context.Dispose();
+        }
+
+        AuthLiteNpsRadiusMessage AccessRequest(string userName, string password)
+        {
+            var request = new AuthLiteNpsRadiusMessage() { ExtensionPoint = NpsRadiusExtensionPoint.Authentication, MessageType = NpsRadiusCode.AccessRequest };
+            request.RequestRadiusAttributes.SetValue(NpsRadiusAttributeType.UserName, userName);
+            request.RequestRadiusAttributes.SetValue(NpsRadiusAttributeType.UserPassword, password);
+            using (var factory = new NpsRadiusMessageHandlerFactory())
+            {
+                factory.Configure(HandlerConfiguration.For("NpsRadius", "PapMode", "OneFactor"));
+                return context.Send(factory, new AuthLiteMessage() { NpsRadiusMessage = request }).NpsRadiusMessage;
+            }
+        }
+
+        [Test]
+        public void OneFactorAcceptsTheUsersOtpAndRejectsAnotherUsersOtp()
+        {
+            var accepted = AccessRequest(HandlerContext.DOMAIN + "\\alice", HandlerContext.MakeOtp(ALICE_ID, AES_KEY, UID, 1, 0));
+            Assert.AreEqual(NpsRadiusCode.AccessAccept, accepted.MessageType);
+            Assert.AreEqual(HandlerContext.DOMAIN + "\\alice", accepted.Response.Find(NpsRadiusAttributeType.UserName).TextValue);
+
+            var rejected = AccessRequest(HandlerContext.DOMAIN + "\\alice", HandlerContext.MakeOtp(BOB_ID, AES_KEY, UID, 1, 0));
+            Assert.AreEqual(NpsRadiusCode.AccessReject, rejected.MessageType);
+        }
+    }
+}
