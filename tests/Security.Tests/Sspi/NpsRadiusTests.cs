@@ -56,5 +56,16 @@ namespace Security.Tests.Sspi
             var rejected = AccessRequest(HandlerContext.DOMAIN + "\\alice", HandlerContext.MakeOtp(BOB_ID, AES_KEY, UID, 1, 0));
             Assert.AreEqual(NpsRadiusCode.AccessReject, rejected.MessageType);
         }
+
+        [Test]
+        public void WithoutOtpOnlyUsersNonAuthLiteUsersDeniesAreRejected()
+        {
+            // No setting: the default SDDL grants everyone, so the password is left to NPS.
+            Assert.AreEqual(NpsRadiusCode.Unknown, AccessRequest(HandlerContext.DOMAIN + "\\carol", "password").MessageType);
+
+            // The settings program denies the AuthLite groups.
+            context.Values["NonAuthLiteUsers"] = "D:AI(D;;FR;;;S-1-5-21-1-2-3-1105)";
+            Assert.AreEqual(NpsRadiusCode.AccessReject, AccessRequest(HandlerContext.DOMAIN + "\\carol", "password").MessageType);
+        }
     }
 }

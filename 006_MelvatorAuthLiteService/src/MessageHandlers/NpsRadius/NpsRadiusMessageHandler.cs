@@ -307,11 +307,12 @@ namespace Melvator.AuthLite.Service.MessageHandlers.NpsRadius
 
 			LookupData data = ParseLookupAndMatchOtp(username, password);
 
-			// With no OTP, a user whose NonAuthLiteUsers check is Granted is rejected. Others pass
-			// through as Unknown so the policy server decides.
+			// With no OTP, a user whom NonAuthLiteUsers does not grant (an AuthLite user: the
+			// settings program denies the paired groups) is rejected. Others pass through as
+			// Unknown so the policy server decides.
 			if (data.parsed.otp_type == OTPType.NoOtp)
 			{
-				if (AccessCheckStatus.Granted == CheckAccess(username))
+				if (AccessCheckStatus.NotGranted == CheckAccess(username))
 				{
 					RejectionResponse(NpsRadiusRejectionResponseCode.AuthenticationPhaseFailure);
 					return;
@@ -352,7 +353,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers.NpsRadius
 
 			if (data.parsed.otp_type == OTPType.NoOtp)
 			{
-				if (AccessCheckStatus.Granted == CheckAccess(username))
+				if (AccessCheckStatus.NotGranted == CheckAccess(username))
 				{
 					RejectionResponse(NpsRadiusRejectionResponseCode.AuthenticationPhaseFailure);
 					return;
@@ -391,7 +392,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers.NpsRadius
 			
 			if (data.parsed.otp_type == OTPType.NoOtp)
 			{
-				if (AccessCheckStatus.Granted == CheckAccess(username))
+				if (AccessCheckStatus.NotGranted == CheckAccess(username))
 				{
 					RejectionResponse(NpsRadiusRejectionResponseCode.AuthenticationPhaseFailure);
 					return;
