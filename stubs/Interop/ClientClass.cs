@@ -36,18 +36,24 @@ namespace Melvator.AuthLite.Interop
 		static readonly IPEndPoint SERVICE_ENDPOINT = new IPEndPoint(IPAddress.Loopback, 7455);
 
 		/// <summary>
+		/// One store for the process, never disposed: Mono shares one handle among the open keys
+		/// of a path, so closing a store's keys would close those of the service's store too.
+		/// </summary>
+		static readonly Lazy<RegistryDataStore> STORE = new Lazy<RegistryDataStore>(() =>
+		{
+			RegistryDataStore store = new RegistryDataStore();
+			store.Connect();
+			return store;
+		});
+
+		/// <summary>
 		/// The challenge/response check against the account's NT hash as this machine keeps it:
 		/// DESL(hash, challenge) must equal the response; on success MD4(hash) is returned.
 		/// </summary>
 		public virtual void CheckChallengeResponse(lsaHandle lsaHandle, string sourceServer, string domain, string username, byte[] challenge, uint challengeSize, byte[] challengeResponse, uint challengeResponseSize, byte[] passwordHashHash, ref uint passwordHashHashSize, out uint Status)
 		{
 			Status = STATUS_LOGON_FAILURE;
-			AuthLiteHash hash;
-			using (RegistryDataStore store = new RegistryDataStore())
-			{
-				store.Connect();
-				hash = store.RetrieveHash(username, domain);
-			}
+			AuthLiteHash hash = STORE.Value.RetrieveHash(username, domain);
 			if (hash == null || string.IsNullOrEmpty(hash.PasswordHash))
 				return;
 
@@ -92,28 +98,25 @@ namespace Melvator.AuthLite.Interop
 			ErrorMessage = null;
 			blob = null;
 			Status = 0;
-			using (RegistryDataStore store = new RegistryDataStore())
+			RegistryDataStore store = STORE.Value;
+			AuthLiteSetting current = store.RetrieveSetting(REVISION_NUMBER);
+			if (current != null && current.Value == revision.ToString())
 			{
-				store.Connect();
-				AuthLiteSetting current = store.RetrieveSetting(REVISION_NUMBER);
-				if (current != null && current.Value == revision.ToString())
-				{
-					GetSettingsBlobStatus = 2;
-					return;
-				}
-
-				AuthLiteSettingsResponse settings = new AuthLiteSettingsResponse();
-				foreach (string name in store.ListSettings())
-				{
-					settings.SettingPairs.Add(new AuthLiteSettingPair() { SettingName = name, SettingValue = store.RetrieveSetting(name).Value });
-				}
-				using (MemoryStream stream = new MemoryStream())
-				{
-					Serializer.Serialize(stream, settings);
-					blob = stream.ToArray();
-				}
-				GetSettingsBlobStatus = 1;
+				GetSettingsBlobStatus = 2;
+				return;
 			}
+
+			AuthLiteSettingsResponse settings = new AuthLiteSettingsResponse();
+			foreach (string name in store.ListSettings())
+			{
+				settings.SettingPairs.Add(new AuthLiteSettingPair() { SettingName = name, SettingValue = store.RetrieveSetting(name).Value });
+			}
+			using (MemoryStream stream = new MemoryStream())
+			{
+				Serializer.Serialize(stream, settings);
+				blob = stream.ToArray();
+			}
+			GetSettingsBlobStatus = 1;
 		}
 
 		public virtual void LookupPublicId(lsaHandle lsaHandle, string domain, string otp_entry, ushort lookup_scope, out uint LookupStatus, out uint ErrorStatus, out string ErrorMessage, out string DomainOut, out string FQDNDomainOut, out string UsernameOut, out ushort UserTypeOut, out uint Status)
