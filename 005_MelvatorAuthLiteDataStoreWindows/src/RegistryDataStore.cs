@@ -150,6 +150,10 @@ namespace Melvator.AuthLite.DataStore.WindowsRegistry
 		/// </summary>
 		public void Dispose()
 		{
+			// Mono's file registry shares one handle among the open keys of a path, so closing these
+			// would close them for every other store in the process; there they stay open.
+			if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+				return;
 			DisposeUtil.SafeDispose(storeKey);
 			storeKey = null;
 			DisposeUtil.SafeDispose(hashKey);

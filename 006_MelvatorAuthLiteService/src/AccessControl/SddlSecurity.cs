@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.DirectoryServices;
 using System.Security.AccessControl;
 using System.Security.Principal;
 using System.Text.RegularExpressions;
 
 using log4net;
+using Novell.Directory.Ldap;
 
 using Melvator.Util;
 using Melvator.AuthLite.AccessControl;
@@ -53,21 +53,14 @@ namespace Melvator.AuthLite.Service.AccessControl
         {
             string sddl = defaultSddl == null ? settings.GetString(setting) : settings.GetString(setting, defaultSddl);
 
-            SecurityIdentifier user = FindUser(username, domain);
-            if (user == null)
+            List<SecurityIdentifier> sids = ReadSids(username, domain);
+            if (sids == null)
             {
                 return AccessCheckStatus.UnknownUser;
             }
-
-            List<SecurityIdentifier> sids = new List<SecurityIdentifier>
-            {
-                user, new SecurityIdentifier("S-1-1-0"), new SecurityIdentifier("S-1-5-11")
-            };
-            foreach (string group in LicenseUtil.GetTransitiveMembershipsForSidString(user.Value).Split(
-                new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
-            {
-                sids.Add(new SecurityIdentifier(group));
-            }
+            SecurityIdentifier user = sids[0];
+            sids.Add(new SecurityIdentifier("S-1-1-0"));
+            sids.Add(new SecurityIdentifier("S-1-5-11"));
 
             // A DACL without entries grants nothing (and Mono's parser fails on it).
             if (sddl.IndexOf('(') < 0)
@@ -106,9 +99,11 @@ namespace Melvator.AuthLite.Service.AccessControl
         }
 
         /// <summary>
-        /// The SID of the account, or null when the directory of this domain does not hold it.
+        /// The SID of the account, then the SIDs of the groups it belongs to directly or through
+        /// other groups; null when the directory of this domain does not hold the account. Read
+        /// with Novell's LDAP client, since Mono's DirectorySearcher turns binary SIDs into text.
         /// </summary>
-        private SecurityIdentifier FindUser(string username, string domain)
+        private List<SecurityIdentifier> ReadSids(string username, string domain)
         {
             DomainConfigUtil.DomainInfo info = DomainConfigUtil.GetDomainInfo();
             if (domain != null && !domain.Equals(info.DomainNameFlat, StringComparison.OrdinalIgnoreCase)
@@ -118,21 +113,59 @@ namespace Melvator.AuthLite.Service.AccessControl
             }
 
             string partition = directory.PartitionName;
-            string path = string.Format("LDAP://{0}/{1}", directory.DomainControllerName, partition.Substring(partition.IndexOf(',') + 1));
-            string account = username.Replace("\\", "\\5c").Replace("*", "\\2a").Replace("(", "\\28").Replace(")", "\\29");
-            using (DirectoryEntry root = new DirectoryEntry(path, directory.DomainControllerUsername, directory.DomainControllerPassword))
-            using (DirectorySearcher searcher = new DirectorySearcher(root, "(sAMAccountName=" + account + ")", new[] { "objectSid" }))
+            string domainDn = partition.Substring(partition.IndexOf(',') + 1);
+            string[] server = directory.DomainControllerName.Split(':');
+            LdapConnection connection = new LdapConnection();
+            try
             {
-                SearchResult result = searcher.FindOne();
-                if (result == null || !result.Properties.Contains("objectSid"))
+                connection.Connect(server[0], server.Length > 1 ? int.Parse(server[1]) : LdapConnection.DEFAULT_PORT);
+                connection.Bind(LdapConnection.Ldap_V3, directory.DomainControllerUsername, directory.DomainControllerPassword);
+
+                List<SecurityIdentifier> sids = new List<SecurityIdentifier>();
+                Queue<string> pending = new Queue<string>();
+                Search(connection, domainDn, "(sAMAccountName=" + Escape(username) + ")", sids, pending);
+                if (sids.Count == 0)
                 {
                     return null;
                 }
-
-                object value = result.Properties["objectSid"][0];
-                byte[] bytes = value as byte[];
-                return bytes != null ? new SecurityIdentifier(bytes, 0) : new SecurityIdentifier(Convert.ToString(value));
+                while (pending.Count > 0)
+                {
+                    Search(connection, domainDn, "(member=" + Escape(pending.Dequeue()) + ")", sids, pending);
+                }
+                return sids;
             }
+            finally
+            {
+                connection.Disconnect();
+            }
+        }
+
+        /// <summary>
+        /// Adds the SID of each entry found that is not yet known, and queues its name.
+        /// </summary>
+        private static void Search(LdapConnection connection, string baseDn, string filter, List<SecurityIdentifier> sids, Queue<string> pending)
+        {
+            LdapSearchResults results = connection.Search(baseDn, LdapConnection.SCOPE_SUB, filter, new[] { "objectSid" }, false);
+            while (results.hasMore())
+            {
+                LdapEntry entry = results.next();
+                LdapAttribute sid = entry.getAttribute("objectSid");
+                if (sid == null)
+                {
+                    continue;
+                }
+                SecurityIdentifier found = new SecurityIdentifier((byte[])(Array)sid.ByteValue, 0);
+                if (!sids.Contains(found))
+                {
+                    sids.Add(found);
+                    pending.Enqueue(entry.DN);
+                }
+            }
+        }
+
+        private static string Escape(string value)
+        {
+            return value.Replace("\\", "\\5c").Replace("*", "\\2a").Replace("(", "\\28").Replace(")", "\\29");
         }
     }
 }
