@@ -41,6 +41,26 @@ namespace Security.Tests.Handlers
 		}
 
 		[Test]
+		public void OwnerResetsTheAesKeyExceptOnADomainController()
+		{
+			using (HandlerContext context = new HandlerContext())
+			using (StandardValidationHandlerFactory validation = new StandardValidationHandlerFactory())
+			{
+				context.Provision(PUBLIC_ID, AES_KEY, "alice");
+				byte[] newKey = Hex.Decode("505152535455565758595a5b5c5d5e5f");
+				AuthLiteMessage reset = new AuthLiteMessage
+				{
+					ProvisionRequestMessage = new AuthLiteProvisionRequest { PublicId = PUBLIC_ID, AesKey = newKey, Username = "alice", Domain = HandlerContext.DOMAIN }
+				};
+
+				Assert.AreEqual(AuthLiteProvisionStatus.AuthenticationFailed,
+					context.Send(new DomainControllerProvisioningHandlerFactory(), reset).ProvisionResponseMessage.Status);
+				Assert.AreEqual(AuthLiteProvisionStatus.Success, Provision(context, reset.ProvisionRequestMessage));
+				Assert.AreEqual(AuthLiteValidationStatus.OK, Validate(context, validation, HandlerContext.MakeOtp(PUBLIC_ID, newKey, UID, 1, 0)));
+			}
+		}
+
+		[Test]
 		public void ExistingTokenIsInitializedFromItsOtpWithoutAProtectionKey()
 		{
 			using (HandlerContext context = new HandlerContext())

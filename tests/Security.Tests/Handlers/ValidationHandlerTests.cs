@@ -87,6 +87,24 @@ namespace Security.Tests.Handlers
 			Assert.AreEqual(AuthLiteValidationStatus.REPLAY_DETECTED, Validate(otp, AuthLiteValidationStrategy.STRICT, "radius$").Status);
 		}
 
+		[Test]
+		public void ReplayInferReopensTheWindowFromTheStoredCounterTime()
+		{
+			context.Provision(PUBLIC_ID, AES_KEY, "alice");
+			context.Values["Window_0_Name"] = "wifi";
+			context.Values["Window_0_Duration"] = "60000";
+			context.Values["Window_0_sddlPermission"] = "D:(A;;FR;;;WD)";
+			context.Values["ReplayInfer"] = "true";
+			string otp = HandlerContext.MakeOtp(PUBLIC_ID, AES_KEY, UID, 1, 0);
+			Assert.AreEqual(AuthLiteValidationStatus.OK, Validate(otp, AuthLiteValidationStrategy.STRICT, "radius$").Status);
+
+			// A new factory (a restarted service) has no open windows; the stored time of the
+			// counter update opens them again.
+			factory.Dispose();
+			factory = new StandardValidationHandlerFactory();
+			Assert.AreEqual(AuthLiteValidationStatus.OK, Validate(otp, AuthLiteValidationStrategy.STRICT, "radius$").Status);
+		}
+
 		private void EnrollOath(string id, string username, string domain)
 		{
 			context.Store.CreateAuthLiteKey(id, new AuthLiteKey
