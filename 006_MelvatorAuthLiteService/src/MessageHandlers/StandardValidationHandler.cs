@@ -544,14 +544,14 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 				this.matchingReplaySpecs = new List<ReplaySpec>();
 				try
 				{
-					// Walks Window_0_Name, Window_1_Name and so on until a lookup throws
+					// Walks ReplayName_0, ReplayName_1 and so on until a lookup throws
 					// KeyNotFoundException, which ends the loop. The indexes must therefore be
 					// consecutive; one gap hides every later window.
 					while (true)
 					{
 						bool permissionMatched = false;
 						bool initiatorMatched = false;
-						string windowName = Context.Settings.GetString("Window_" + i.ToString() + "_Name");
+						string windowName = Context.Settings.GetString("ReplayName_" + i.ToString());
 						// Every access check and range lookup here needs a user name or an IP. A
 						// request with neither still walks the indexes until a setting is missing,
 						// but matches no spec.
@@ -562,7 +562,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 							if (source != null && source.Length > 0)
 							{
 								stat = Context.Security.CheckAccessGranted(
-									"Window_" + i.ToString() + "_sddlPermission",
+									"ReplayPermission_" + i.ToString(),
 									source,
 									Context.PrimaryDomainName,
 									null);
@@ -588,7 +588,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 										Context.PrimaryDomainName,
 										source,
 										stat,
-										"Window_" + i.ToString() + "_sddlPermission");
+										"ReplayPermission_" + i.ToString());
 								}
 
 								// The initiator lookup has its own catch, so a window with no
@@ -597,7 +597,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 								try
 								{
 									stat = Context.Security.CheckAccessGranted(
-										"Window_" + i.ToString() + "_sddlInitiator",
+										"ReplayInitiator_" + i.ToString(),
 										source,
 										Context.PrimaryDomainName,
 										null);
@@ -620,7 +620,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 											Context.PrimaryDomainName,
 											source,
 											stat,
-											"Window_" + i.ToString() + "_sddlPermission");
+											"ReplayPermission_" + i.ToString());
 									}
 								}
 								catch (KeyNotFoundException keyEx) {
@@ -629,11 +629,11 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 							}
 							if (!permissionMatched && sourceIP != null)
 							{
-								permissionMatched = Context.Settings.MatchesIPAddressRangeList("Window_" + i.ToString() + "_ipRangePermission", sourceIP);
+								permissionMatched = Context.Settings.MatchesIPAddressRangeList("ReplayIPRangesPermission_" + i.ToString(), sourceIP);
 							}
 							if (!initiatorMatched && sourceIP != null)
 							{
-								initiatorMatched = Context.Settings.MatchesIPAddressRangeList("Window_" + i.ToString() + "_ipRangeInitiator", sourceIP);
+								initiatorMatched = Context.Settings.MatchesIPAddressRangeList("ReplayIPRangesInitiator_" + i.ToString(), sourceIP);
 							}
 
 							if (permissionMatched || initiatorMatched)
@@ -641,27 +641,27 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 								// The duration is read only for specs that matched. A bad value
 								// fails the whole request with ConfigurationException, which
 								// ValidateRequest does not catch.
-								string strMs = Context.Settings.GetString("Window_" + i.ToString() + "_Duration");
+								string strMs = Context.Settings.GetString("ReplayMS_" + i.ToString());
 								try
 								{
 									long ms = long.Parse(strMs);
 									ReplaySpec spec = new ReplaySpec();
 									spec.name = windowName;
 									spec.duration = TimeSpan.FromMilliseconds(ms);
-									spec.permissionName = "Window_" + i.ToString() + "_sddlPermission";
+									spec.permissionName = "ReplayPermission_" + i.ToString();
 									spec.permissionMatched = permissionMatched;
-									spec.initiatorName = "Window_" + i.ToString() + "_sddlInitiator";
+									spec.initiatorName = "ReplayInitiator_" + i.ToString();
 									spec.initiatorMatched = initiatorMatched;
-									spec.rangePermissionName = "Window_" + i.ToString() + "_ipRangePermission";
-									spec.rangeInitiatorName = "Window_" + i.ToString() + "_ipRangeInitiator";
+									spec.rangePermissionName = "ReplayIPRangesPermission_" + i.ToString();
+									spec.rangeInitiatorName = "ReplayIPRangesInitiator_" + i.ToString();
 									log.DebugFormat("Replay window {1} is {0} ms", ms, windowName);
 									matchingReplaySpecs.Add(spec);
 								}
 								catch (Exception ex)
 								{
 									throw new Melvator.Configuration.ConfigurationException(
-										string.Format("Invalid integer in {0}{1}_Duration: {2} ({3})",
-											"Window_", i, strMs, ex));
+										string.Format("Invalid integer in {0}{1}: {2} ({3})",
+											"ReplayMS_", i, strMs, ex));
 								}
 							}
 						}

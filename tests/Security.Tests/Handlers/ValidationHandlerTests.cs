@@ -76,9 +76,9 @@ namespace Security.Tests.Handlers
 		{
 			context.Provision(PUBLIC_ID, AES_KEY, "alice");
 			// The names and values the configuration tool (001 DataStoreManager) writes.
-			context.Values["Window_0_Name"] = "wifi";
-			context.Values["Window_0_Duration"] = "60000";
-			context.Values["Window_0_sddlPermission"] = "D:(A;;FR;;;WD)";
+			context.Values["ReplayName_0"] = "wifi";
+			context.Values["ReplayMS_0"] = "60000";
+			context.Values["ReplayPermission_0"] = "D:(A;;FR;;;WD)";
 			string otp = HandlerContext.MakeOtp(PUBLIC_ID, AES_KEY, UID, 1, 0);
 
 			Assert.AreEqual(AuthLiteValidationStatus.OK, Validate(otp, AuthLiteValidationStrategy.STRICT, "radius$").Status);
@@ -91,9 +91,9 @@ namespace Security.Tests.Handlers
 		public void ReplayInferReopensTheWindowFromTheStoredCounterTime()
 		{
 			context.Provision(PUBLIC_ID, AES_KEY, "alice");
-			context.Values["Window_0_Name"] = "wifi";
-			context.Values["Window_0_Duration"] = "60000";
-			context.Values["Window_0_sddlPermission"] = "D:(A;;FR;;;WD)";
+			context.Values["ReplayName_0"] = "wifi";
+			context.Values["ReplayMS_0"] = "60000";
+			context.Values["ReplayPermission_0"] = "D:(A;;FR;;;WD)";
 			context.Values["ReplayInfer"] = "true";
 			string otp = HandlerContext.MakeOtp(PUBLIC_ID, AES_KEY, UID, 1, 0);
 			Assert.AreEqual(AuthLiteValidationStatus.OK, Validate(otp, AuthLiteValidationStrategy.STRICT, "radius$").Status);
