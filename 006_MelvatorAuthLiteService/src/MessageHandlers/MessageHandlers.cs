@@ -4,6 +4,7 @@ using Melvator.AuthLite.Protocol;
 using Melvator.AuthLite.Service.Connectors;
 using Melvator.AuthLite.Settings;
 using Melvator.AuthLite.Interop;
+using Melvator.AuthLite.Service.Settings;
 
 namespace Melvator.AuthLite.Service.MessageHandlers
 {
