@@ -41,7 +41,7 @@ namespace Melvator.AuthLite.Service.Connectors.Radius
 			if (!string.IsNullOrEmpty(port))
 				Port = int.Parse(port);
 
-			sharedSecret = Encoding.UTF8.GetBytes(new ProtectedConfiguration(config).GetRequiredValue("RadiusGlobalPresharedKey"));
+			sharedSecret = Encoding.UTF8.GetBytes(ProtectedConfiguration.Unprotect(config.GetRequiredValue("RadiusGlobalPresharedKey")));
 		}
 
 		protected override void ProcessGuardedRadiusPacketBuffer(RadiusPacketBuffer request)
