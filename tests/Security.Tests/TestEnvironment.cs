@@ -18,14 +18,14 @@ namespace Security.Tests
         public void SetUpRegistry()
         {
             RegistryPath = Path.Combine(Path.GetTempPath(), "security-tests-registry-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(RegistryPath);
+            System.IO.Directory.CreateDirectory(RegistryPath);
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", RegistryPath);
         }
 
         [OneTimeTearDown]
         public void RemoveRegistry()
         {
-            Directory.Delete(RegistryPath, true);
+            System.IO.Directory.Delete(RegistryPath, true);
         }
     }
 }
