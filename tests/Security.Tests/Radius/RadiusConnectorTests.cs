@@ -242,13 +242,23 @@ namespace Security.Tests.Radius
 		}
 
 		/// <summary>
-		/// RFC 2548 2.4.2: the salt, its leftmost bit set, then the key behind the secret, authenticator and salt.
+		/// RFC 2548 2.4.2: the salt, its leftmost bit set, then key length, key and padding, each 16 octets XORed
+		/// with MD5 of the secret and the request authenticator and salt as sent, then of the previous 16 octets.
 		/// </summary>
 		private static void AssertMppeKey(byte[] expected, byte[] attribute, byte[] requestAuthenticator)
 		{
 			Assert.AreEqual(0x80, attribute[0] & 0x80, "salt");
-			short salt = (short)(attribute[0] << 8 | attribute[1]);
-			CollectionAssert.AreEqual(expected, RadiusUtil.DecryptMppeKey(attribute.Skip(2).ToArray(), requestAuthenticator, Encoding.UTF8.GetBytes(SECRET), salt));
+			var plain = new byte[attribute.Length - 2];
+			var previous = requestAuthenticator.Concat(attribute.Take(2)).ToArray();
+			using (var md5 = MD5.Create())
+				for (int offset = 2; offset < attribute.Length; offset += 16)
+				{
+					var b = md5.ComputeHash(Encoding.UTF8.GetBytes(SECRET).Concat(previous).ToArray());
+					for (int i = 0; i < 16; i++)
+						plain[offset - 2 + i] = (byte)(attribute[offset + i] ^ b[i]);
+					previous = attribute.Skip(offset).Take(16).ToArray();
+				}
+			CollectionAssert.AreEqual(expected, plain.Skip(1).Take(plain[0]));
 		}
 	}
 }
