@@ -1,5 +1,5 @@
 // Stand-in for the ADSI NameTranslate COM object of ActiveDs (activeds.tlb). It translates an
-// NT4 name (DOMAIN\user) to a distinguished name by an LDAP search of the domain controller
+// NT4 name (DOMAIN\user) to a distinguished name and back by LDAP searches of the domain controller
 // named in the local settings (DomainControllerName, DomainControllerUsername,
 // DomainControllerPassword, DomainControllerPartition); the domain is the partition's parent.
 using System;
@@ -12,6 +12,7 @@ namespace ActiveDs
     public class NameTranslateClass
     {
         private string nt4Name;
+        private string distinguishedName;
 
         /// <summary>
         /// Starts a translation; the init type and server are not used, the configured
@@ -20,13 +21,19 @@ namespace ActiveDs
         public void Init(int lnSetType, string bstrADsPath)
         {
             nt4Name = null;
+            distinguishedName = null;
         }
 
         /// <summary>
-        /// Sets the name to translate; only NT4 names are supported.
+        /// Sets the name to translate; NT4 names and distinguished names are supported.
         /// </summary>
         public void Set(int lnSetType, string bstrADsPath)
         {
+            if (lnSetType == (int)ADS_NAME_TYPE_ENUM.ADS_NAME_TYPE_1779)
+            {
+                distinguishedName = bstrADsPath;
+                return;
+            }
             if (lnSetType != (int)ADS_NAME_TYPE_ENUM.ADS_NAME_TYPE_NT4)
             {
                 throw new ArgumentException("Only NT4 names are supported", "lnSetType");
@@ -36,10 +43,30 @@ namespace ActiveDs
         }
 
         /// <summary>
-        /// The set name in the given form; only distinguished names are supported.
+        /// The set name in the given form: the distinguished name of an NT4 name, or the NT4
+        /// name (the NetBIOS domain, RemoteDomainNetbiosName or the domain's first label, and
+        /// the sAMAccountName) of a distinguished name.
         /// </summary>
         public string Get(int lnFormatType)
         {
+            if (distinguishedName != null && lnFormatType == (int)ADS_NAME_TYPE_ENUM.ADS_NAME_TYPE_NT4)
+            {
+                string partitionName = RegistryUtilities.GetRegistrySetting("DomainControllerPartition");
+                string netbios = RegistryUtilities.GetRegistrySetting("RemoteDomainNetbiosName", "");
+                if (netbios == "")
+                {
+                    string domainLabel = partitionName.Split(',')[1];
+                    netbios = domainLabel.Substring(domainLabel.IndexOf('=') + 1).ToUpperInvariant();
+                }
+                using (DirectoryEntry entry = new DirectoryEntry(
+                    string.Format("LDAP://{0}/{1}", RegistryUtilities.GetRegistrySetting("DomainControllerName"), distinguishedName),
+                    RegistryUtilities.GetRegistrySetting("DomainControllerUsername"),
+                    ProtectedConfiguration.Unprotect(RegistryUtilities.GetRegistrySetting("DomainControllerPassword"))))
+                {
+                    return netbios + "\\" + Convert.ToString(entry.Properties["sAMAccountName"].Value);
+                }
+            }
+
             if (lnFormatType != (int)ADS_NAME_TYPE_ENUM.ADS_NAME_TYPE_1779)
             {
                 throw new ArgumentException("Only distinguished names are supported", "lnFormatType");

@@ -38,7 +38,7 @@ namespace Melvator.AuthLite.CSALnetClient
                 Domain = token.Domain,
                 Username = token.Username,
                 PublicId = token.PublicId,
-                SerialNumber = token.SerialNumber
+                SerialNumber = (uint)token.SerialNumber
             };
             AuthLiteMessage reply = Send(message);
             if (reply.ProvisionResponseMessage == null)
