@@ -233,16 +233,17 @@ namespace AuthLiteConfiguration
             int i = 0;
             foreach (var window in windows)
             {
-                const string pattern = "Window_{0}_{1}";
+                // The names the service's validation handler reads: ReplayName_0, ReplayMS_0, ...
+                const string pattern = "Replay{1}_{0}";
                 var settings = new
                     {
                         name = String.Format(pattern, i, "Name"),
-                        duration = String.Format(pattern, i, "Duration"),
-                        permission = String.Format(pattern, i, "sddlPermission"),
-                        ipRangePermission = String.Format(pattern, i, "ipRangePermission"),
-                        initiator = String.Format(pattern, i, "sddlInitiator"),
-                        ipRangeInitiator = String.Format(pattern, i, "ipRangeInitiator"),
-                        initiatorDuration = String.Format(pattern, i, "iDuration"),
+                        duration = String.Format(pattern, i, "MS"),
+                        permission = String.Format(pattern, i, "Permission"),
+                        ipRangePermission = String.Format(pattern, i, "IPRangesPermission"),
+                        initiator = String.Format(pattern, i, "Initiator"),
+                        ipRangeInitiator = String.Format(pattern, i, "IPRangesInitiator"),
+                        initiatorDuration = String.Format(pattern, i, "InitiatorMS"),
                         overlapped = String.Format(pattern, i, "Overlapped"),
                         sameSession = String.Format(pattern, i, "SameSession"),
                     };
@@ -285,16 +286,16 @@ namespace AuthLiteConfiguration
             // stops at 5.
             for (int j = i; j < 1000; j++)
             {
-                const string pattern = "Window_{0}_{1}";
+                const string pattern = "Replay{1}_{0}";
                 var settings = new
                     {
                         name = String.Format(pattern, j, "Name"),
-                        duration = String.Format(pattern, j, "Duration"),
-                        permission = String.Format(pattern, j, "sddlPermission"),
-                        ipRangePermission = String.Format(pattern, j, "ipRangePermission"),
-                        initiator = String.Format(pattern, j, "sddlInitiator"),
-                        ipRangeInitiator = String.Format(pattern, j, "ipRangeInitiator"),
-                        initiatorDuration = String.Format(pattern, j, "iDuration"),
+                        duration = String.Format(pattern, j, "MS"),
+                        permission = String.Format(pattern, j, "Permission"),
+                        ipRangePermission = String.Format(pattern, j, "IPRangesPermission"),
+                        initiator = String.Format(pattern, j, "Initiator"),
+                        ipRangeInitiator = String.Format(pattern, j, "IPRangesInitiator"),
+                        initiatorDuration = String.Format(pattern, j, "InitiatorMS"),
                         overlapped = String.Format(pattern, j, "Overlapped"),
                         sameSession = String.Format(pattern, j, "SameSession"),
                         };
@@ -330,17 +331,17 @@ namespace AuthLiteConfiguration
             // pairs are kept.
             for (int i = 0; i < 1000; i++)
             {
-                const string pattern = "Window_{0}_{1}";
+                const string pattern = "Replay{1}_{0}";
                 var settings =
                     new
                         {
                             name = String.Format(pattern, i, "Name"),
-                            duration = String.Format(pattern, i, "Duration"),
-                            permission = String.Format(pattern, i, "sddlPermission"),
-                            ipRangePermission = String.Format(pattern, i, "ipRangePermission"),
-                            initiator = String.Format(pattern, i, "sddlInitiator"),
-                            ipRangeInitiator = String.Format(pattern, i, "ipRangeInitiator"),
-                            initiatorDuration = String.Format(pattern, i, "iDuration"),
+                            duration = String.Format(pattern, i, "MS"),
+                            permission = String.Format(pattern, i, "Permission"),
+                            ipRangePermission = String.Format(pattern, i, "IPRangesPermission"),
+                            initiator = String.Format(pattern, i, "Initiator"),
+                            ipRangeInitiator = String.Format(pattern, i, "IPRangesInitiator"),
+                            initiatorDuration = String.Format(pattern, i, "InitiatorMS"),
                             overlapped = String.Format(pattern, i, "Overlapped"),
                             sameSession = String.Format(pattern, i, "SameSession"),
                         };
