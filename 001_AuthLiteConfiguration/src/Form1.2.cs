@@ -248,10 +248,10 @@ namespace AuthLiteConfiguration
                 else
                 {
                     RegistryUtilities.DeleteFromRegistrySettingMultiString("System\\CurrentControlSet\\Services\\AuthSrv", "Parameters", "ExtensionDLLs", extensionDll);
+                    RegistryUtilities.DeleteFromRegistrySettingMultiString("System\\CurrentControlSet\\Services\\AuthSrv", "Parameters", "AuthorizationDLLs", extensionDll);
                 }
                 ReloadSettings();
                 PopulateNPS();
-                RegistryUtilities.DeleteFromRegistrySettingMultiString("System\\CurrentControlSet\\Services\\AuthSrv", "Parameters", "AuthorizationDLLs", extensionDll);
             }
         }
 

@@ -79,16 +79,15 @@ namespace AuthLiteConfiguration
             PopulateAll();
 
             // Handlers the designer does not wire: without them these pages could not be applied again.
-            foreach (var c in new Control[] { radiusOn, radiusPort, radiusSecret, RadiusAuthPap, RadiusAuthOneFactor, RadiusAuthTwoFactor, PermitLaxDomainHandling })
+            radiusPort.TextChanged += RadiusChanged;
+            radiusSecret.TextChanged += RadiusChanged;
+            foreach (var c in new ButtonBase[] { radiusOn, RadiusAuthPap, RadiusAuthOneFactor, RadiusAuthTwoFactor, PermitLaxDomainHandling })
             {
-                c.TextChanged += RadiusChanged;
-                if (c is RadioButton) ((RadioButton)c).CheckedChanged += RadiusChanged;
-                if (c is CheckBox) ((CheckBox)c).CheckedChanged += RadiusChanged;
+                WireChecked(c, RadiusChanged);
             }
-            foreach (var c in new Control[] { npsOn, npsPapModeOneFactor, npsPapModeTwoFactor, npsPapModeTwoFactorChallenge, npsPapModeOtpAndPin, npsEmptyDomainPermitted })
+            foreach (var c in new ButtonBase[] { npsOn, npsPapModeOneFactor, npsPapModeTwoFactor, npsPapModeTwoFactorChallenge, npsPapModeOtpAndPin, npsEmptyDomainPermitted })
             {
-                if (c is RadioButton) ((RadioButton)c).CheckedChanged += NPSChanged;
-                if (c is CheckBox) ((CheckBox)c).CheckedChanged += NPSChanged;
+                WireChecked(c, NPSChanged);
             }
             foreach (var c in new Control[] { RemoteDomainNetbiosName, DomainControllerPartition, DomainControllerName, DomainControllerUsername, DomainControllerPassword })
             {
@@ -97,6 +96,15 @@ namespace AuthLiteConfiguration
             TreatLdapClientAsSource.CheckedChanged += TreatLdapClientAsSource_CheckedChanged;
 
             StartExternalSettingsWatcher();
+            Disposed += (s, e) => StopExternalSettingsWatcher();
+        }
+
+        private static void WireChecked(ButtonBase c, EventHandler handler)
+        {
+            if (c is RadioButton)
+                ((RadioButton)c).CheckedChanged += handler;
+            else
+                ((CheckBox)c).CheckedChanged += handler;
         }
 
         /// <summary>

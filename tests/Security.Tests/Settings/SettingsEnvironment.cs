@@ -1,0 +1,64 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using Melvator.Util;
+using NUnit.Framework;
+using Security.Tests.Directory;
+
+namespace Security.Tests.Settings
+{
+    /// <summary>
+    /// The settings program's tests need the stand-in directory, the local Settings that point at
+    /// it, and an X display for its window (an Xvfb of their own on a free display number when
+    /// none is set; it ends by itself with its last client).
+    /// </summary>
+    [SetUpFixture]
+    public class SettingsEnvironment
+    {
+        private readonly SlapdServer slapd = new SlapdServer();
+
+        [OneTimeSetUp]
+        public void Start()
+        {
+            slapd.Start();
+            RegistryUtilities.SetRegistrySetting("DomainControllerName", "127.0.0.1:" + SlapdServer.Port);
+            RegistryUtilities.SetRegistrySetting("DomainControllerUsername", SlapdServer.BindDn);
+            RegistryUtilities.SetRegistrySetting("DomainControllerPassword", SlapdServer.Password);
+            RegistryUtilities.SetRegistrySetting("DomainControllerPartition", SlapdServer.Partition);
+
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")))
+            {
+                for (int display = 120; display < 150; display++)
+                {
+                    if (File.Exists(string.Format("/tmp/.X{0}-lock", display)))
+                        continue;
+                    Process.Start(new ProcessStartInfo("Xvfb", string.Format(":{0} -screen 0 1024x768x24 -nolisten tcp -terminate", display)) { UseShellExecute = false });
+                    for (int i = 0; i < 50 && !File.Exists(string.Format("/tmp/.X11-unix/X{0}", display)); i++)
+                        Thread.Sleep(100);
+                    Environment.SetEnvironmentVariable("DISPLAY", ":" + display);
+                    break;
+                }
+            }
+        }
+
+        [OneTimeTearDown]
+        public void Stop()
+        {
+            slapd.Stop();
+        }
+
+        /// <summary>A private member of the settings window (its controls, pages and handlers are private).</summary>
+        public static T Get<T>(object form, string name)
+        {
+            return (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+        }
+
+        /// <summary>Runs a handler of the window as its button would.</summary>
+        public static void Click(object form, string handler)
+        {
+            form.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+        }
+    }
+}

@@ -1,0 +1,160 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Security.Principal;
+using System.Windows.Forms;
+using AuthLiteConfiguration;
+using Melvator.AuthLite.DataStore.ActiveDirectory;
+using Melvator.AuthLite.Service.MessageHandlers.NpsRadius;
+using Melvator.AuthLite.Service.Settings;
+using Melvator.Configuration;
+using Melvator.Util;
+using Microsoft.Win32;
+using NUnit.Framework;
+using Security.Tests.Directory;
+using static Security.Tests.Settings.SettingsEnvironment;
+
+namespace Security.Tests.Settings
+{
+    /// <summary>
+    /// The settings program (001) against the stand-in directory: the command-line verb, and the
+    /// pages applying their settings and loading them back.
+    /// </summary>
+    [TestFixture]
+    public class SettingsProgramTests
+    {
+        private static string Partition(string name)
+        {
+            using (ActiveDirectoryDataStore store = SlapdServer.NewStore())
+            {
+                return store.ListSettings().Contains(name) ? store.RetrieveSetting(name).Value : null;
+            }
+        }
+
+        private static void RunVerb(string verb)
+        {
+            var start = new ProcessStartInfo("mono", string.Format("\"{0}\" \"{1}\"",
+                Path.Combine(TestContext.CurrentContext.TestDirectory, "AuthLiteConfiguration.exe"), verb));
+            start.UseShellExecute = false;
+            start.RedirectStandardOutput = true;
+            start.RedirectStandardError = true;
+            using (Process process = Process.Start(start))
+            {
+                string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
+                Assert.That(process.WaitForExit(120000), "the verb did not finish");
+                Assert.That(process.ExitCode, Is.EqualTo(0), output);
+            }
+        }
+
+        [Test]
+        public void VerbStoresTheWholeValueAndAnEmptyValueRemovesIt()
+        {
+            string revision = Partition("RevisionNumber");
+            RunVerb("QuickSetting=a=b");
+            Assert.That(Partition("QuickSetting"), Is.EqualTo("a=b"));
+            Assert.That(Partition("RevisionNumber"), Is.Not.EqualTo(revision), "the settings were not reloaded");
+
+            RunVerb("QuickSetting=");
+            Assert.That(Partition("QuickSetting"), Is.Null);
+        }
+
+        [Test]
+        public void TokenSettingsPageAppliesAndLoadsBack()
+        {
+            using (var form = new Form1(new string[0]))
+            {
+                Get<TextBox>(form, "yubikeyPublicIDBytes").Text = "8";
+                Get<TextBox>(form, "oathTokenDigits").Text = "6";
+                Click(form, "tokenSettingsGo_Click");
+            }
+            Assert.That(Partition("PublicIDLength"), Is.EqualTo("16"));
+            Assert.That(Partition("OathOTPLength"), Is.EqualTo("6"));
+            using (var form = new Form1(new string[0]))
+            {
+                Assert.That(Get<TextBox>(form, "yubikeyPublicIDBytes").Text, Is.EqualTo("8"));
+                Assert.That(Get<TextBox>(form, "oathTokenDigits").Text, Is.EqualTo("6"));
+                Assert.That(Get<Button>(form, "tokenSettingsGo").Enabled, Is.False);
+            }
+        }
+
+        [Test]
+        public void ForcedTwoFactorComputersPageAppliesGroupsAndRangesAndLoadsThemBack()
+        {
+            var group = new IdentityResolver(new NTAccount("EXAMPLE", "AuthLite Users"));
+            using (var form = new Form1(new string[0]))
+            {
+                var all = Get<ComboBox>(form, "TwoFactorComputersGroupSelector").Items[0];
+                ((IList)all.GetType().GetProperty("Symbolics").GetValue(all)).Add(group);
+                ((IList)all.GetType().GetProperty("Ranges").GetValue(all)).Add(IPAddressRange.Parse("10.1.0.0/16"));
+                Click(form, "Forced2FCGo_Click");
+            }
+            Assert.That(Partition("Force2FCIPRanges"), Is.EqualTo("10.1.0.0-10.1.255.255"));
+            Assert.That(Partition("AllowOneFactorLogon"), Does.Contain("(D;;FR;;;" + group.Sid.Value + ")"));
+            using (var form = new Form1(new string[0]))
+            {
+                var shown = Get<ListBox>(form, "denyAllowOneFactorLogon").Items.Cast<object>().Select(o => o.ToString()).ToList();
+                Assert.That(shown, Is.EquivalentTo(new[] { "EXAMPLE\\AuthLite Users", "10.1.0.0 - 10.1.255.255" }));
+            }
+        }
+
+        [Test]
+        public void ReplayWindowsWrittenHereReachTheServiceSettings()
+        {
+            using (var form = new Form1(new string[0]))
+            {
+                Get<ListBox>(form, "ReplayWindowsList").Items.Add(new ReplayWindow
+                {
+                    name = "mail",
+                    duration = 30,
+                    sddlPermissions = "D:AI(A;;FR;;;WD)",
+                    ipRangesPermission = IPAddressRange.Serialize("192.168.5.0/24")
+                });
+                Click(form, "ReplayWindowGo_Click");
+            }
+            using (var store = SlapdServer.NewStore())
+            using (var settings = new DataStoreCachingSettings { DataStore = store })
+            {
+                Assert.That(settings.GetString("ReplayName_0"), Is.EqualTo("mail"));
+                Assert.That(settings.GetString("ReplayMS_0"), Is.EqualTo("30000"));
+                Assert.That(settings.MatchesIPAddressRangeList("ReplayIPRangesPermission_0", IPAddress.Parse("192.168.5.77")), Is.True);
+                Assert.That(settings.MatchesIPAddressRangeList("ReplayIPRangesPermission_0", IPAddress.Parse("192.168.6.1")), Is.False);
+            }
+
+            // A change applied later reaches a service that already holds the earlier settings.
+            using (var form = new Form1(new string[0]))
+            {
+                var list = Get<ListBox>(form, "ReplayWindowsList");
+                ((ReplayWindow)list.Items[0]).duration = 45;
+                Click(form, "ReplayWindowGo_Click");
+            }
+            using (var store = SlapdServer.NewStore())
+            using (var settings = new DataStoreCachingSettings { DataStore = store })
+            {
+                Assert.That(settings.GetString("ReplayMS_0"), Is.EqualTo("45000"));
+            }
+        }
+
+        [Test]
+        public void NpsPageValuesAreReadByTheNpsFactory()
+        {
+            using (var form = new Form1(new string[0]))
+            {
+                Get<CheckBox>(form, "npsOn").Checked = true;
+                Get<RadioButton>(form, "npsPapModeTwoFactorChallenge").Checked = true;
+                Click(form, "npsGo_Click");
+            }
+            var factory = new NpsRadiusMessageHandlerFactory();
+            using (var key = Registry.LocalMachine.OpenSubKey(RegistryUtilities.SETTINGS_PATH + "\\MessageHandlers\\NpsRadius"))
+            {
+                factory.Configure(new RegistryConfiguration(key));
+            }
+            Assert.That(factory.CreateNewMessageHandler(null).PapMode, Is.EqualTo(PapMode.TwoFactorChallenge));
+            // Challenge mode keeps the extension registered as an authorization DLL.
+            Assert.That(RegistryUtilities.GetRegistrySettingMultiString("System\\CurrentControlSet\\Services\\AuthSrv", "Parameters", "AuthorizationDLLs", new string[0]),
+                Has.Some.EndsWith("AuthLiteNpsExtension.dll"));
+        }
+    }
+}
