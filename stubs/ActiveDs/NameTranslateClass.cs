@@ -9,7 +9,7 @@ using Melvator.Util;
 
 namespace ActiveDs
 {
-    public class NameTranslateClass
+    public class NameTranslateClass : NameTranslate
     {
         private string nt4Name;
         private string distinguishedName;
@@ -40,6 +40,7 @@ namespace ActiveDs
             }
 
             nt4Name = bstrADsPath;
+            distinguishedName = null;
         }
 
         /// <summary>
@@ -65,6 +66,12 @@ namespace ActiveDs
                 {
                     return netbios + "\\" + Convert.ToString(entry.Properties["sAMAccountName"].Value);
                 }
+            }
+
+            // "DOMAIN\" (no account) in canonical form: the domain's DNS name.
+            if (lnFormatType == (int)ADS_NAME_TYPE_ENUM.ADS_NAME_TYPE_CANONICAL_EX && nt4Name.EndsWith("\\"))
+            {
+                return DomainConfigUtil.GetDomainInfo().DomainNameDns;
             }
 
             if (lnFormatType != (int)ADS_NAME_TYPE_ENUM.ADS_NAME_TYPE_1779)
