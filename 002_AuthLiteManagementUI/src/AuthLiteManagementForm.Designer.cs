@@ -645,7 +645,7 @@ namespace AuthLiteManagementUI
 			// 
 			// smallUserImages
 			// 
-			this.smallUserImages.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("smallUserImages.ImageStream")));
+			this.smallUserImages.Images.AddStrip(((System.Drawing.Image)(resources.GetObject("smallUserImages.ImageStrip"))));
 			this.smallUserImages.TransparentColor = System.Drawing.Color.Transparent;
 			this.smallUserImages.Images.SetKeyName(0, "split_key_16.png");
 			this.smallUserImages.Images.SetKeyName(1, "integrated_key_16.png");
@@ -716,7 +716,8 @@ namespace AuthLiteManagementUI
 			// 
 			// largeUserImages
 			// 
-			this.largeUserImages.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("largeUserImages.ImageStream")));
+			this.largeUserImages.ImageSize = new System.Drawing.Size(64, 64);
+			this.largeUserImages.Images.AddStrip(((System.Drawing.Image)(resources.GetObject("largeUserImages.ImageStrip"))));
 			this.largeUserImages.TransparentColor = System.Drawing.Color.Transparent;
 			this.largeUserImages.Images.SetKeyName(0, "split_key_64.png");
 			this.largeUserImages.Images.SetKeyName(1, "integrated_key_64.png");

@@ -357,17 +357,16 @@ namespace AuthLiteManagementUI
 						if (isOath)
 						{
 							// OATH keys show their descriptive ID, or else the public ID decoded
-							// to ASCII; other keys show the public ID. The same text goes in Tag,
-							// which usersTreeView_NodeMouseDoubleClick compares against the Key ID
-							// column.
+							// to ASCII; other keys show the public ID. Name and Tag hold the
+							// public ID, which the tree's key actions and RemoveFromTreeView use.
 							text = key.Data.DescriptiveID != null ? key.Data.DescriptiveID : (ByteUtil.PublicIDToASCII(Hex.Decode(key.Data.PublicId)));
 						} else
 						{
 							text = key.Data.PublicId;
 						}
 						TreeNode keyNode = new TreeNode(text, iconIndex, iconIndex);
-						keyNode.Name = keyNode.Text;
-						keyNode.Tag = text;
+						keyNode.Name = key.Data.PublicId;
+						keyNode.Tag = key.Data.PublicId;
 
 						userNode.Nodes.Add(keyNode);
 					}
@@ -505,6 +504,7 @@ namespace AuthLiteManagementUI
 		private void searchWorker_DoWork(object sender, DoWorkEventArgs e)
 		{
 			e.Result = Filter(allItems, currentSearch, currentSearchField, false);
+			e.Cancel = searchWorker.CancellationPending;
 		}
 
 		private void searchWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -522,6 +522,10 @@ namespace AuthLiteManagementUI
 				{
 					usersListView.EndUpdate();
 				}
+			} else if (currentSearch != null && currentSearch != "")
+			{
+				// DoSearch cancelled this run for a newer search text, which runs now.
+				searchWorker.RunWorkerAsync();
 			} else
 			{
 				toolStripStatusLabel.Text = "Search cancelled.";
@@ -539,10 +543,6 @@ namespace AuthLiteManagementUI
 
 		private void DoSearch()
 		{
-			if (searchWorker.IsBusy)
-			{
-				searchWorker.CancelAsync();
-			}
 			if (quickSearchTextBox.Text.Length > 0)
 			{
 				toolStripStatusLabel.Text = string.Format("Searching: {0}...", quickSearchTextBox.Text);
@@ -551,7 +551,14 @@ namespace AuthLiteManagementUI
 				// button then acts as Clear Search.
 				toolStripSearchButton.ImageIndex = 8;
 				toolStripSearchButton.Text = "Clear Search";
-				searchWorker.RunWorkerAsync();
+				// A running search is cancelled and starts again on completion with this text.
+				if (searchWorker.IsBusy)
+				{
+					searchWorker.CancelAsync();
+				} else
+				{
+					searchWorker.RunWorkerAsync();
+				}
 			}
 		}
 
@@ -759,7 +766,7 @@ namespace AuthLiteManagementUI
 			// Uses the same "<not set>" substitution as the tree build, so the path matches.
 			string ldapDomainName = item.Data.Domain == null ? "<not set>" : item.Data.Domain;
 			string ldapUsername = item.Data.Username == null ? "<not set>" : item.Data.Username;
-			RemoveNode(root, 0, ldapDomainName, ldapUsername, item.Text);
+			RemoveNode(root, 0, ldapDomainName, ldapUsername, item.Data.PublicId);
 		}
 
 		/// <summary>
@@ -1030,8 +1037,7 @@ namespace AuthLiteManagementUI
 		}
 
 		/// <summary>
-		/// Only key nodes carry a string Tag, so domain and user nodes do nothing. SubItems[2] is
-		/// the Key ID column.
+		/// Only key nodes carry a string Tag, the public ID, so domain and user nodes do nothing.
 		/// </summary>
 		private void usersTreeView_NodeMouseDoubleClick(object sender, TreeNodeMouseClickEventArgs e)
 		{
@@ -1041,7 +1047,7 @@ namespace AuthLiteManagementUI
 			{
 				foreach (ListViewItem item in usersListView.Items)
 				{
-					if (item.SubItems[2].Text == fullPath)
+					if (((AuthLiteKeyListViewItem)item).Data.PublicId == fullPath)
 					{
 						item.Selected = true;
 						item.EnsureVisible();
@@ -1102,7 +1108,12 @@ namespace AuthLiteManagementUI
 		{
 			e.Node.Expand();
 
-			string[] segments = e.Node.FullPath.Split(usersTreeView.PathSeparator[0]);
+			// The path is taken node by node, as a name may hold the path separator.
+			string[] segments = new string[e.Node.Level + 1];
+			for (TreeNode node = e.Node; node != null; node = node.Parent)
+			{
+				segments[node.Level] = node.Text;
+			}
 			int i = segments.Length;
 			List<AuthLiteKeyListViewItem> items = allItems;
 
@@ -1141,13 +1152,12 @@ namespace AuthLiteManagementUI
 			if (e.Button == MouseButtons.Right)
 			{
 				//make sure the keycontextmenu has a key to act upon
-				string[] segments = e.Node.FullPath.Split(usersTreeView.PathSeparator[0]);
-				
-				// Five segments means a key node. Tag gets the node text in a one-element array,
-				// the same shape the list view stores.
-				if(segments.Length == 5) //keys aren't acted upon until they're selected
+				// Only key nodes have a Tag, their public ID. It goes in a one-element array, the
+				// same shape the list view stores.
+				string keyId = e.Node.Tag as string;
+				if(keyId != null) //keys aren't acted upon until they're selected
 				{
-					keyContextMenu.Tag = new string[]{segments[4]}; //share between ListView and TreeView
+					keyContextMenu.Tag = new string[]{keyId}; //share between ListView and TreeView
 					keyContextMenu.Show(usersTreeView, e.Location);
 				}
 				
@@ -1301,10 +1311,9 @@ namespace AuthLiteManagementUI
 			TreeNode node = usersTreeView.GetNodeAt(e.Location);
 			if (node != null)
 			{
-				string[] segments = node.FullPath.Split(usersTreeView.PathSeparator[0]);
-				if (segments.Length == 5)
+				string keyId = node.Tag as string;
+				if (keyId != null)
 				{
-					string keyId = segments [4];
 					AuthLiteKeyListViewItem item = allItems.Find(
 						delegate(AuthLiteKeyListViewItem o)
 							{
