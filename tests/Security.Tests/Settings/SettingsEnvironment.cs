@@ -5,7 +5,7 @@ using System.Reflection;
 using System.Threading;
 using Melvator.Util;
 using NUnit.Framework;
-using Security.Tests.Directory;
+using Security.Tests.DirectoryStore;
 
 namespace Security.Tests.Settings
 {

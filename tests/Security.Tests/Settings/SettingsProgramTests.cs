@@ -14,7 +14,7 @@ using Melvator.Configuration;
 using Melvator.Util;
 using Microsoft.Win32;
 using NUnit.Framework;
-using Security.Tests.Directory;
+using Security.Tests.DirectoryStore;
 using static Security.Tests.Settings.SettingsEnvironment;
 
 namespace Security.Tests.Settings
