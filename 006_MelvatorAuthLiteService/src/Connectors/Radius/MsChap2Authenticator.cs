@@ -41,10 +41,6 @@ namespace Melvator.AuthLite.Service.Connectors.Radius
 				return AuthenticatorResult.None;
 			}
 
-			// MS-CHAP2-Response: Ident, Flags, Peer-Challenge (16), Reserved (8), Response (24).
-			if (chapResponse.Length != 50)
-				throw new RadiusRejectionException("Malformed MS-CHAP2-Response.");
-
 			string domain;
 			string otp;
 			AuthUtil.ParseUsername(RadiusUtil.GetRequiredTextAttribute(request, RadiusAttributeType.UserName), out domain, out otp);
@@ -56,6 +52,7 @@ namespace Melvator.AuthLite.Service.Connectors.Radius
 				return AuthenticatorResult.Stop;
 			}
 
+			// MS-CHAP2-Response: Ident, Flags, Peer-Challenge (16), Reserved (8), Response (24).
 			var peerChallenge = new byte[16];
 			var ntResponse = new byte[24];
 			Buffer.BlockCopy(chapResponse, 2, peerChallenge, 0, 16);

@@ -43,9 +43,6 @@ namespace Melvator.AuthLite.Service.Connectors.Radius
 				return AuthenticatorResult.None;
 			}
 
-			if (hiddenPassword.Length == 0 || hiddenPassword.Length % 16 != 0)
-				throw new RadiusRejectionException("Malformed User-Password.");
-
 			string domain;
 			string username;
 			AuthUtil.ParseUsername(RadiusUtil.GetRequiredTextAttribute(request, RadiusAttributeType.UserName), out domain, out username);
