@@ -5,7 +5,6 @@ namespace Clutch.Radius.Common
 	{
 		UserName = 1,
 		UserPassword = 2,
-		ReplyMessage = 18,
 		VendorSpecific = 26,
 		ProxyState = 33,
 	}
