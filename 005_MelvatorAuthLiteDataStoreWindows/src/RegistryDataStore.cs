@@ -150,6 +150,10 @@ namespace Melvator.AuthLite.DataStore.WindowsRegistry
 		/// </summary>
 		public void Dispose()
 		{
+			// Mono's file registry shares one handle among the open keys of a path, so closing these
+			// would close them for every other store in the process; there they stay open.
+			if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+				return;
 			DisposeUtil.SafeDispose(storeKey);
 			storeKey = null;
 			DisposeUtil.SafeDispose(hashKey);
@@ -1130,9 +1134,12 @@ namespace Melvator.AuthLite.DataStore.WindowsRegistry
 			throw new NotSupportedException();
 		}
 
+		/// <summary>
+		/// The local store has no new-users (bootstrap) group, so there is nothing to add the
+		/// user to.
+		/// </summary>
 		public void AddUserToBootstrap(string username, string domain)
 		{
-			throw new NotSupportedException();
 		}
 
 		#endregion

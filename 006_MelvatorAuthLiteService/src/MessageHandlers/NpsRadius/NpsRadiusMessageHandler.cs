@@ -11,6 +11,7 @@ using Melvator.AuthLite.Audit;
 using Melvator.AuthLite.SSPI;
 using Melvator.Configuration;
 using Melvator.AuthLite.AccessControl;
+using OTPType = Melvator.Util.AuthUtil.OTPType;
 
 namespace Melvator.AuthLite.Service.MessageHandlers.NpsRadius
 {
@@ -291,6 +292,8 @@ namespace Melvator.AuthLite.Service.MessageHandlers.NpsRadius
 					ProcessOneFactorPapRequest(username, password);
 					break;
 				case PapMode.TwoFactor:
+				case PapMode.TwoFactorChallenge:
+				case PapMode.OtpAndPin:
 					ProcessTwoFactorPapRequest(username, password);
 					break;
 				default:
@@ -304,11 +307,12 @@ namespace Melvator.AuthLite.Service.MessageHandlers.NpsRadius
 
 			LookupData data = ParseLookupAndMatchOtp(username, password);
 
-			// With no OTP, a user whose NonAuthLiteUsers check is Granted is rejected. Others pass
-			// through as Unknown so the policy server decides.
+			// With no OTP, a user whom NonAuthLiteUsers does not grant (an AuthLite user: the
+			// settings program denies the paired groups) is rejected. Others pass through as
+			// Unknown so the policy server decides.
 			if (data.parsed.otp_type == OTPType.NoOtp)
 			{
-				if (AccessCheckStatus.Granted == CheckAccess(username))
+				if (AccessCheckStatus.NotGranted == CheckAccess(username))
 				{
 					RejectionResponse(NpsRadiusRejectionResponseCode.AuthenticationPhaseFailure);
 					return;
@@ -349,7 +353,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers.NpsRadius
 
 			if (data.parsed.otp_type == OTPType.NoOtp)
 			{
-				if (AccessCheckStatus.Granted == CheckAccess(username))
+				if (AccessCheckStatus.NotGranted == CheckAccess(username))
 				{
 					RejectionResponse(NpsRadiusRejectionResponseCode.AuthenticationPhaseFailure);
 					return;
@@ -388,7 +392,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers.NpsRadius
 			
 			if (data.parsed.otp_type == OTPType.NoOtp)
 			{
-				if (AccessCheckStatus.Granted == CheckAccess(username))
+				if (AccessCheckStatus.NotGranted == CheckAccess(username))
 				{
 					RejectionResponse(NpsRadiusRejectionResponseCode.AuthenticationPhaseFailure);
 					return;
