@@ -84,7 +84,19 @@ namespace Melvator.AuthLite.Service
 		{
 			ConfigureLogging();
 			log.Info("Starting AuthLite service");
+			try
+			{
+				Start();
+			}
+			catch (Exception x)
+			{
+				log.Error("AuthLite service could not start", x);
+				throw;
+			}
+		}
 
+		private void Start()
+		{
 			rootConfig = new ProtectedConfiguration(new RegistryConfiguration(
 				Registry.LocalMachine.CreateSubKey(SETTINGS_KEY, RegistryKeyPermissionCheck.ReadSubTree)));
 
