@@ -8,29 +8,22 @@ using Melvator.YubiAuth;
 using System.Security.Principal;
 using Melvator.AuthLite.Common;
 using Melvator.Oath;
-using YubicoNEOProvision;
 using Melvator.Util;
 using Tulpep.ActiveDirectoryObjectPicker;
 using Microsoft.Win32;
 using System.DirectoryServices;
-using MOTP;
 using ThoughtWorks.QRCode.Codec;
-using ThoughtWorks.QRCode.Codec.Data;
-using YubiNative;
 using log4net;
-using CSALNative.Oath;
 using Melvator.AuthLite.ActiveDirectoryDataStore;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
-using static YubicoNEOProvision.Device;
 using System.Web;
 using Melvator.AuthLite.Service;
 using Melvator.AuthLite.Service.MessageHandlers;
+using NpsRadius = Melvator.AuthLite.Service.MessageHandlers.NpsRadius;
 
 namespace AuthLiteConfiguration
 {
-    using static CSAL.PcscGen;
-
     public partial class Form1 : Form
     {
         void PopulateRadius()
@@ -104,10 +97,12 @@ namespace AuthLiteConfiguration
                 var text = LOCAL_MACHINE_PROTECTED_MARKER + Hex.Encode(ciphertext);
 
                 RegistryUtilities.SetRegistrySetting("Connectors\\Radius", "RadiusGlobalPresharedKey", text);
+                RegistryUtilities.SetRegistrySetting("Connectors\\Radius\\Authenticators\\RadiusOtp", "AuthenticatorType", "Melvator.AuthLite.Service.Connectors.Radius.RadiusOtpAuthenticator, AuthLiteService");
                 RegistryUtilities.SetRegistrySetting("Connectors\\Radius\\Authenticators\\RadiusOtp", "Enabled", RadiusAuthPap.Checked ? "true" : "false");
                 RegistryUtilities.SetRegistrySetting("Connectors\\Radius\\Authenticators\\RadiusOtp", "PermitLaxDomainHandling", PermitLaxDomainHandling.Checked ? "true" : "false");
                 // MS-CHAPv2 is enabled for both one-factor and two-factor modes. The one-factor
                 // choice is written separately as AllowSingleFactorAuthentication below.
+                RegistryUtilities.SetRegistrySetting("Connectors\\Radius\\Authenticators\\MS-CHAPv2", "AuthenticatorType", "Melvator.AuthLite.Service.Connectors.Radius.MsChap2Authenticator, AuthLiteService");
                 RegistryUtilities.SetRegistrySetting("Connectors\\Radius\\Authenticators\\MS-CHAPv2", "Enabled", RadiusAuthTwoFactor.Checked || RadiusAuthOneFactor.Checked ? "true" : "false");
                 RegistryUtilities.SetRegistrySetting("MessageHandlers\\MS-CHAPv2", "AllowSingleFactorAuthentication", RadiusAuthOneFactor.Checked ? "true" : "false");
 
@@ -255,10 +250,10 @@ namespace AuthLiteConfiguration
                 else
                 {
                     RegistryUtilities.DeleteFromRegistrySettingMultiString("System\\CurrentControlSet\\Services\\AuthSrv", "Parameters", "ExtensionDLLs", extensionDll);
+                    RegistryUtilities.DeleteFromRegistrySettingMultiString("System\\CurrentControlSet\\Services\\AuthSrv", "Parameters", "AuthorizationDLLs", extensionDll);
                 }
                 ReloadSettings();
                 PopulateNPS();
-                RegistryUtilities.DeleteFromRegistrySettingMultiString("System\\CurrentControlSet\\Services\\AuthSrv", "Parameters", "AuthorizationDLLs", extensionDll);
             }
         }
 

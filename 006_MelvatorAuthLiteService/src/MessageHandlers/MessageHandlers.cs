@@ -1,11 +1,8 @@
 using Melvator.AuthLite.Auth;
-using Melvator.AuthLite.Auth.Ntlm;
-using Melvator.AuthLite.Auth.Radius;
 using Melvator.AuthLite.Common;
 using Melvator.AuthLite.Protocol;
 using Melvator.AuthLite.Service.Connectors;
 using Melvator.AuthLite.Settings;
-using Melvator.AuthLite.Utilities;
 using Melvator.AuthLite.Interop;
 using Melvator.AuthLite.Service.Settings;
 
