@@ -15,7 +15,7 @@ namespace AuthLiteManagementUI
 		public AboutDialog()
 		{
 			InitializeComponent();
-			versionLabel.Text = string.Format("Version {0}", Application.ProductVersion);
+			versionLabel.Text = string.Format("Version {0}", typeof(AboutDialog).Assembly.GetName().Version);
 		}
 
 		private void InitializeComponent()
