@@ -3,6 +3,7 @@ using System.DirectoryServices;
 using System.IO;
 using System.Security.Cryptography;
 using Melvator.YubiAuth;
+using Melvator.Security;
 using Melvator.Util;
 using Melvator.AuthLite.DataStore;
 using Melvator.AuthLite.DataStore.Adsi;
@@ -77,22 +78,8 @@ namespace AuthLiteManagementUI.Task
                             paddedPublicId = ByteUtil.Pad(paddedPublicId, 16);
                             // encrypt
                             byte[] privateId = Hex.Decode(values[3]);
-                            byte[] aesKey = new byte[16];
-                            using (Rijndael rijndael = new RijndaelManaged())
-                            {
-                                rijndael.Mode = CipherMode.ECB;
-                                rijndael.Padding = PaddingMode.None;
-                                // ECB with no padding takes one 16-byte private id block, and its
-                                // encrypted form becomes the stored AES key. ECB does not use the
-                                // zero IV.
-                                using (ICryptoTransform encryptor = rijndael.CreateEncryptor(paddedPublicId, new byte[16]))
-                                {
-                                    encryptor.TransformBlock(privateId, 0, privateId.Length, aesKey, 0);
-                                    // Finishes the transform with no input. Any output is
-                                    // discarded.
-                                    encryptor.TransformFinalBlock(privateId,0,0);
-                                }
-                            }
+                            // wrapped as every program stores AES keys, under the padded public id
+                            byte[] aesKey = CryptoUtil.EncryptAes(privateId, new AesKey(paddedPublicId));
                             // join up data
                             key.AesKey = Hex.Encode(aesKey);
                             // A new key starts with counter and timestamp at zero.

@@ -3,6 +3,8 @@ using System.IO;
 using AuthLiteManagementUI.Task;
 using Melvator.AuthLite.DataStore;
 using Melvator.AuthLite.DataStore.WindowsRegistry;
+using Melvator.Security;
+using Melvator.YubiAuth;
 using NUnit.Framework;
 
 namespace Security.Tests.KeyManager
@@ -16,8 +18,8 @@ namespace Security.Tests.KeyManager
     {
         // MD5 of the modhex public id "cccccccccccb" (bytes 00 00 00 00 00 01)
         private const string KEY_ID = "69503798ddf28ee3fa2358a5ab9def30";
-        // AES-128-ECB of 00112233445566778899aabbccddeeff under the public id padded to 16 bytes
-        private const string KEY_AES = "fcd8bcf089f255e42c6abb6ea0b6e56e";
+        // the token's AES key, stored wrapped under the public id padded to 16 bytes
+        private const string KEY_AES = "00112233445566778899aabbccddeeff";
         private const string OTHER_ID = "3fd723e4cfdb39c30f6352495b3c023f";
 
         private RegistryDataStore store;
@@ -65,7 +67,11 @@ namespace Security.Tests.KeyManager
             Assert.AreEqual("Successfully imported 1 keys.", op.Summary.Message);
             Assert.AreEqual(1, op.Summary.TotalProcessed);
             AuthLiteKey key = store.RetrieveAuthLiteKey(KEY_ID, AuthLiteKey.Fields.All);
-            Assert.AreEqual(KEY_AES, key.AesKey.ToLower());
+            using (AesKey aes = CryptoUtil.DecryptAes(Hex.Decode(key.AesKey), 16, new AesKey(new byte[] { 0, 0, 0, 0, 0, 1 })))
+            {
+                aes.Unprotect();
+                Assert.AreEqual(KEY_AES, Hex.Encode(aes.KeyBytes));
+            }
             Assert.AreEqual("alice", key.Username);
             Assert.AreEqual("EXAMPLE", key.Domain);
             Assert.AreEqual(0, key.OtpCounter);
