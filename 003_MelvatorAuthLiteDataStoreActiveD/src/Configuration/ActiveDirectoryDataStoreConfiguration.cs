@@ -7,6 +7,7 @@ using Melvator.AuthLite;
 using log4net;
 using System.Net;
 using System.DirectoryServices.ActiveDirectory;
+using Microsoft.Win32;
 
 namespace Melvator.AuthLite.DataStore.ActiveDirectory.Configuration {
 	/// <summary>
@@ -33,8 +34,13 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory.Configuration {
             SetDefaults();
         }
 
-        public ActiveDirectoryDataStoreConfiguration() {
-            SetDefaults();
+        /// <summary>
+        /// This machine's domain: the DC, account and partition the local Settings name, where set
+        /// (off Windows the domain can't be located); otherwise the defaults.
+        /// </summary>
+        public ActiveDirectoryDataStoreConfiguration()
+            : this(new ProtectedConfiguration(new RegistryConfiguration(Registry.LocalMachine.CreateSubKey(
+                RegistryUtilities.SETTINGS_PATH, RegistryKeyPermissionCheck.ReadSubTree)))) {
         }
         
 		public string DomainControllerName {
