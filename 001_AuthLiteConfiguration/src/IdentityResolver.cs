@@ -72,46 +72,63 @@ namespace AuthLiteConfiguration
             string dc, user, password, domainDN;
             if (!ReadSettings(out dc, out user, out password, out domainDN))
                 return false;
-            var conn = new LdapConnection();
             try
             {
-                int port = 389;
-                int colon = dc.LastIndexOf(':');
-                if (colon > 0)
+                lock (connectionLock)
                 {
-                    port = int.Parse(dc.Substring(colon + 1));
-                    dc = dc.Substring(0, colon);
+                    var results = Connection(dc, user, password).Search(domainDN, LdapConnection.SCOPE_SUB, filter,
+                        new[] { "objectSid", "sAMAccountName", "objectClass", "groupType" }, false);
+                    if (!results.hasMore())
+                        return false;
+                    LdapEntry entry = results.next();
+                    Sid = new SecurityIdentifier((byte[])(Array)entry.getAttribute("objectSid").ByteValue, 0);
+                    Name = NetbiosName(domainDN) + "\\" + entry.getAttribute("sAMAccountName").StringValue;
+                    AccountType = AccountType.User;
+                    foreach (var c in entry.getAttribute("objectClass").StringValueArray)
+                    {
+                        if (c.Equals("computer", StringComparison.OrdinalIgnoreCase))
+                            AccountType = AccountType.Computer;
+                        else if (c.Equals("group", StringComparison.OrdinalIgnoreCase))
+                            AccountType = (int.Parse(entry.getAttribute("groupType").StringValue) & 0x4) != 0 ? AccountType.Alias : AccountType.Group;
+                    }
+                    return true;
                 }
-                conn.Connect(dc, port);
-                if (!string.IsNullOrEmpty(user))
-                    conn.Bind(user, password);
-                var results = conn.Search(domainDN, LdapConnection.SCOPE_SUB, filter,
-                    new[] { "objectSid", "sAMAccountName", "objectClass", "groupType" }, false);
-                if (!results.hasMore())
-                    return false;
-                LdapEntry entry = results.next();
-                Sid = new SecurityIdentifier((byte[])(Array)entry.getAttribute("objectSid").ByteValue, 0);
-                Name = NetbiosName(domainDN) + "\\" + entry.getAttribute("sAMAccountName").StringValue;
-                var classes = entry.getAttribute("objectClass").StringValueArray;
-                AccountType = AccountType.User;
-                foreach (var c in classes)
-                {
-                    if (c.Equals("computer", StringComparison.OrdinalIgnoreCase))
-                        AccountType = AccountType.Computer;
-                    else if (c.Equals("group", StringComparison.OrdinalIgnoreCase))
-                        AccountType = (int.Parse(entry.getAttribute("groupType").StringValue) & 0x4) != 0 ? AccountType.Alias : AccountType.Group;
-                }
-                return true;
             }
             catch (LdapException x)
             {
+                connection = null;
                 throw new COMException(x.Message, unchecked((int)0x80072030));
             }
-            finally
+        }
+
+        private static readonly object connectionLock = new object();
+        private static LdapConnection connection;
+        private static string connectionFor;
+
+        /// <summary>
+        /// One connection, kept for the next look-ups: closing a connection can make its reader
+        /// thread fail on the closed stream (Novell LDAP on Mono), which ends the program.
+        /// </summary>
+        private static LdapConnection Connection(string dc, string user, string password)
+        {
+            string key = dc + "|" + user + "|" + password;
+            if (connection != null && connection.Connected && connectionFor == key)
+                return connection;
+            int port = 389;
+            string host = dc;
+            int colon = dc.LastIndexOf(':');
+            if (colon > 0)
             {
-                if (conn.Connected)
-                    conn.Disconnect();
+                port = int.Parse(dc.Substring(colon + 1));
+                host = dc.Substring(0, colon);
             }
+            var conn = new LdapConnection();
+            conn.Connect(host, port);
+            if (!string.IsNullOrEmpty(user))
+                conn.Bind(user, password);
+            connection = conn;
+            connectionFor = key;
+            return conn;
         }
 
         private static bool ReadSettings(out string dc, out string user, out string password, out string domainDN)

@@ -2,22 +2,24 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using Melvator.Util;
 using NUnit.Framework;
-using Security.Tests.Directory;
+using Security.Tests.DirectoryStore;
 
 namespace Security.Tests.Settings
 {
     /// <summary>
     /// The settings program's tests need the stand-in directory, the local Settings that point at
     /// it, and an X display for its window (an Xvfb of their own on a free display number when
-    /// none is set; it ends by itself with its last client).
+    /// none is set).
     /// </summary>
     [SetUpFixture]
     public class SettingsEnvironment
     {
         private readonly SlapdServer slapd = new SlapdServer();
+        private Process xvfb;
 
         [OneTimeSetUp]
         public void Start()
@@ -34,19 +36,33 @@ namespace Security.Tests.Settings
                 {
                     if (File.Exists(string.Format("/tmp/.X{0}-lock", display)))
                         continue;
-                    Process.Start(new ProcessStartInfo("Xvfb", string.Format(":{0} -screen 0 1024x768x24 -nolisten tcp -terminate", display)) { UseShellExecute = false });
+                    // Not -terminate: Mono's first look at the display would end such a server.
+                    xvfb = Process.Start(new ProcessStartInfo("Xvfb", string.Format(":{0} -screen 0 1024x768x24 -nolisten tcp", display)) { UseShellExecute = false });
                     for (int i = 0; i < 50 && !File.Exists(string.Format("/tmp/.X11-unix/X{0}", display)); i++)
                         Thread.Sleep(100);
+                    // X reads the process's native environment, which Mono's SetEnvironmentVariable leaves alone.
+                    setenv("DISPLAY", ":" + display, 1);
                     Environment.SetEnvironmentVariable("DISPLAY", ":" + display);
                     break;
                 }
             }
         }
 
+        [DllImport("libc")]
+        private static extern int setenv(string name, string value, int overwrite);
+
+        [DllImport("libc")]
+        private static extern int kill(int pid, int signal);
+
         [OneTimeTearDown]
         public void Stop()
         {
             slapd.Stop();
+            if (xvfb != null)
+            {
+                kill(xvfb.Id, 15); // SIGTERM: Xvfb then removes its lock file
+                xvfb.WaitForExit(10000);
+            }
         }
 
         /// <summary>A private member of the settings window (its controls, pages and handlers are private).</summary>
