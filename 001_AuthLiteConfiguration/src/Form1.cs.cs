@@ -32,7 +32,8 @@ namespace AuthLiteConfiguration
             // message.
             try
             {
-                Process.Start(@"C:\Program Files\Example Vendor\AuthLite\AuthLiteDataManager.exe");
+                // The Token Manager is installed beside this program.
+                Process.Start(System.IO.Path.Combine(Application.StartupPath, "AuthLiteDataManager.exe"));
             }
             catch (Exception)
             {
