@@ -19,7 +19,10 @@ namespace Melvator.AuthLite.CSALnetClient
             var response = new AuthLiteInfrastructureResponse();
             if (request.ProvisionTokenRequest != null)
             {
-                response.ProvisionTokenResponse = Provision(request.ProvisionTokenRequest);
+                AuthLiteMessage reply = Provision(request.ProvisionTokenRequest);
+                if (reply.ProvisionResponseMessage != null)
+                    response.ProvisionTokenResponse = new AuthLiteProvisionTokenResponse { Status = reply.ProvisionResponseMessage.Status };
+                response.ErrorMessage = reply.ErrorMessage;
             }
             else if (request.GetActiveAuthenticationProcessRequest != null)
             {
@@ -28,7 +31,7 @@ namespace Melvator.AuthLite.CSALnetClient
             return response;
         }
 
-        private static AuthLiteProvisionTokenResponse Provision(AuthLiteProvisionTokenRequest token)
+        private static AuthLiteMessage Provision(AuthLiteProvisionTokenRequest token)
         {
             var message = new AuthLiteMessage();
             message.ProvisionRequestMessage = new AuthLiteProvisionRequest
@@ -40,12 +43,7 @@ namespace Melvator.AuthLite.CSALnetClient
                 PublicId = token.PublicId,
                 SerialNumber = (uint)token.SerialNumber
             };
-            AuthLiteMessage reply = Send(message);
-            if (reply.ProvisionResponseMessage == null)
-            {
-                throw new LsaOperationException("The AuthLite service sent no provisioning response", null);
-            }
-            return new AuthLiteProvisionTokenResponse { Status = reply.ProvisionResponseMessage.Status };
+            return Send(message);
         }
 
         private static AuthLiteMessage Send(AuthLiteMessage message)
