@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.DirectoryServices;
 using System.Runtime.InteropServices;
 using System.Security.Principal;
 using System.Threading;
@@ -219,6 +220,17 @@ namespace AuthLiteConfiguration
                 _watcherStop.Cancel();
                 _watcherStop = null;
             }
+        }
+
+        /// <summary>
+        /// The directory entry of a distinguished name on the domain controller of the local
+        /// Settings, as serverless binding finds it on Windows.
+        /// </summary>
+        private static DirectoryEntry DirectoryEntryFor(string dn)
+        {
+            return new DirectoryEntry(string.Format("LDAP://{0}/{1}", RegistryUtilities.GetRegistrySetting("DomainControllerName", ""), dn),
+                RegistryUtilities.GetRegistrySetting("DomainControllerUsername", ""),
+                ProtectedConfiguration.Unprotect(RegistryUtilities.GetRegistrySetting("DomainControllerPassword", "")));
         }
 
         /// <summary>

@@ -47,12 +47,9 @@ namespace AuthLiteConfiguration
             try
             {
                 var ir = new IdentityResolver(new SecurityIdentifier(sid));
-                using (var de = new System.DirectoryServices.DirectoryEntry(string.Format("LDAP://{0}/{1}", RegistryUtilities.GetRegistrySetting("DomainControllerName", ""), GetDN(ir)),
-                    RegistryUtilities.GetRegistrySetting("DomainControllerUsername", ""),
-                    Melvator.Configuration.ProtectedConfiguration.Unprotect(RegistryUtilities.GetRegistrySetting("DomainControllerPassword", ""))))
-                {
-                    return de.Properties["member"].Cast<object>().Select(m => m.ToString()).ToList();
-                }
+                // Not disposed: on Mono, closing the entry's connection can end the program.
+                var de = DirectoryEntryFor(GetDN(ir));
+                return de.Properties["member"].Cast<object>().Select(m => m.ToString()).ToList();
             }
             catch (COMException)
             {

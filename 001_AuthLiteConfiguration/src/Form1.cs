@@ -272,12 +272,12 @@ namespace AuthLiteConfiguration
             if (de1f == null || de2f == null) return true;
             var gt1f = ActiveDs.ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_GLOBAL_GROUP;
             var gt2f = ActiveDs.ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_GLOBAL_GROUP;
-            // groupType is read as a signed int and reinterpreted as unsigned so the bit tests
-            // work on the raw flags. Both groups start as global and are marked universal when bit
+            // groupType is read as a signed int (Mono gives its text) and reinterpreted as
+            // unsigned so the bit tests work on the raw flags. Both groups start as global and are marked universal when bit
             // 0x8 is set.
-            uint u = unchecked((uint)(int)de1f.Properties["groupType"][0]);
+            uint u = unchecked((uint)Convert.ToInt32(de1f.Properties["groupType"][0]));
             if ((u & 0x8) != 0) gt1f = ActiveDs.ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_UNIVERSAL_GROUP;
-            u = unchecked((uint)(int)de2f.Properties["groupType"][0]);
+            u = unchecked((uint)Convert.ToInt32(de2f.Properties["groupType"][0]));
             if ((u & 0x8) != 0) gt2f = ActiveDs.ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_UNIVERSAL_GROUP;
             if (gt1f != gt2f)
             {
@@ -285,8 +285,8 @@ namespace AuthLiteConfiguration
                 return false;
             }
             // Both groups must share a domain SID. Type alone is not enough to pair them.
-            var s1f = new SecurityIdentifier((byte[])de1f.Properties["objectSid"].Value, 0);
-            var s2f = new SecurityIdentifier((byte[])de2f.Properties["objectSid"].Value, 0);
+            var s1f = ir1f.Sid;
+            var s2f = ir2f.Sid;
             if (!s1f.IsEqualDomainSid(s2f))
             {
                 MessageBox.Show("The groups are not in the same Domain, so cannot be paired together.");
@@ -309,9 +309,9 @@ namespace AuthLiteConfiguration
                     MessageBox.Show(string.Format("The principal {0} is not a Global or Universal group, so it cannot be used in the AuthLite Group Pairs. Please see documentation.", ir.Name));
                     return false;
                 }
-                var de = new DirectoryEntry(string.Format("LDAP://{0}", GetDN(ir)));
+                var de = DirectoryEntryFor(GetDN(ir));
                 groupOut = de;
-                uint u = unchecked((uint)(int)de.Properties["groupType"][0]);
+                uint u = unchecked((uint)Convert.ToInt32(de.Properties["groupType"][0]));
                 // The group is accepted if either bit 0x2 or bit 0x8 of groupType is set. Any
                 // other group type is rejected.
                 if ((u & 0x2) == 0 && (u & 0x8) == 0)

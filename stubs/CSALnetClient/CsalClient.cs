@@ -2,7 +2,7 @@
 // program sends its infrastructure requests to). This one answers them on this machine:
 // a ProvisionTokenRequest goes on to the AuthLite service's socket (127.0.0.1:7455, or the
 // "host:port" in AUTHLITE_SERVICE) as the service's own provisioning request, and a
-// GetActiveAuthenticationProcessRequest lists this machine's processes.
+// GetActiveAuthenticationProcessRequest lists this machine's processes (those with a command line).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -93,6 +93,8 @@ namespace Melvator.AuthLite.CSALnetClient
                 {
                     // The process ended, or its details are not readable.
                 }
+                if (commandLine == "")
+                    continue; // kernel threads, or gone
                 pairs.Add(new AuthLiteAuthenticationProcessPair { logonProcess = process.Id.ToString(), fileName = fileName, commandLine = commandLine });
             }
             return new AuthLiteGetActiveAuthenticationProcessesResponse { AuthenticationProcessPairs = pairs };
