@@ -59,6 +59,7 @@ namespace AuthLiteConfiguration
         private bool logLogonProcess;
 
         private CancellationTokenSource _watcherStop;
+        private object _enteredPage;
 
         public Form1(string[] args)
         {
@@ -95,6 +96,26 @@ namespace AuthLiteConfiguration
                 c.TextChanged += RemoteDataStoreChanged;
             }
             TreatLdapClientAsSource.CheckedChanged += TreatLdapClientAsSource_CheckedChanged;
+
+            // A page reloads when the focus first enters it after it was chosen. Mono raises Enter
+            // again while the focus moves inside the page, which would drop unsaved edits.
+            var pageEnter = new Dictionary<TabPage, EventHandler> {
+                { tabLicense, tabLicense_Enter }, { tabSplitUsers, tabSplitUsers_Enter }, { tabOathProvision, tabOathProvision_Enter },
+                { TwoFactorServices, TwoFactorServices_Enter }, { tabNetworkServers, tab2FC_Enter },
+                { tabLogonRestrictions, tabLogonRestrictions_Enter }, { tabPretend2FC, tabPretend2FC_Enter } };
+            foreach (var entry in pageEnter)
+            {
+                var handler = entry.Value;
+                entry.Key.Enter -= handler;
+                entry.Key.Enter += (s, e) =>
+                {
+                    if (s != _enteredPage)
+                    {
+                        _enteredPage = s;
+                        handler(s, e);
+                    }
+                };
+            }
 
             StartExternalSettingsWatcher();
             Disposed += (s, e) => StopExternalSettingsWatcher();
@@ -136,6 +157,7 @@ namespace AuthLiteConfiguration
                 }
                 if (page != null)
                 {
+                    _enteredPage = null;
                     TheTabControl.SelectedTab = page;
                     SelectedPageName.Text = page.Text;
                 }
