@@ -19,7 +19,6 @@ namespace Security.Tests.Settings
     public class SettingsEnvironment
     {
         private readonly SlapdServer slapd = new SlapdServer();
-        private Process xvfb;
 
         [OneTimeSetUp]
         public void Start()
@@ -36,10 +35,13 @@ namespace Security.Tests.Settings
                 {
                     if (File.Exists(string.Format("/tmp/.X{0}-lock", display)))
                         continue;
-                    // Not -terminate: Mono's first look at the display would end such a server.
-                    xvfb = Process.Start(new ProcessStartInfo("Xvfb", string.Format(":{0} -screen 0 1024x768x24 -nolisten tcp", display)) { UseShellExecute = false });
+                    // -terminate ends the server with its last client. Mono's first look at the
+                    // display comes and goes, so a connection of this process holds it open
+                    // until the process ends, however it ends.
+                    Process.Start(new ProcessStartInfo("Xvfb", string.Format(":{0} -screen 0 1024x768x24 -nolisten tcp -terminate", display)) { UseShellExecute = false });
                     for (int i = 0; i < 50 && !File.Exists(string.Format("/tmp/.X11-unix/X{0}", display)); i++)
                         Thread.Sleep(100);
+                    XOpenDisplay(":" + display);
                     // X reads the process's native environment, which Mono's SetEnvironmentVariable leaves alone.
                     setenv("DISPLAY", ":" + display, 1);
                     Environment.SetEnvironmentVariable("DISPLAY", ":" + display);
@@ -51,18 +53,13 @@ namespace Security.Tests.Settings
         [DllImport("libc")]
         private static extern int setenv(string name, string value, int overwrite);
 
-        [DllImport("libc")]
-        private static extern int kill(int pid, int signal);
+        [DllImport("libX11.so.6")]
+        private static extern IntPtr XOpenDisplay(string name);
 
         [OneTimeTearDown]
         public void Stop()
         {
             slapd.Stop();
-            if (xvfb != null)
-            {
-                kill(xvfb.Id, 15); // SIGTERM: Xvfb then removes its lock file
-                xvfb.WaitForExit(10000);
-            }
         }
 
         /// <summary>A private member of the settings window (its controls, pages and handlers are private).</summary>

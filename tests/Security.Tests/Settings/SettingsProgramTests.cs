@@ -26,12 +26,12 @@ namespace Security.Tests.Settings
     [TestFixture]
     public class SettingsProgramTests
     {
+        // The stores here are not disposed: on Mono, closing directory connections can crash
+        // the process.
         private static string Partition(string name)
         {
-            using (ActiveDirectoryDataStore store = SlapdServer.NewStore())
-            {
-                return store.ListSettings().Contains(name) ? store.RetrieveSetting(name).Value : null;
-            }
+            ActiveDirectoryDataStore store = SlapdServer.NewStore();
+            return store.ListSettings().Contains(name) ? store.RetrieveSetting(name).Value : null;
         }
 
         /// <summary>
@@ -118,8 +118,7 @@ namespace Security.Tests.Settings
                 });
                 Click(form, "ReplayWindowGo_Click");
             }
-            using (var store = SlapdServer.NewStore())
-            using (var settings = new DataStoreCachingSettings { DataStore = store })
+            using (var settings = new DataStoreCachingSettings { DataStore = SlapdServer.NewStore() })
             {
                 Assert.That(settings.GetString("ReplayName_0"), Is.EqualTo("mail"));
                 Assert.That(settings.GetString("ReplayMS_0"), Is.EqualTo("30000"));
@@ -134,8 +133,7 @@ namespace Security.Tests.Settings
                 ((ReplayWindow)list.Items[0]).duration = 45;
                 Click(form, "ReplayWindowGo_Click");
             }
-            using (var store = SlapdServer.NewStore())
-            using (var settings = new DataStoreCachingSettings { DataStore = store })
+            using (var settings = new DataStoreCachingSettings { DataStore = SlapdServer.NewStore() })
             {
                 Assert.That(settings.GetString("ReplayMS_0"), Is.EqualTo("45000"));
             }
