@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.DirectoryServices;
 using System.Runtime.InteropServices;
 using System.Security.Principal;
 using System.Threading;
@@ -58,6 +59,7 @@ namespace AuthLiteConfiguration
         private bool logLogonProcess;
 
         private CancellationTokenSource _watcherStop;
+        private object _enteredPage;
 
         public Form1(string[] args)
         {
@@ -94,6 +96,26 @@ namespace AuthLiteConfiguration
                 c.TextChanged += RemoteDataStoreChanged;
             }
             TreatLdapClientAsSource.CheckedChanged += TreatLdapClientAsSource_CheckedChanged;
+
+            // A page reloads when the focus first enters it after it was chosen. Mono raises Enter
+            // again while the focus moves inside the page, which would drop unsaved edits.
+            var pageEnter = new Dictionary<TabPage, EventHandler> {
+                { tabLicense, tabLicense_Enter }, { tabSplitUsers, tabSplitUsers_Enter }, { tabOathProvision, tabOathProvision_Enter },
+                { TwoFactorServices, TwoFactorServices_Enter }, { tabNetworkServers, tab2FC_Enter },
+                { tabLogonRestrictions, tabLogonRestrictions_Enter }, { tabPretend2FC, tabPretend2FC_Enter } };
+            foreach (var entry in pageEnter)
+            {
+                var handler = entry.Value;
+                entry.Key.Enter -= handler;
+                entry.Key.Enter += (s, e) =>
+                {
+                    if (s != _enteredPage)
+                    {
+                        _enteredPage = s;
+                        handler(s, e);
+                    }
+                };
+            }
 
             StartExternalSettingsWatcher();
             Disposed += (s, e) => StopExternalSettingsWatcher();
@@ -135,6 +157,7 @@ namespace AuthLiteConfiguration
                 }
                 if (page != null)
                 {
+                    _enteredPage = null;
                     TheTabControl.SelectedTab = page;
                     SelectedPageName.Text = page.Text;
                 }
@@ -219,6 +242,17 @@ namespace AuthLiteConfiguration
                 _watcherStop.Cancel();
                 _watcherStop = null;
             }
+        }
+
+        /// <summary>
+        /// The directory entry of a distinguished name on the domain controller of the local
+        /// Settings, as serverless binding finds it on Windows.
+        /// </summary>
+        private static DirectoryEntry DirectoryEntryFor(string dn)
+        {
+            return new DirectoryEntry(string.Format("LDAP://{0}/{1}", RegistryUtilities.GetRegistrySetting("DomainControllerName", ""), dn),
+                RegistryUtilities.GetRegistrySetting("DomainControllerUsername", ""),
+                ProtectedConfiguration.Unprotect(RegistryUtilities.GetRegistrySetting("DomainControllerPassword", "")));
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using Melvator.Util;
 using NUnit.Framework;
@@ -12,7 +13,7 @@ namespace Security.Tests.Settings
     /// <summary>
     /// The settings program's tests need the stand-in directory, the local Settings that point at
     /// it, and an X display for its window (an Xvfb of their own on a free display number when
-    /// none is set; it ends by itself with its last client).
+    /// none is set).
     /// </summary>
     [SetUpFixture]
     public class SettingsEnvironment
@@ -34,14 +35,26 @@ namespace Security.Tests.Settings
                 {
                     if (File.Exists(string.Format("/tmp/.X{0}-lock", display)))
                         continue;
+                    // -terminate ends the server with its last client. Mono's first look at the
+                    // display comes and goes, so a connection of this process holds it open
+                    // until the process ends, however it ends.
                     Process.Start(new ProcessStartInfo("Xvfb", string.Format(":{0} -screen 0 1024x768x24 -nolisten tcp -terminate", display)) { UseShellExecute = false });
                     for (int i = 0; i < 50 && !File.Exists(string.Format("/tmp/.X11-unix/X{0}", display)); i++)
                         Thread.Sleep(100);
+                    XOpenDisplay(":" + display);
+                    // X reads the process's native environment, which Mono's SetEnvironmentVariable leaves alone.
+                    setenv("DISPLAY", ":" + display, 1);
                     Environment.SetEnvironmentVariable("DISPLAY", ":" + display);
                     break;
                 }
             }
         }
+
+        [DllImport("libc")]
+        private static extern int setenv(string name, string value, int overwrite);
+
+        [DllImport("libX11.so.6")]
+        private static extern IntPtr XOpenDisplay(string name);
 
         [OneTimeTearDown]
         public void Stop()
