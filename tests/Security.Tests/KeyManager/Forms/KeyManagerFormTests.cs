@@ -34,6 +34,9 @@ namespace Security.Tests.KeyManager.Forms
         {
             store = new RegistryDataStore();
             store.Connect();
+            // the form lists every key of the store: start from none
+            foreach (string id in store.ListAuthLiteKeys())
+                store.RemoveAuthLiteKey(id);
             AddKey(FIRST_ID, null);
             AddKey(SECOND_ID, null);
             AuthLiteHash hash = new AuthLiteHash();
