@@ -41,7 +41,11 @@ namespace Melvator.AuthLite.CSALnetClient
                 Domain = token.Domain,
                 Username = token.Username,
                 PublicId = token.PublicId,
-                SerialNumber = (uint)token.SerialNumber
+                SerialNumber = (uint)token.SerialNumber,
+                OathSecret = token.OathSecret,
+                OathInterval = token.OathInterval,
+                OathDrift = token.OathDrift,
+                DescriptiveID = token.DescriptiveID
             };
             return Send(message);
         }

@@ -428,6 +428,14 @@ namespace Melvator.AuthLite.Service.MessageHandlers
     			{
     			    userData.SerialNumber = (int) request.SerialNumber;
     			}
+
+    			if (null != request.OathSecret && request.OathSecret.Length > 0)
+    			{
+    			    userData.OathSecret = Hex.Encode(request.OathSecret);
+    			    userData.OathInterval = (int) request.OathInterval;
+    			    userData.OathDrift = request.OathDrift;
+    			    userData.DescriptiveID = request.DescriptiveID;
+    			}
 	        }
 			
 			CreateUserData();

@@ -94,6 +94,24 @@ namespace Security.Tests.Handlers
 			}
 		}
 
+		[Test]
+		public void NewOathTokenKeepsItsSecretAndValidatesItsCodes()
+		{
+			using (HandlerContext context = new HandlerContext())
+			using (StandardValidationHandlerFactory validation = new StandardValidationHandlerFactory())
+			{
+				context.Values["OathOTPLength"] = "6";
+				byte[] secret = Hex.Decode("3132333435363738393031323334353637383930");
+				Assert.AreEqual(AuthLiteProvisionStatus.Success, Provision(context, new AuthLiteProvisionRequest
+				{
+					PublicId = PUBLIC_ID, AesKey = new byte[16], Username = "carol", Domain = HandlerContext.DOMAIN,
+					OathSecret = secret, OathInterval = 30, DescriptiveID = "carol online"
+				}));
+
+				Assert.AreEqual(AuthLiteValidationStatus.OK, Validate(context, validation, "carol" + HandlerContext.MakeTotp(secret, 0)));
+			}
+		}
+
 		private static AuthLiteValidationStatus Validate(HandlerContext context, StandardValidationHandlerFactory factory, string otp)
 		{
 			return context.Send(factory, new AuthLiteMessage

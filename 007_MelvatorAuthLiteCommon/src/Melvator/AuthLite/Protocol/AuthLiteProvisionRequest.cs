@@ -32,5 +32,13 @@ namespace Melvator.AuthLite.Protocol
 		public byte[] ChallengeResponseSecret { get; set; }
 		[ProtoMember(11)]
 		public uint SerialNumber { get; set; }
+		[ProtoMember(12)]
+		public byte[] OathSecret { get; set; }
+		[ProtoMember(13)]
+		public uint OathInterval { get; set; }
+		[ProtoMember(14)]
+		public int OathDrift { get; set; }
+		[ProtoMember(15)]
+		public string DescriptiveID { get; set; }
 	}
 }
