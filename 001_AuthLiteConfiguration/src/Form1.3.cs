@@ -546,6 +546,7 @@ namespace AuthLiteConfiguration
 					if (ex.ErrorCode != -2147019886) throw;
 					/* ignore if not possible, because we may be on the PDC, and already added it */
 				}
+				LdapConnectionUtil.Close(gentry);
 				gentry.Close();
 				log.DebugFormat("Added {0}\\{1} to the new users group.", domain, username);
 			}

@@ -47,9 +47,10 @@ namespace AuthLiteConfiguration
             try
             {
                 var ir = new IdentityResolver(new SecurityIdentifier(sid));
-                // Not disposed: on Mono, closing the entry's connection can end the program.
                 var de = DirectoryEntryFor(GetDN(ir));
-                return de.Properties["member"].Cast<object>().Select(m => m.ToString()).ToList();
+                var members = de.Properties["member"].Cast<object>().Select(m => m.ToString()).ToList();
+                LdapConnectionUtil.Close(de);
+                return members;
             }
             catch (COMException)
             {

@@ -312,6 +312,8 @@ namespace AuthLiteConfiguration
                 var de = DirectoryEntryFor(GetDN(ir));
                 groupOut = de;
                 uint u = unchecked((uint)Convert.ToInt32(de.Properties["groupType"][0]));
+                // The properties stay loaded in the entry for the caller's checks.
+                LdapConnectionUtil.Close(de);
                 // The group is accepted if either bit 0x2 or bit 0x8 of groupType is set. Any
                 // other group type is rejected.
                 if ((u & 0x2) == 0 && (u & 0x8) == 0)

@@ -136,7 +136,8 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
                 // create the entry
                 using (var keyContainerEntry = GetAuthLiteKeyContainerEntry(true))
                 {
-                    using (var newDataEntry = keyContainerEntry.Children.Add("CN=" + publicId, SCHEMA_KEY_CLASS))
+                    // A new child shares the container's connection, which the container closes.
+                    var newDataEntry = keyContainerEntry.Children.Add("CN=" + publicId, SCHEMA_KEY_CLASS);
                     {
                         newDataEntry.Properties["objectClass"].Value = SCHEMA_KEY_CLASS;
                         newDataEntry.Properties[SCHEMA_PROP_OTPCOUNTER].Value = "0";
@@ -230,7 +231,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
 
             // search with the filter and parse results into data
             using (DirectoryEntry authLiteContainer = GetAuthLiteDirectoryEntry(uri))
-            using (DirectorySearcher searcher = new DirectorySearcher(authLiteContainer, filter))
+            using (DirectorySearcher searcher = new ClosingDirectorySearcher(authLiteContainer, filter))
             {
                 searcher.PropertiesToLoad.AddRange(BuildPropertyNames(requestedFields));
                 // modifyTimeStamp is always loaded so SearchResult2Key can fill LastModified.
@@ -261,7 +262,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
 
             // search with the filter and parse results into data
             using (DirectoryEntry authLiteContainer = GetAuthLiteDirectoryEntry(uri))
-            using (DirectorySearcher searcher = new DirectorySearcher(authLiteContainer, filter))
+            using (DirectorySearcher searcher = new ClosingDirectorySearcher(authLiteContainer, filter))
             {
                 searcher.PropertiesToLoad.AddRange(BuildPropertyNames(requestedFields));
                 searcher.PropertiesToLoad.Add(SCHEMA_PROP_MODIFY_TIMESTAMP);
@@ -405,7 +406,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
                 // build the filter
                 string filter = string.Format("(objectClass={0})", SCHEMA_KEY_CLASS);
 
-                using (DirectorySearcher searcher = new DirectorySearcher(authLiteContainer, filter))
+                using (DirectorySearcher searcher = new ClosingDirectorySearcher(authLiteContainer, filter))
                 {
                     searcher.PageSize = 1000;
                     searcher.PropertiesToLoad.Add(SCHEMA_PROP_PUBLICID);
@@ -442,7 +443,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
 
                 string username, domain, userKey;
 
-                using (DirectorySearcher searcher = new DirectorySearcher(authLiteContainer, filter))
+                using (DirectorySearcher searcher = new ClosingDirectorySearcher(authLiteContainer, filter))
                 {
                     // Setting a page size makes the searcher page through results, so containers
                     // with more entries than the server's per-query limit are still counted in
@@ -588,7 +589,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
             string newest = "";
 
             using (DirectoryEntry settingsContainerEntry = GetAuthLiteSettingsContainerEntry(false, containerRN))
-            using (DirectorySearcher searcher = new DirectorySearcher(settingsContainerEntry, string.Format("(objectClass={0})", SCHEMA_SETTING_CLASS), new string[] { SCHEMA_PROP_ENTRY_CSN }))
+            using (DirectorySearcher searcher = new ClosingDirectorySearcher(settingsContainerEntry, string.Format("(objectClass={0})", SCHEMA_SETTING_CLASS), new string[] { SCHEMA_PROP_ENTRY_CSN }))
             using (SearchResultCollection searchResults = searcher.FindAll())
             {
                 foreach (SearchResult searchResult in searchResults)
@@ -615,7 +616,8 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
                 // create the entry
                 using (DirectoryEntry settingContainerEntry = GetAuthLiteSettingsContainerEntry(true, containerRN))
                 {
-                    using (DirectoryEntry newDataEntry = settingContainerEntry.Children.Add("CN=" + setting.Name, SCHEMA_SETTING_CLASS))
+                    // A new child shares the container's connection, which the container closes.
+                    DirectoryEntry newDataEntry = settingContainerEntry.Children.Add("CN=" + setting.Name, SCHEMA_SETTING_CLASS);
                     {
                         newDataEntry.Properties["objectClass"].Value = SCHEMA_SETTING_CLASS;
                         newDataEntry.Properties[SCHEMA_PROP_CN].Value = setting.Name;
@@ -652,7 +654,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
             
             // search with the filter and parse results into setting
             using (DirectoryEntry authLiteSettingsContainerEntry = GetAuthLiteSettingsContainerEntry(false, containerRN))
-            using (DirectorySearcher searcher = new DirectorySearcher(authLiteSettingsContainerEntry, filter))
+            using (DirectorySearcher searcher = new ClosingDirectorySearcher(authLiteSettingsContainerEntry, filter))
             {
                 searcher.PropertiesToLoad.Add(SCHEMA_PROP_SETTINGVALUE);
 
@@ -711,7 +713,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
                 // build the filter
                 string filter = string.Format("(objectClass={0})", SCHEMA_SETTING_CLASS);
 
-                using (DirectorySearcher searcher = new DirectorySearcher(authLiteSettingsContainerEntry, filter))
+                using (DirectorySearcher searcher = new ClosingDirectorySearcher(authLiteSettingsContainerEntry, filter))
                 {
                     searcher.PropertiesToLoad.Add(SCHEMA_PROP_CN);
 
@@ -803,12 +805,12 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
                         domainContainerEntry.Properties["objectClass"].Value = "container";
                         domainContainerEntry.CommitChanges();
                     }
-                    using (domainContainerEntry)
+                    // Children share the container's connection, which the container closes.
                     {
 
                         // create the entry
                         log.DebugFormat("Adding {0} entry for data: {1}", SCHEMA_HASH_CLASS, hash);
-                        using (DirectoryEntry newDataEntry = domainContainerEntry.Children.Add("CN=" + hash.Username, SCHEMA_HASH_CLASS))
+                        DirectoryEntry newDataEntry = domainContainerEntry.Children.Add("CN=" + hash.Username, SCHEMA_HASH_CLASS);
                         {
                             newDataEntry.Properties["objectClass"].Value = SCHEMA_HASH_CLASS;
                             newDataEntry.Properties[SCHEMA_PROP_CN].Value = hash.Username;
@@ -847,7 +849,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
 
             // search with the filter and parse results into data
             using (DirectoryEntry domainEntry = GetAuthLiteHashContainerEntry(false))
-            using (DirectorySearcher searcher = new DirectorySearcher(domainEntry, "(objectClass=" + SCHEMA_HASH_CLASS + ")", new string[] { SCHEMA_PROP_USERNAME, SCHEMA_PROP_DOMAIN }))
+            using (DirectorySearcher searcher = new ClosingDirectorySearcher(domainEntry, "(objectClass=" + SCHEMA_HASH_CLASS + ")", new string[] { SCHEMA_PROP_USERNAME, SCHEMA_PROP_DOMAIN }))
             {
                 using (SearchResultCollection searchResults = searcher.FindAll())
                 {
@@ -900,7 +902,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
             
             // search with the filter and parse results into data
             using (DirectoryEntry hashContainerEntry = GetAuthLiteHashContainerEntry(false))
-            using (DirectorySearcher searcher = new DirectorySearcher(hashContainerEntry, filter))
+            using (DirectorySearcher searcher = new ClosingDirectorySearcher(hashContainerEntry, filter))
             {
                 SearchResult searchResult = searcher.FindOne();
                 if (searchResult == null)
@@ -965,7 +967,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
             
             // search with the filter and parse results into data
             using (DirectoryEntry hashContainerEntry = GetAuthLiteHashContainerEntry(true))
-            using (DirectorySearcher searcher = new DirectorySearcher(hashContainerEntry, filter))
+            using (DirectorySearcher searcher = new ClosingDirectorySearcher(hashContainerEntry, filter))
             {
                 using (SearchResultCollection searchResults = searcher.FindAll())
                 {
@@ -994,7 +996,8 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
                 // create the entry
                 using (DirectoryEntry computerContainerEntry = GetAuthLiteComputerContainerEntry(true))
                 {
-                    using (DirectoryEntry newComputerEntry = computerContainerEntry.Children.Add("CN=" + computer.ComputerName, SCHEMA_COMPUTER_CLASS))
+                    // A new child shares the container's connection, which the container closes.
+                    DirectoryEntry newComputerEntry = computerContainerEntry.Children.Add("CN=" + computer.ComputerName, SCHEMA_COMPUTER_CLASS);
                     {
                         newComputerEntry.Properties[SCHEMA_PROP_CN].Value = computer.ComputerName;
                         newComputerEntry.Properties[SCHEMA_PROP_IPADDRESS].Value = computer.IPAddress;
@@ -1027,7 +1030,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
 
             // search with the filter and parse results into data
             using (DirectoryEntry computerContainerEntry = GetAuthLiteDirectoryEntry(uri))
-            using (DirectorySearcher searcher = new DirectorySearcher(computerContainerEntry, filter))
+            using (DirectorySearcher searcher = new ClosingDirectorySearcher(computerContainerEntry, filter))
             {
                 searcher.PropertiesToLoad.Add(SCHEMA_PROP_CN);
                 searcher.PropertiesToLoad.Add(SCHEMA_PROP_IPADDRESS);
@@ -1065,7 +1068,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
 
             // search with the filter and parse results into data
             using (DirectoryEntry computerContainerEntry = GetAuthLiteDirectoryEntry(uri))
-            using (DirectorySearcher searcher = new DirectorySearcher(computerContainerEntry, filter))
+            using (DirectorySearcher searcher = new ClosingDirectorySearcher(computerContainerEntry, filter))
             {
                 searcher.PropertiesToLoad.Add(SCHEMA_PROP_CN);
                 searcher.PropertiesToLoad.Add(SCHEMA_PROP_IPADDRESS);
@@ -1157,7 +1160,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
                 // build the filter
                 string filter = string.Format("(objectClass={0})", SCHEMA_COMPUTER_CLASS);
 
-                using (DirectorySearcher searcher = new DirectorySearcher(authLiteContainer, filter))
+                using (DirectorySearcher searcher = new ClosingDirectorySearcher(authLiteContainer, filter))
                 {
                     searcher.PageSize = 1000;
                     searcher.PropertiesToLoad.Add(SCHEMA_PROP_CN);
@@ -1469,10 +1472,38 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
             // rather than explicit ones.
             if (config.DomainControllerUsername != "")
             {
-                return new DirectoryEntry(dnUri, config.DomainControllerUsername, config.DomainControllerPassword);
+                return new ClosingDirectoryEntry(dnUri, config.DomainControllerUsername, config.DomainControllerPassword);
             }
             
-            return new DirectoryEntry(dnUri);
+            return new ClosingDirectoryEntry(dnUri);
+        }
+
+        /// <summary>
+        /// On Mono each entry and searcher opens a connection of its own, and their own Close can
+        /// end the process (see LdapConnectionUtil); these close it safely.
+        /// </summary>
+        private sealed class ClosingDirectoryEntry : DirectoryEntry
+        {
+            public ClosingDirectoryEntry(string path) : base(path) { }
+            public ClosingDirectoryEntry(string path, string username, string password) : base(path, username, password) { }
+
+            protected override void Dispose(bool disposing)
+            {
+                if (disposing) LdapConnectionUtil.Close(this);
+                base.Dispose(disposing);
+            }
+        }
+
+        private sealed class ClosingDirectorySearcher : DirectorySearcher
+        {
+            public ClosingDirectorySearcher(DirectoryEntry root, string filter) : base(root, filter) { }
+            public ClosingDirectorySearcher(DirectoryEntry root, string filter, string[] properties) : base(root, filter, properties) { }
+
+            protected override void Dispose(bool disposing)
+            {
+                if (disposing) LdapConnectionUtil.Close(this);
+                base.Dispose(disposing);
+            }
         }
 
         private DirectoryEntry GetAuthLiteKeyContainerEntry(bool writeable)

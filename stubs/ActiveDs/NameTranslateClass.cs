@@ -64,7 +64,9 @@ namespace ActiveDs
                     RegistryUtilities.GetRegistrySetting("DomainControllerUsername"),
                     ProtectedConfiguration.Unprotect(RegistryUtilities.GetRegistrySetting("DomainControllerPassword"))))
                 {
-                    return netbios + "\\" + Convert.ToString(entry.Properties["sAMAccountName"].Value);
+                    string name = Convert.ToString(entry.Properties["sAMAccountName"].Value);
+                    LdapConnectionUtil.Close(entry);
+                    return netbios + "\\" + name;
                 }
             }
 
@@ -90,6 +92,7 @@ namespace ActiveDs
                 string.Format("(sAMAccountName={0})", Escape(account)), new[] { "distinguishedName" }))
             {
                 SearchResult result = searcher.FindOne();
+                LdapConnectionUtil.Close(searcher);
                 if (result == null)
                 {
                     throw new ArgumentException("Name not found: " + nt4Name);

@@ -136,7 +136,7 @@ namespace Melvator.AuthLite.Service.AccessControl
             }
             finally
             {
-                connection.Disconnect();
+                LdapConnectionUtil.Close(connection);
             }
         }
 

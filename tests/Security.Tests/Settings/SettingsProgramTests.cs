@@ -26,17 +26,16 @@ namespace Security.Tests.Settings
     [TestFixture]
     public class SettingsProgramTests
     {
-        // The stores here are not disposed: on Mono, closing directory connections can crash
-        // the process.
         private static string Partition(string name)
         {
-            ActiveDirectoryDataStore store = SlapdServer.NewStore();
-            return store.ListSettings().Contains(name) ? store.RetrieveSetting(name).Value : null;
+            using (ActiveDirectoryDataStore store = SlapdServer.NewStore())
+            {
+                return store.ListSettings().Contains(name) ? store.RetrieveSetting(name).Value : null;
+            }
         }
 
         /// <summary>
-        /// Runs the program with the verb; judged by its effect: on Mono the process may end with
-        /// a crash in the LDAP client's shutdown after its work is done.
+        /// Runs the program with the verb; it must end normally.
         /// </summary>
         private static string RunVerb(string verb)
         {
@@ -49,6 +48,7 @@ namespace Security.Tests.Settings
             {
                 string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
                 Assert.That(process.WaitForExit(120000), "the verb did not finish");
+                Assert.That(process.ExitCode, Is.EqualTo(0), output);
                 return output;
             }
         }

@@ -82,7 +82,7 @@ namespace Melvator.Util
             }
             finally
             {
-                connection.Disconnect();
+                LdapConnectionUtil.Close(connection);
             }
         }
 
