@@ -106,8 +106,7 @@ namespace AuthLiteConfiguration
         private static string connectionFor;
 
         /// <summary>
-        /// One connection, kept for the next look-ups: closing a connection can make its reader
-        /// thread fail on the closed stream (Novell LDAP on Mono), which ends the program.
+        /// One connection, kept for the next look-ups.
         /// </summary>
         private static LdapConnection Connection(string dc, string user, string password)
         {
@@ -126,6 +125,7 @@ namespace AuthLiteConfiguration
             conn.Connect(host, port);
             if (!string.IsNullOrEmpty(user))
                 conn.Bind(user, password);
+            LdapConnectionUtil.Close(connection);
             connection = conn;
             connectionFor = key;
             return conn;
