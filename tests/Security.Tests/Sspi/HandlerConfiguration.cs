@@ -12,7 +12,7 @@ namespace Security.Tests.Sspi
     {
         public static IConfiguration For(string name, string value, string data)
         {
-            RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\Security.Tests\Sspi\" + Guid.NewGuid().ToString("N") + @"\MessageHandlers\" + name);
+            RegistryKey key = Registry.LocalMachine.CreateSubKey(@"Software\Security.Tests\Sspi\" + Guid.NewGuid().ToString("N") + @"\MessageHandlers\" + name);
             key.SetValue(value, data);
             return new RegistryConfiguration(key);
         }
