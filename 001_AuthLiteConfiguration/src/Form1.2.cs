@@ -34,9 +34,11 @@ namespace AuthLiteConfiguration
                 // Called directly because setting Checked to its current value raises no event, so
                 // the group's enabled state would otherwise not match.
                 radiusOn_CheckedChanged(null, null);
+                // While RADIUS is off, its setup is kept in Persist: show that, so Apply keeps it.
+                var radiusKey = radiusOn.Checked ? "Connectors\\Radius" : "Persist\\Connectors\\Radius";
 
-                radiusPort.Text = RegistryUtilities.GetRegistrySettingOrDefault("Connectors\\Radius", "RadiusServerPort", "");
-                radiusSecret.Text = RegistryUtilities.GetRegistrySettingOrDefault("Connectors\\Radius", "RadiusGlobalPresharedKey", "");
+                radiusPort.Text = RegistryUtilities.GetRegistrySettingOrDefault(radiusKey, "RadiusServerPort", "");
+                radiusSecret.Text = RegistryUtilities.GetRegistrySettingOrDefault(radiusKey, "RadiusGlobalPresharedKey", "");
                 // Values without the marker are shown as stored, so older plain-text secrets still
                 // load. On the next save they are encrypted.
                 if (radiusSecret.Text.StartsWith(LOCAL_MACHINE_PROTECTED_MARKER))
@@ -53,15 +55,15 @@ namespace AuthLiteConfiguration
                 {
                     RadiusAuthOneFactor.Checked = true;
                 }
-                else if (RegistryUtilities.GetRegistrySettingOrDefault("Connectors\\Radius\\Authenticators\\MS-CHAPv2", "Enabled", "false") == "true")
+                else if (RegistryUtilities.GetRegistrySettingOrDefault(radiusKey + "\\Authenticators\\MS-CHAPv2", "Enabled", "false") == "true")
                 {
                     RadiusAuthTwoFactor.Checked = true;
                 }
-                else if (RegistryUtilities.GetRegistrySettingOrDefault("Connectors\\Radius\\Authenticators\\RadiusOtp", "Enabled", "false") == "true")
+                else if (RegistryUtilities.GetRegistrySettingOrDefault(radiusKey + "\\Authenticators\\RadiusOtp", "Enabled", "false") == "true")
                 {
                     RadiusAuthPap.Checked = true;
                 }
-                PermitLaxDomainHandling.Checked = RegistryUtilities.GetRegistrySettingOrDefault("Connectors\\Radius\\Authenticators\\RadiusOtp", "PermitLaxDomainHandling", "false") == "true";
+                PermitLaxDomainHandling.Checked = RegistryUtilities.GetRegistrySettingOrDefault(radiusKey + "\\Authenticators\\RadiusOtp", "PermitLaxDomainHandling", "false") == "true";
                 // Filling in the fields raises the change handlers; the Save button is disabled
                 // last so a freshly loaded page shows as unchanged.
                 radiusGo.Enabled = false;
@@ -352,6 +354,8 @@ namespace AuthLiteConfiguration
                 var text = LOCAL_MACHINE_PROTECTED_MARKER + Hex.Encode(ciphertext);
 
                 RegistryUtilities.SetRegistrySetting("DomainControllerPassword", text);
+                // The data store manager reads the DC at its start: make a new one on the values just stored.
+                dm = new DataStoreManager(log);
                 ReloadSettings();
                 PopulateRemoteDataStore();
             }

@@ -172,33 +172,27 @@ namespace AuthLiteConfiguration
         }
 
         /// <summary>
-        /// Loads every page from the settings.
+        /// Loads every page from the settings. A page that fails to load shows its error and the
+        /// others still load, so the window opens and the Remote Data Store page can correct a wrong DC.
         /// </summary>
         private void PopulateAll()
         {
-            PopulateLicense();
-            PopulateRadius();
-            PopulateNPS();
-            PopulateOfflineUsers();
-            PopulateRemoteDataStore();
-            PopulateReplayBehavior();
-            PopulateReplayWindow();
-            PopulateAllowedProvisioners();
-            // The group pairs fill _1ftags, which the process and computer pages list.
-            PopulateAuthLiteGroupPairs();
-            PopulateTwoFactorProcesses();
-            PopulateForceIntegrated();
-            PopulateForced2FC();
-            PopulateLogonRestrictions();
-            PopulatePretend2FC();
-            PopulateLdap();
-            PopulateNameResolution();
-            PopulateSticky2FA();
-            PopulateBootstrap();
-            PopulateOathProvision();
-            PopulateTokenSettings();
-            PopulateEventLog();
-            PopulateLogonUI();
+            // In this order: the group pairs fill _1ftags, which the process and computer pages list.
+            foreach (Action populate in new Action[] { PopulateLicense, PopulateRadius, PopulateNPS, PopulateOfflineUsers,
+                PopulateRemoteDataStore, PopulateReplayBehavior, PopulateReplayWindow, PopulateAllowedProvisioners,
+                PopulateAuthLiteGroupPairs, PopulateTwoFactorProcesses, PopulateForceIntegrated, PopulateForced2FC,
+                PopulateLogonRestrictions, PopulatePretend2FC, PopulateLdap, PopulateNameResolution, PopulateSticky2FA,
+                PopulateBootstrap, PopulateOathProvision, PopulateTokenSettings, PopulateEventLog, PopulateLogonUI })
+            {
+                try
+                {
+                    populate();
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.ToString());
+                }
+            }
         }
 
         /// <summary>

@@ -68,6 +68,7 @@ namespace AuthLiteConfiguration
             licenseEnterLabel.Visible = true;
             licenseKey.Visible = true;
             licenseGo.Visible = true;
+            licenseShow.Visible = false;
             licenseKey.Focus();
         }
 
@@ -91,6 +92,7 @@ namespace AuthLiteConfiguration
                 licenseEnterLabel.Visible = false;
                 licenseKey.Visible = false;
                 licenseGo.Visible = false;
+                licenseShow.Visible = true;
                 ReloadSettings();
                 PopulateLicense();
             }

@@ -83,12 +83,11 @@ namespace AuthLiteConfiguration
                     LdapEntry entry = results.next();
                     Sid = new SecurityIdentifier((byte[])(Array)entry.getAttribute("objectSid").ByteValue, 0);
                     Name = NetbiosName(domainDN) + "\\" + entry.getAttribute("sAMAccountName").StringValue;
+                    // A computer account is a user account too: AD's computer class derives from user.
                     AccountType = AccountType.User;
                     foreach (var c in entry.getAttribute("objectClass").StringValueArray)
                     {
-                        if (c.Equals("computer", StringComparison.OrdinalIgnoreCase))
-                            AccountType = AccountType.Computer;
-                        else if (c.Equals("group", StringComparison.OrdinalIgnoreCase))
+                        if (c.Equals("group", StringComparison.OrdinalIgnoreCase))
                             AccountType = (int.Parse(entry.getAttribute("groupType").StringValue) & 0x4) != 0 ? AccountType.Alias : AccountType.Group;
                     }
                     return true;

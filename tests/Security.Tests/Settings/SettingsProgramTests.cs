@@ -88,10 +88,12 @@ namespace Security.Tests.Settings
         public void ForcedTwoFactorComputersPageAppliesGroupsAndRangesAndLoadsThemBack()
         {
             var group = new IdentityResolver(new NTAccount("EXAMPLE", "AuthLite Users"));
+            var computer = new IdentityResolver(new NTAccount("EXAMPLE", "WS1$"));
             using (var form = new Form1(new string[0]))
             {
                 var all = Get<ComboBox>(form, "TwoFactorComputersGroupSelector").Items[0];
                 ((IList)all.GetType().GetProperty("Symbolics").GetValue(all)).Add(group);
+                ((IList)all.GetType().GetProperty("Symbolics").GetValue(all)).Add(computer);
                 ((IList)all.GetType().GetProperty("Ranges").GetValue(all)).Add(IPAddressRange.Parse("10.1.0.0/16"));
                 Click(form, "Forced2FCGo_Click");
             }
@@ -100,8 +102,32 @@ namespace Security.Tests.Settings
             using (var form = new Form1(new string[0]))
             {
                 var shown = Get<ListBox>(form, "denyAllowOneFactorLogon").Items.Cast<object>().Select(o => o.ToString()).ToList();
-                Assert.That(shown, Is.EquivalentTo(new[] { "EXAMPLE\\AuthLite Users", "10.1.0.0 - 10.1.255.255" }));
+                Assert.That(shown, Is.EquivalentTo(new[] { "EXAMPLE\\AuthLite Users", "EXAMPLE\\WS1$", "10.1.0.0 - 10.1.255.255" }));
             }
+        }
+
+        [Test]
+        public void RadiusPageTurnedOffAndOnAgainKeepsPortAndSecret()
+        {
+            using (var form = new Form1(new string[0]))
+            {
+                Get<CheckBox>(form, "radiusOn").Checked = true;
+                Get<TextBox>(form, "radiusPort").Text = "18127";
+                Get<TextBox>(form, "radiusSecret").Text = "s3cret";
+                Click(form, "radiusGo_Click");
+                Get<CheckBox>(form, "radiusOn").Checked = false;
+                Click(form, "radiusGo_Click");
+            }
+            using (var form = new Form1(new string[0]))
+            {
+                Assert.That(Get<TextBox>(form, "radiusPort").Text, Is.EqualTo("18127"));
+                Get<CheckBox>(form, "radiusOn").Checked = true;
+                Click(form, "radiusGo_Click");
+            }
+            Assert.That(RegistryUtilities.GetRegistrySetting("Connectors\\Radius", "RadiusServerPort", ""), Is.EqualTo("18127"));
+            Assert.That(ProtectedConfiguration.Unprotect(RegistryUtilities.GetRegistrySetting("Connectors\\Radius", "RadiusGlobalPresharedKey", "")), Is.EqualTo("s3cret"));
+            Registry.LocalMachine.DeleteSubKeyTree(RegistryUtilities.SETTINGS_PATH + "\\Connectors", false);
+            Registry.LocalMachine.DeleteSubKeyTree(RegistryUtilities.SETTINGS_PATH + "\\Persist", false);
         }
 
         [Test]
