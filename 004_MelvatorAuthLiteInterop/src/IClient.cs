@@ -57,7 +57,7 @@ namespace Melvator.AuthLite.Interop {
         /// and can change it.
         /// </summary>
         [MethodImpl(MethodImplOptions.InternalCall)]
-        void GetCredential([In, MarshalAs(UnmanagedType.Interface)] lsaHandle lsaHandle, [In, MarshalAs(UnmanagedType.LPArray)] byte[] luid, [In] short luid_length, [In, MarshalAs(UnmanagedType.BStr)] string name, out uint GetCredentialStatus, out uint ErrorStatus, [MarshalAs(UnmanagedType.BStr)] out string ErrorMessage, [In, Out, MarshalAs(UnmanagedType.LPArray, SizeParamIndex=9)] byte[] value, [In] ref short ValueBufferLength, out uint Status);
+        void GetCredential([In, MarshalAs(UnmanagedType.Interface)] lsaHandle lsaHandle, [In, MarshalAs(UnmanagedType.LPArray)] byte[] luid, [In] short luid_length, [In, MarshalAs(UnmanagedType.BStr)] string name, out uint GetCredentialStatus, out uint ErrorStatus, [MarshalAs(UnmanagedType.BStr)] out string ErrorMessage, [In, Out, MarshalAs(UnmanagedType.LPArray, SizeParamIndex=8)] byte[] value, [In] ref short ValueBufferLength, out uint Status);
         
         [MethodImpl(MethodImplOptions.InternalCall)]
         void GetPartitionSetting([In, MarshalAs(UnmanagedType.Interface)] lsaHandle lsaHandle, [In, MarshalAs(UnmanagedType.BStr)] string name, out uint GetPartitionSettingStatus, out uint ErrorStatus, [MarshalAs(UnmanagedType.BStr)] out string ErrorMessage, [MarshalAs(UnmanagedType.BStr)] out string value, out uint Status);
@@ -78,7 +78,7 @@ namespace Melvator.AuthLite.Interop {
         void ComputeNTOWFv2([In, MarshalAs(UnmanagedType.Interface)] lsaHandle lsaHandle, [In, MarshalAs(UnmanagedType.BStr)] string realDomain, [In, MarshalAs(UnmanagedType.BStr)] string realUsername, [In, MarshalAs(UnmanagedType.BStr)] string clientDomain, [In, MarshalAs(UnmanagedType.BStr)] string clientUsername, [In, Out, MarshalAs(UnmanagedType.LPArray, SizeConst=16)] byte[] nTOWFv2, [In, Out] ref uint nTOWFv2Size, out uint Status);
         
         [MethodImpl(MethodImplOptions.InternalCall)]
-        void GetPolicyString([In, MarshalAs(UnmanagedType.Interface)] lsaHandle lsaHandle, [In, MarshalAs(UnmanagedType.BStr)] string valueName, [In, MarshalAs(UnmanagedType.BStr)] string valueDefault, [In] ushort checkPartition, [Out, MarshalAs(UnmanagedType.BStr)] string valueOut, out uint Status);
+        void GetPolicyString([In, MarshalAs(UnmanagedType.Interface)] lsaHandle lsaHandle, [In, MarshalAs(UnmanagedType.BStr)] string valueName, [In, MarshalAs(UnmanagedType.BStr)] string valueDefault, [In] ushort checkPartition, [MarshalAs(UnmanagedType.BStr)] out string valueOut, out uint Status);
         
         /// <summary>
         /// A bool in a COM interface method marshals as VARIANT_BOOL by default, two bytes with
@@ -118,7 +118,7 @@ namespace Melvator.AuthLite.Interop {
         /// array length.
         /// </summary>
         [MethodImpl(MethodImplOptions.InternalCall)]
-        void PasswordManagement2([In, MarshalAs(UnmanagedType.Interface)] lsaHandle lsaHandle, [In] ushort operation, [In, MarshalAs(UnmanagedType.BStr)] string otp_entry, [In, MarshalAs(UnmanagedType.BStr)] string domain, [In, MarshalAs(UnmanagedType.BStr)] string username, [In, MarshalAs(UnmanagedType.BStr)] string plain_password, [In, MarshalAs(UnmanagedType.BStr)] string new_plain_password, [In, MarshalAs(UnmanagedType.LPArray)] byte[] RemoteKeyPublicID, [In] ushort RemoteKeyPublicIDSize, [In, MarshalAs(UnmanagedType.LPArray)] byte[] RemoteKeyAES, [In] ushort RemoteKeyAESSize, [In, MarshalAs(UnmanagedType.LPArray)] byte[] RemoteKeyPrivateID, [In] ushort RemoteKeyPrivateIDSize, out uint ProvisionStatus, out uint ValidationStatus, out uint PasswordStatus, out uint ProgramStatus, out uint ErrorStatus, [MarshalAs(UnmanagedType.BStr)] out string ErrorMessage, [MarshalAs(UnmanagedType.BStr)] out string Password, [Out, MarshalAs(UnmanagedType.LPArray, SizeParamIndex=22)] byte[] RemoteKeyPrivateIDOut, [In, Out] ref ushort RemoteKeyPrivateIDOutSize, out uint Status);
+        void PasswordManagement2([In, MarshalAs(UnmanagedType.Interface)] lsaHandle lsaHandle, [In] ushort operation, [In, MarshalAs(UnmanagedType.BStr)] string otp_entry, [In, MarshalAs(UnmanagedType.BStr)] string domain, [In, MarshalAs(UnmanagedType.BStr)] string username, [In, MarshalAs(UnmanagedType.BStr)] string plain_password, [In, MarshalAs(UnmanagedType.BStr)] string new_plain_password, [In, MarshalAs(UnmanagedType.LPArray)] byte[] RemoteKeyPublicID, [In] ushort RemoteKeyPublicIDSize, [In, MarshalAs(UnmanagedType.LPArray)] byte[] RemoteKeyAES, [In] ushort RemoteKeyAESSize, [In, MarshalAs(UnmanagedType.LPArray)] byte[] RemoteKeyPrivateID, [In] ushort RemoteKeyPrivateIDSize, out uint ProvisionStatus, out uint ValidationStatus, out uint PasswordStatus, out uint ProgramStatus, out uint ErrorStatus, [MarshalAs(UnmanagedType.BStr)] out string ErrorMessage, [MarshalAs(UnmanagedType.BStr)] out string Password, [Out, MarshalAs(UnmanagedType.LPArray, SizeParamIndex=21)] byte[] RemoteKeyPrivateIDOut, [In, Out] ref ushort RemoteKeyPrivateIDOutSize, out uint Status);
         
         /// <summary>
         /// SetupCR sits before the status outputs, so every later parameter is one index higher
