@@ -21,6 +21,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory.Configuration {
 
         private string dcName;
 		private string writeableDCName;
+		private bool writeableDCNameSet;
 		private string username;
 		private string password;
 		private string partition;
@@ -71,6 +72,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory.Configuration {
 
 			set {
 				this.writeableDCName = value;
+				this.writeableDCNameSet = !string.IsNullOrEmpty(value);
 			}
 		}
 
@@ -177,7 +179,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory.Configuration {
 				// "LDAP://rootDSE" but then we could never actually get the value.
 				dcName = Dns.GetHostName();
 				log.DebugFormat("DC name defaulted to: {0}", this.dcName);
-			} else {
+			} else if (!writeableDCNameSet) {
 				log.DebugFormat("DC is specified in the configuration; setting writeable DC to same");
 				writeableDCName = dcName;
 			}

@@ -154,6 +154,27 @@ namespace Security.Tests.DirectoryStore
         }
 
         [Test]
+        public void WritesGoToTheNamedWriteableControllerAfterTheAccountIsSet()
+        {
+            // reads from a controller that doesn't answer, writes to the stand-in directory
+            ActiveDirectoryDataStore split = SlapdServer.NewStore();
+            try
+            {
+                split.Config.DomainControllerName = "127.0.0.1:1";
+                split.Config.WriteableDomainControllerName = "127.0.0.1:" + SlapdServer.Port;
+                split.Config.DomainControllerPassword = SlapdServer.Password;
+
+                split.CreateSetting(new AuthLiteSetting("WrittenOnTheWriteableController", "1"));
+                Assert.That(store.RetrieveSetting("WrittenOnTheWriteableController").Value, Is.EqualTo("1"));
+                store.RemoveSetting("WrittenOnTheWriteableController");
+            }
+            finally
+            {
+                split.Dispose();
+            }
+        }
+
+        [Test]
         public void HashesAreKeptPerDomain()
         {
             store.CreateHash(new AuthLiteHash { Username = "alice", Domain = "EXAMPLE", PasswordHash = "aa11" });
