@@ -157,7 +157,10 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory.Configuration {
                 if((domainInfo.Flags & DSROLE_PRIMARY_DS_READONLY) == DSROLE_PRIMARY_DS_READONLY) {
 
                     log.DebugFormat("Machine role reports DSROLE_PRIMARY_DS_READONLY {0}", domainInfo.Flags);
-                    this.writeableDCName = System.DirectoryServices.ActiveDirectory.Domain.GetComputerDomain().FindDomainController(LocatorOptions.WriteableRequired).Name;
+                    using (System.DirectoryServices.ActiveDirectory.Domain domain = System.DirectoryServices.ActiveDirectory.Domain.GetComputerDomain())
+                    using (DomainController writeableDC = domain.FindDomainController(LocatorOptions.WriteableRequired)) {
+                        this.writeableDCName = writeableDC.Name;
+                    }
                     log.DebugFormat("Writeable DC name defaulted to: {0}", this.writeableDCName);
 
                 } else {
