@@ -250,12 +250,13 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory.Install
                                 }
                                 catch (DirectoryServicesCOMException ex)
                                 {
-                                    // Any other COM error code is swallowed with no log entry, and
-                                    // the step carries on.
+                                    // Any other COM error code fails the step.
                                     if (ex.ErrorCode == HRESULT_DS_NO_SUCH_OBJECT)
                                     {
                                         Context.LogMessage("Warning, AuthLiteKeys container does not exist (partition not fully replicated yet?)");
                                     }
+                                    else
+                                        throw;
                                 }
 
                                 try
@@ -275,6 +276,8 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory.Install
                                     {
                                         Context.LogMessage("Warning, AuthLiteHashes container does not exist (partition not fully replicated yet?)");
                                     }
+                                    else
+                                        throw;
                                 }                                
 
                                 // Add back listing permission for authenticated users, they fall off
@@ -373,6 +376,8 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory.Install
                                    {
                                        Context.LogMessage("Warning, AuthLiteHashes container does not exist (partition not fully replicated yet?)");
                                    }
+                                   else
+                                       throw;
                                }
                                catch (Win32Exception ex)
                                {
@@ -452,7 +457,8 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory.Install
             {
                 foreach (DirectoryEntry child in e.Children)
                 {
-                    RemoveAccess(child,sidlist, recursive);
+                    using (child)
+                        RemoveAccess(child,sidlist, recursive);
                 }
             }
         }
