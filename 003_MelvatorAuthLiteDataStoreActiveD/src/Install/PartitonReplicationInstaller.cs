@@ -84,9 +84,9 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory.Install
                     DirectoryEntry partitionsContainer = configContainer.Children.Find("CN=Partitions");
                     foreach (DirectoryEntry partition in partitionsContainer.Children)
                     {
-                        // Matched by exact, case-sensitive string, so the partition DN must be
-                        // given with the same spelling and case as nCName.
-                        if (partition.Properties["nCName"].Value.ToString() == pName)
+                        // Matched ignoring case, as directory names are, so the partition DN must
+                        // be given with the same spelling as nCName.
+                        if (string.Equals(partition.Properties["nCName"].Value.ToString(), pName, StringComparison.OrdinalIgnoreCase))
                         {
                             if (isRODC)
                             {
