@@ -119,6 +119,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
         {
             log.Debug("Disposing long-lived DirectoryEntry.");
             DisposeUtil.SafeDispose(partitionRoot);
+            DisposeUtil.SafeDispose(partitionRootWriteable);
         }
 
         /// <summary>
@@ -973,7 +974,11 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
                 {
                     foreach (SearchResult searchResult in searchResults)
                     {
-                        searchResult.GetDirectoryEntry().DeleteTree();
+                        // An entry of its own: on Mono the result's entry holds the searcher's connection.
+                        using (DirectoryEntry hashEntry = GetAuthLiteDirectoryEntry(searchResult.Path))
+                        {
+                            hashEntry.DeleteTree();
+                        }
                     }
                 }
             }
@@ -1190,6 +1195,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
         {
             log.InfoFormat("AddUserToBootstrap {0}\\{1}", domain, username);
             string sid = "";
+            System.DirectoryServices.DirectoryEntry bootstrapGroup = null;
             try
             {
                 AuthLiteSetting bootstrapSetting = RetrieveSetting("BootstrapGroup");
@@ -1204,7 +1210,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
                 log.DebugFormat("bootstrap group sid: {0}", sid);
 
                 //Create directory entry for bootstrap group, bind via SID
-                System.DirectoryServices.DirectoryEntry bootstrapGroup = new System.DirectoryServices.DirectoryEntry(
+                bootstrapGroup = new System.DirectoryServices.DirectoryEntry(
                         string.Format("LDAP://{0}/<SID={1}>", Config.WriteableDomainControllerName, sid));
 
                 log.Debug("bound to bootstrap group DirectoryEntry");
@@ -1239,8 +1245,6 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
                 }
 
                 log.Debug("Committed changes");
-
-                bootstrapGroup.Close();
             }
             catch (ArgumentNullException)
             {
@@ -1250,6 +1254,14 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
             catch (Exception e)
             {
                 log.ErrorFormat("Could not add {0}\\{1} to bootstrap group with sid {2}: {3}", domain, username, sid, e.ToString());
+            }
+            finally
+            {
+                if (bootstrapGroup != null)
+                {
+                    LdapConnectionUtil.Close(bootstrapGroup);
+                    bootstrapGroup.Close();
+                }
             }
         }
 
