@@ -21,6 +21,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory.Configuration {
 
         private string dcName;
 		private string writeableDCName;
+		private bool writeableDCNameSet;
 		private string username;
 		private string password;
 		private string partition;
@@ -71,6 +72,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory.Configuration {
 
 			set {
 				this.writeableDCName = value;
+				this.writeableDCNameSet = !string.IsNullOrEmpty(value);
 			}
 		}
 
@@ -155,7 +157,10 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory.Configuration {
                 if((domainInfo.Flags & DSROLE_PRIMARY_DS_READONLY) == DSROLE_PRIMARY_DS_READONLY) {
 
                     log.DebugFormat("Machine role reports DSROLE_PRIMARY_DS_READONLY {0}", domainInfo.Flags);
-                    this.writeableDCName = System.DirectoryServices.ActiveDirectory.Domain.GetComputerDomain().FindDomainController(LocatorOptions.WriteableRequired).Name;
+                    using (System.DirectoryServices.ActiveDirectory.Domain domain = System.DirectoryServices.ActiveDirectory.Domain.GetComputerDomain())
+                    using (DomainController writeableDC = domain.FindDomainController(LocatorOptions.WriteableRequired)) {
+                        this.writeableDCName = writeableDC.Name;
+                    }
                     log.DebugFormat("Writeable DC name defaulted to: {0}", this.writeableDCName);
 
                 } else {
@@ -177,7 +182,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory.Configuration {
 				// "LDAP://rootDSE" but then we could never actually get the value.
 				dcName = Dns.GetHostName();
 				log.DebugFormat("DC name defaulted to: {0}", this.dcName);
-			} else {
+			} else if (!writeableDCNameSet) {
 				log.DebugFormat("DC is specified in the configuration; setting writeable DC to same");
 				writeableDCName = dcName;
 			}
