@@ -1051,36 +1051,41 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 				{
 					log.DebugFormat("Matches");
 					userData = ald;
-					// This reuse check runs only once the code has matched, and it is keyed by the
-					// lowercased username, so all tokens enrolled for one username share a single
-					// recent-code record.
-					if (CheckForRepeatedOath(this.otpLookupID, parsed.otp_string_short, testDrift, intervalToUse))
+					// The check and the record of the code are one section under the lock of the
+					// shared recent-code records, so two requests with one code can't both pass.
+					lock (recentOaths)
 					{
-						log.DebugFormat("Repeated OATH for this username, reject as replay");
-						throw new ReplayException();
-					}
-
-
-					log.DebugFormat("Found matching OATH token {0} for {1}, window {2} dev {3}",
-						ald.PublicId, parsed.otp_string, windowToUse, testDrift);
-					// The drift is stored only when drift tracking is on. With OathTrackDrift false,
-					// userDataUpdated stays false and StoreUserData skips the write.
-					if (trackDrift)
-					{
-						userData.OathDrift = testDrift;
-						userDataUpdated = true;
-					}
-
-					if (strategy == AuthLiteValidationStrategy.STRICT)
-					{
-						if (this.SourcePermitsReplays())
+						// This reuse check runs only once the code has matched, and it is keyed by the
+						// lowercased username, so all tokens enrolled for one username share a single
+						// recent-code record.
+						if (CheckForRepeatedOath(this.otpLookupID, parsed.otp_string_short, testDrift, intervalToUse))
 						{
-							this.OpenReplayWindows(DateTime.Now);
+							log.DebugFormat("Repeated OATH for this username, reject as replay");
+							throw new ReplayException();
 						}
-					}
 
-					RecordRecentOath(this.otpLookupID, this.parsed.otp_string_short, testDrift, intervalToUse, windowToUse);
-					return;
+
+						log.DebugFormat("Found matching OATH token {0} for {1}, window {2} dev {3}",
+							ald.PublicId, parsed.otp_string, windowToUse, testDrift);
+						// The drift is stored only when drift tracking is on. With OathTrackDrift false,
+						// userDataUpdated stays false and StoreUserData skips the write.
+						if (trackDrift)
+						{
+							userData.OathDrift = testDrift;
+							userDataUpdated = true;
+						}
+
+						if (strategy == AuthLiteValidationStrategy.STRICT)
+						{
+							if (this.SourcePermitsReplays())
+							{
+								this.OpenReplayWindows(DateTime.Now);
+							}
+						}
+
+						RecordRecentOath(this.otpLookupID, this.parsed.otp_string_short, testDrift, intervalToUse, windowToUse);
+						return;
+					}
 				}
 				else
 				{

@@ -189,8 +189,12 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 						// For example, 5 windows with 3 still active gives 2 truncated.
 						truncatedReplayWindows = replayWindowCount - activeReplayWindows;
 
-						// Swap new collection in for the live one.
-						replayWindows = newReplayWindows;
+						// Copy the new collection into the live one, which every handler holds.
+						replayWindows.Clear();
+						foreach ( KeyValuePair<string, IList<ReplayWindow>> kvp in newReplayWindows )
+						{
+							replayWindows.Add( kvp.Key, kvp.Value );
+						}
 
 						{
 							uint oathCount = 0, activeOaths = 0;
@@ -206,8 +210,12 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 							}
 							truncatedOaths = oathCount - activeOaths;
 
-							// Swap new collection in for the live one.
-							recentOaths = newRecentOaths;
+							// Copy the new collection into the live one, which every handler holds.
+							recentOaths.Clear();
+							foreach ( KeyValuePair<string, RecentOath> kvp in newRecentOaths )
+							{
+								recentOaths.Add( kvp.Key, kvp.Value );
+							}
 						}
 					}
 					finally

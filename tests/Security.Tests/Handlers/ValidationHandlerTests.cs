@@ -1,4 +1,8 @@
+using System;
 using System.Collections.Generic;
+using System.Threading;
+using Melvator.AuthLite.AccessControl;
+using Melvator.AuthLite.Auth;
 using Melvator.AuthLite.DataStore;
 using Melvator.AuthLite.Protocol;
 using Melvator.AuthLite.Service.MessageHandlers;
@@ -126,6 +130,67 @@ namespace Security.Tests.Handlers
 			Assert.AreEqual(AuthLiteValidationStatus.REPLAY_DETECTED, Validate("bob" + code).Status);
 			string wrong = ((int.Parse(code) + 1) % 1000000).ToString("D6");
 			Assert.AreEqual(AuthLiteValidationStatus.INVALID_OTP, Validate("bob" + wrong).Status);
+		}
+
+		/// <summary>
+		/// The access check of a replay window setting waits (up to a second) for a second request
+		/// to reach it too, as a slow directory lets two requests of one code overlap.
+		/// </summary>
+		private class OverlappingContext : HandlerContext, ISecurity
+		{
+			private readonly Barrier barrier = new Barrier(2);
+
+			public new AccessCheckStatus CheckAccessGranted(string setting, string username, string domain, string defaultSddl)
+			{
+				if (setting == "ReplayPermission_0")
+					barrier.SignalAndWait(1000);
+				return base.CheckAccessGranted(setting, username, domain, defaultSddl);
+			}
+		}
+
+		[Test]
+		public void TotpCodeSentTwiceAtOnceValidatesOnce()
+		{
+			context.Dispose();
+			context = new OverlappingContext();
+			context.Values["OathOTPLength"] = "6";
+			context.Values["ReplayName_0"] = "wifi";
+			context.Values["ReplayMS_0"] = "60000";
+			context.Values["ReplayPermission_0"] = "D:AI";
+			EnrollOath("oath1", "bob", HandlerContext.DOMAIN);
+			string code = HandlerContext.MakeTotp(SECRET, 0);
+
+			AuthLiteValidationStatus[] statuses = new AuthLiteValidationStatus[2];
+			Thread[] requests = new Thread[2];
+			for (int i = 0; i < requests.Length; i++)
+			{
+				int n = i;
+				requests[n] = new Thread(() => statuses[n] = Validate("bob" + code, AuthLiteValidationStrategy.STRICT, "alice").Status);
+				requests[n].Start();
+			}
+			foreach (Thread request in requests)
+				request.Join();
+
+			CollectionAssert.AreEquivalent(new[] { AuthLiteValidationStatus.OK, AuthLiteValidationStatus.REPLAY_DETECTED }, statuses);
+		}
+
+		[Test]
+		public void HandlerMadeBeforeACleanupSeesCodesRecordedAfterIt()
+		{
+			context.Values["OathOTPLength"] = "6";
+			EnrollOath("oath1", "bob", HandlerContext.DOMAIN);
+			factory.CleanupThreadPollingInterval = TimeSpan.FromMilliseconds(10);
+			string code = HandlerContext.MakeTotp(SECRET, 0);
+
+			using (IMessageHandler earlier = factory.CreateNewMessageHandler(context))
+			{
+				Thread.Sleep(300);
+				Assert.AreEqual(AuthLiteValidationStatus.OK, Validate("bob" + code).Status);
+				Assert.AreEqual(AuthLiteValidationStatus.REPLAY_DETECTED, earlier.HandleMessage(new AuthLiteMessage
+				{
+					ValidationRequestMessage = new AuthLiteValidationRequest { OtpString = "bob" + code }
+				}, context).ValidationResponseMessage.Status);
+			}
 		}
 
 		[Test]
