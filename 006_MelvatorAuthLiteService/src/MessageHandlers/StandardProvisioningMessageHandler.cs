@@ -211,7 +211,6 @@ namespace Melvator.AuthLite.Service.MessageHandlers
                 
                 userData.Domain = request.Domain;
                 userData.Username = request.Username;
-                StoreUserData(AuthLiteKey.Fields.Domain | AuthLiteKey.Fields.Username);
                 
                 //
                 // Setup response for store as hash
@@ -277,6 +276,9 @@ namespace Melvator.AuthLite.Service.MessageHandlers
                         throw new System.ArgumentException("This operation requires an OTP and plain password hash");
                     }
                 }
+
+                // Stored once the V2 hash and OTP have passed, so a failed request leaves the key free.
+                StoreUserData(AuthLiteKey.Fields.Domain | AuthLiteKey.Fields.Username);
                 
                 if (response.Status == AuthLiteProvisionStatus.Success)
                 {
@@ -684,8 +686,15 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 			        string hashedPassword = Hex.Encode(request.PasswordHash);
 				
 				    AuthLiteHash hashData = Context.DataStore.RetrieveHash(userData.Username, userData.Domain);
-				    hashData.PasswordHash = hashedPassword;
-    				Context.DataStore.StoreHash(hashData);
+				    if (null == hashData)
+				    {
+					    Context.DataStore.CreateHash(new AuthLiteHash { Username = userData.Username, Domain = userData.Domain, PasswordHash = hashedPassword });
+				    }
+				    else
+				    {
+					    hashData.PasswordHash = hashedPassword;
+					    Context.DataStore.StoreHash(hashData);
+				    }
 	   				AuditLog.Success(Context, AUDIT_SUBSYSTEM, request.Username, request.Domain,
 						"Updated password hash record.");
 			    }

@@ -95,6 +95,39 @@ namespace Security.Tests.Handlers
 		}
 
 		[Test]
+		public void PasswordHashUpdateStoresTheFirstHashOfAUser()
+		{
+			using (HandlerContext context = new HandlerContext())
+			{
+				context.Provision(PUBLIC_ID, AES_KEY, "alice");
+				byte[] hash = Hex.Decode("a4f49c406510bdcab6824ee7c30fd852");
+				Assert.AreEqual(AuthLiteProvisionStatus.Success, Provision(context, new AuthLiteProvisionRequest
+				{
+					PublicId = PUBLIC_ID, Otp = ModHex.Decode(HandlerContext.MakeOtp(PUBLIC_ID, AES_KEY, UID, 1, 0)), PasswordHash = hash, Username = "alice", Domain = HandlerContext.DOMAIN
+				}));
+				Assert.AreEqual(Hex.Encode(hash), context.Store.RetrieveHash("alice", HandlerContext.DOMAIN).PasswordHash);
+			}
+		}
+
+		[Test]
+		public void AssociationWithoutItsOtpLeavesTheKeyFree()
+		{
+			using (HandlerContext context = new HandlerContext())
+			{
+				// A key without an owner, as the key manager imports one.
+				Assert.AreEqual(AuthLiteProvisionStatus.Success, Provision(context, new AuthLiteProvisionRequest { PublicId = PUBLIC_ID, AesKey = AES_KEY }));
+				AuthLiteProvisionRequest associate = new AuthLiteProvisionRequest
+				{
+					SubType = AuthLiteProvisionSubType.AssociateExistingKeyV2, PublicId = PUBLIC_ID, PasswordHash = new byte[16], Username = "alice", Domain = HandlerContext.DOMAIN
+				};
+
+				Assert.Throws<System.ArgumentException>(() => Provision(context, associate));
+				associate.Otp = ModHex.Decode(HandlerContext.MakeOtp(PUBLIC_ID, AES_KEY, UID, 1, 0));
+				Assert.AreEqual(AuthLiteProvisionStatus.Success, Provision(context, associate));
+			}
+		}
+
+		[Test]
 		public void NewOathTokenKeepsItsSecretAndValidatesItsCodes()
 		{
 			using (HandlerContext context = new HandlerContext())
