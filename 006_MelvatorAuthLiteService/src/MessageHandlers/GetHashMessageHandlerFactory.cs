@@ -59,14 +59,14 @@ namespace Melvator.AuthLite.Service.MessageHandlers
             // Hash stays an empty array on every failure path and is never null.
             var hash = new byte[0];
 			
-			// A missing record and an empty hash get separate statuses, HASH_NOT_FOUND and
-			// INVALID_USERNAME_DOMAIN. Only failures are written to the audit log.
+			// A missing record and an empty hash get separate statuses, INVALID_USERNAME_DOMAIN and
+			// HASH_NOT_FOUND. Only failures are written to the audit log.
 			if (hashObj == null)
 				{
 				log.Debug("Password hash not found in data store.");
                 AuditLog.Failure(Context, AUDIT_SUBSYSTEM, request.Username, request.Domain, "Record not found for user.");
 
-                status = AuthLiteGetHashStatus.HASH_NOT_FOUND;
+                status = AuthLiteGetHashStatus.INVALID_USERNAME_DOMAIN;
 				}
 			else
 				{
@@ -77,7 +77,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 					log.DebugFormat("Password hash from data store was empty.  Returning Failure.");
                     AuditLog.Failure(Context, AUDIT_SUBSYSTEM, request.Username, request.Domain, "No hash in record for user.");
 					
-					status = AuthLiteGetHashStatus.INVALID_USERNAME_DOMAIN;
+					status = AuthLiteGetHashStatus.HASH_NOT_FOUND;
 					}
 				else
 					{

@@ -44,7 +44,10 @@ namespace Security.Tests.Sspi
             Assert.AreEqual(AuthLiteGetHashStatus.SUCCESS, found.Status);
             Assert.AreEqual(Hex.Decode("a4f49c406510bdcab6824ee7c30fd852"), found.Hash);
 
-            Assert.AreEqual(AuthLiteGetHashStatus.HASH_NOT_FOUND, GetHash("bob").Status);
+            Assert.AreEqual(AuthLiteGetHashStatus.INVALID_USERNAME_DOMAIN, GetHash("bob").Status);
+
+            context.DataStore.CreateHash(new AuthLiteHash() { Username = "carol", Domain = HandlerContext.DOMAIN, PasswordHash = "" });
+            Assert.AreEqual(AuthLiteGetHashStatus.HASH_NOT_FOUND, GetHash("carol").Status);
         }
 
         [Test]
