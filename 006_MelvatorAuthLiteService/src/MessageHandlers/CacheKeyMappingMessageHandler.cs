@@ -90,8 +90,10 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 			log.DebugFormat("Splitting OTP string.");
 
 			int publicIdLength = int.Parse(Context.Settings.GetString("PublicIDLength", 32.ToString()));
-			// The Substring throws if the OTP is shorter than the public ID length, for example a
-			// 20-character OTP with the default 32.
+			// An OTP shorter than the public ID length, for example a 20-character OTP with the
+			// default 32, is an invalid OTP.
+			if (otp.Length < publicIdLength)
+				throw new YubiDecodeException("OTP shorter than the public ID length.");
 			publicIdBytes = ModHex.Decode(otp.Substring(0, publicIdLength), ModHex.Classify(otp) == ModHexClass.Yubikey);
 		}
 

@@ -32,5 +32,17 @@ namespace Melvator.AuthLite.Service.MessageHandlers.Tests
                 Assert.AreEqual(AuthLiteLookupStatus.FAIL_NO_KEY, LookupHandlerTests.Lookup(context, otp, AuthLiteLookupScope.REGISTRY).Status);
             }
         }
+
+        [Test]
+        public void OtpShorterThanThePublicIdIsRefusedWithoutAnError()
+        {
+            using (HandlerContext context = new HandlerContext())
+            {
+                Assert.DoesNotThrow(() => context.Send(new CacheKeyMappingMessageHandlerFactory(), new AuthLiteMessage
+                {
+                    CacheKeyMappingRequestMessage = new AuthLiteCacheKeyMappingRequest { OtpString = "cccccccccccc", Domain = HandlerContext.DOMAIN, Username = "carol" }
+                }));
+            }
+        }
     }
 }
