@@ -34,15 +34,20 @@ namespace Security.Tests.Sspi
             context.Dispose();
         }
 
-        AuthLiteNpsRadiusMessage AccessRequest(string userName, string password)
+        static AuthLiteMessage Request(string userName, string password)
         {
             var request = new AuthLiteNpsRadiusMessage() { ExtensionPoint = NpsRadiusExtensionPoint.Authentication, MessageType = NpsRadiusCode.AccessRequest };
             request.RequestRadiusAttributes.SetValue(NpsRadiusAttributeType.UserName, userName);
             request.RequestRadiusAttributes.SetValue(NpsRadiusAttributeType.UserPassword, password);
+            return new AuthLiteMessage() { NpsRadiusMessage = request };
+        }
+
+        AuthLiteNpsRadiusMessage AccessRequest(string userName, string password)
+        {
             using (var factory = new NpsRadiusMessageHandlerFactory())
             {
                 factory.Configure(HandlerConfiguration.For("NpsRadius", "PapMode", "OneFactor"));
-                return context.Send(factory, new AuthLiteMessage() { NpsRadiusMessage = request }).NpsRadiusMessage;
+                return context.Send(factory, Request(userName, password)).NpsRadiusMessage;
             }
         }
 
@@ -55,6 +60,24 @@ namespace Security.Tests.Sspi
 
             var rejected = AccessRequest(HandlerContext.DOMAIN + "\\alice", HandlerContext.MakeOtp(BOB_ID, AES_KEY, UID, 1, 0));
             Assert.AreEqual(NpsRadiusCode.AccessReject, rejected.MessageType);
+        }
+
+        [Test]
+        public void OneHandlerNamesNoEarlierUserInALaterAnswer()
+        {
+            using (var factory = new NpsRadiusMessageHandlerFactory())
+            {
+                factory.Configure(HandlerConfiguration.For("NpsRadius", "PapMode", "OneFactor"));
+                using (var handler = factory.CreateNewMessageHandler(context))
+                {
+                    var accepted = handler.HandleMessage(Request(HandlerContext.DOMAIN + "\\alice", HandlerContext.MakeOtp(ALICE_ID, AES_KEY, UID, 1, 0)), context).NpsRadiusMessage;
+                    Assert.AreEqual(NpsRadiusCode.AccessAccept, accepted.MessageType);
+
+                    var later = handler.HandleMessage(Request(HandlerContext.DOMAIN + "\\carol", "password"), context).NpsRadiusMessage;
+                    Assert.AreEqual(NpsRadiusCode.Unknown, later.MessageType);
+                    Assert.IsNull(later.Response.Find(NpsRadiusAttributeType.UserName));
+                }
+            }
         }
 
         [Test]

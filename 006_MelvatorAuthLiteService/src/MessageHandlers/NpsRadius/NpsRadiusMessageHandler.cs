@@ -126,6 +126,8 @@ namespace Melvator.AuthLite.Service.MessageHandlers.NpsRadius
 			// The request and response are kept in fields so the helper methods can read and
 			// change them, so one instance must handle only one message at a time.
 			this.request = request;
+			// The user found for an earlier message must not name this one.
+			realUsername = realDomain = null;
 			response = new AuthLiteNpsRadiusMessage(request);
 			response.ExtensionPoint = request.ExtensionPoint;
 			// Unknown is the starting answer, so any path that sets nothing leaves the decision to
