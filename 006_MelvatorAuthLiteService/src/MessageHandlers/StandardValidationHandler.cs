@@ -745,9 +745,8 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 			this.replayWindowsLock.AcquireWriterLock(-1);
 			try
 			{
-				// The timestamp is pushed ahead by the window in minutes, so the stored record
-				// sits ahead of any check made on the next request. Example: window 4 stores now
-				// plus 4 minutes.
+				// The window in minutes sets when the record expires; its ideal time is now plus the
+				// matched offset (RecentOath). Example: window 4 keeps the record for 4 minutes.
 				recentOaths[username] = new RecentOath(username, otp, offset, interval, DateTime.Now + new TimeSpan(0, window, 0));
 			}
 			finally
