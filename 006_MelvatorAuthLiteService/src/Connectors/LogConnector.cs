@@ -140,13 +140,18 @@ namespace Melvator.AuthLite.Service.Connectors {
 					// Each connection is read on a pool thread so the accept loop is not blocked
 					// by a slow sender; the context is disposed there.
 					ThreadPool.QueueUserWorkItem(new WaitCallback(HandleConnection), context);
+				} catch (Exception ex) {
+					log.Error("Caught exception while accepting a connection.", ex);
 				} finally {
 					LogContext.ExitConnection();
 
 					// The next accept is queued in the finally block so that a failed EndAccept
-					// for one client does not stop the server taking further connections.
-					if (isRunning) {
-						listenSocket.BeginAccept(new AsyncCallback(AsyncAccept), null);
+					// for one client does not stop the server taking further connections; under
+					// the lock, so that Stop cannot close the socket in between.
+					lock(syncRoot) {
+						if (isRunning) {
+							listenSocket.BeginAccept(new AsyncCallback(AsyncAccept), null);
+						}
 					}
 				}
 			}

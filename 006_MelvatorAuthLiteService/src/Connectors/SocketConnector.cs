@@ -175,14 +175,21 @@ namespace Melvator.AuthLite.Service.Connectors
 					log.InfoFormat("Accepted connection from {0}", clientSocket.RemoteEndPoint);
 					ThreadPool.QueueUserWorkItem(new WaitCallback(HandleConnection), clientConnection);
 				}
+				catch (Exception ex)
+				{
+					log.Error("Caught exception while accepting a connection.", ex);
+				}
 				finally
 				{
 					LogContext.ExitConnection();
 					
 					// Accepting is started again after each connection, including when handing it
-					// off fails.
-					if (isRunning)
-						listenSocket.BeginAccept(new AsyncCallback(AsyncAccept), null);
+					// off fails; under the lock, so that Stop cannot close the socket in between.
+					lock (syncRoot)
+					{
+						if (isRunning)
+							listenSocket.BeginAccept(new AsyncCallback(AsyncAccept), null);
+					}
 				}
 			}
 		}
