@@ -68,10 +68,10 @@ namespace Security.Tests.Radius
 		}
 
 		/// <summary>
-		/// Writes the RADIUS settings as the configuration tool's RADIUS page saves them (001 Form1.2.cs), then
-		/// loads and starts the connector as the service does.
+		/// Writes the RADIUS settings as the configuration tool's RADIUS page saves them (001 Form1.2.cs), or
+		/// leaves out the Authenticators section, then loads and starts the connector as the service does.
 		/// </summary>
-		private void StartConnector(bool pap, bool permitLaxDomainHandling = false)
+		private void StartConnector(bool pap, bool permitLaxDomainHandling = false, bool authenticators = true)
 		{
 			RegistryUtilities.SetRegistrySetting("Connectors\\Radius", "ConnectorType", "Melvator.AuthLite.Service.Connectors.Radius.ClutchRadiusConnector, AuthLiteService");
 			RegistryUtilities.SetRegistrySetting("Connectors\\Radius", "RadiusServerPort", port.ToString());
@@ -81,6 +81,8 @@ namespace Security.Tests.Radius
 			RegistryUtilities.SetRegistrySetting("Connectors\\Radius\\Authenticators\\RadiusOtp", "PermitLaxDomainHandling", permitLaxDomainHandling ? "true" : "false");
 			RegistryUtilities.SetRegistrySetting("Connectors\\Radius\\Authenticators\\MS-CHAPv2", "AuthenticatorType", "Melvator.AuthLite.Service.Connectors.Radius.MsChap2Authenticator, AuthLiteService");
 			RegistryUtilities.SetRegistrySetting("Connectors\\Radius\\Authenticators\\MS-CHAPv2", "Enabled", pap ? "false" : "true");
+			if (!authenticators)
+				Registry.LocalMachine.DeleteSubKeyTree(RegistryUtilities.SETTINGS_PATH + @"\Connectors\Radius\Authenticators");
 
 			using (var config = new RegistryConfiguration(Registry.LocalMachine.OpenSubKey(RegistryUtilities.SETTINGS_PATH + @"\Connectors\Radius")))
 			{
@@ -200,10 +202,14 @@ namespace Security.Tests.Radius
 			Assert.AreEqual(RadiusCodeType.AccessAccept, Send(PapRequest(HandlerContext.DOMAIN + "\\alice", NextOtp())).CodeType);
 		}
 
-		[Test]
-		public void MsChapV2WithTheStoredHashIsAcceptedWithSuccessAndMppeKeys()
+		/// <summary>
+		/// Also without an Authenticators section, where MS-CHAPv2 is the default.
+		/// </summary>
+		[TestCase(true)]
+		[TestCase(false)]
+		public void MsChapV2WithTheStoredHashIsAcceptedWithSuccessAndMppeKeys(bool authenticators)
 		{
-			StartConnector(false);
+			StartConnector(false, false, authenticators);
 			byte[] passwordHash;
 			using (var md4 = MD4.Create())
 				passwordHash = md4.ComputeHash(Encoding.Unicode.GetBytes("Passw0rd"));

@@ -42,13 +42,13 @@ namespace Melvator.AuthLite.Service.Connectors.Radius
 			{
 			config.Configure(authServer);
 
-			// Clearing drops the default MS-CHAPv2 authenticator even when there is no
-			// Authenticators section, which leaves the chain empty.
-			authenticatorChain.Clear();
+			// An Authenticators section replaces the default MS-CHAPv2 authenticator; without one
+			// the default stays.
 			using (var subconfig = config.GetChild("Authenticators"))
 				{
 				if (subconfig != null)
 					{
+					authenticatorChain.Clear();
 					foreach (var authenticatorConfig in subconfig.Children)
 						{
 						var authenticatorTypeName = authenticatorConfig.GetRequiredValue("AuthenticatorType");
