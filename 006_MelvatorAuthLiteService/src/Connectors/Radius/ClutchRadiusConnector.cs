@@ -71,9 +71,7 @@ namespace Melvator.AuthLite.Service.Connectors.Radius
 							// connector.
 							var authenticator = (Authenticator)Activator.CreateInstance(type, this);
 							authenticatorConfig.Configure(authenticator);
-							// Inserting at the front reverses configuration order: entries A, B, C
-							// run as C, B, A.
-							authenticatorChain.Insert(0, authenticator);
+							authenticatorChain.Add(authenticator);
 							}
 						catch (Exception ex)
 							{
