@@ -158,6 +158,7 @@ namespace Melvator.AuthLite.Service.Connectors.Radius
                 // With bit 15 set the result is always in -32768..-1.
                 newSalt = (short)(0x8000 | (ushort)newSalt);
             }
+            generator.Dispose();
 
             return newSalt;
 			}
