@@ -120,6 +120,9 @@ namespace Security.Tests.Service
 
 			AuthLiteMessage unknown = Send(new AuthLiteMessage { LookupResponseMessage = new AuthLiteLookupResponse { Username = "alice" } });
 			Assert.AreEqual((long)AuthLiteProtocolCodes.UNKNOWN_ERROR, unknown.ErrorMessage.Code);
+
+			AuthLiteMessage empty = Exchange(new byte[0]);
+			Assert.AreEqual((long)AuthLiteProtocolCodes.UNKNOWN_ERROR, empty.ErrorMessage.Code);
 		}
 
 		[Test]
