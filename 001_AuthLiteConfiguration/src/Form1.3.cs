@@ -28,7 +28,7 @@ namespace AuthLiteConfiguration
 	public partial class Form1: System.Windows.Forms.Form
 	{
 		/// <summary>
-		/// Saves each selector item to registry values. The item with no group uses unsuffixed
+		/// Saves each selector item to registry values. The first item uses unsuffixed
 		/// names. Each non-empty group item gets a "_N" suffix, with N counting from 1 over
 		/// non-empty group items only, so the numbers stay contiguous. For example, groups A
 		/// (empty), B and C are saved as B under _1 and C under _2.
@@ -41,7 +41,7 @@ namespace AuthLiteConfiguration
 
 				foreach (TwoFactorProcessGroupSelectorItem item in TwoFactorProcessGroupSelector.Items)
 				{
-					var generic = item.Group == null;
+					var generic = item == TwoFactorProcessGroupSelector.Items[0];
 					var decoratorString = generic ? "" : "_";
 					var decoratorSid = generic ? "" : lastIndex.ToString();
 
@@ -71,7 +71,7 @@ namespace AuthLiteConfiguration
 						// written, so every used index has all four values.
 						if (!generic)
 						{
-							RegistryUtilities.SetRegistrySetting($"TwoFactorProcessSID_{decoratorSid}", item.Group.Sid.ToString());
+							RegistryUtilities.SetRegistrySetting($"TwoFactorProcessSID_{decoratorSid}", item.Group == null ? item.Name : item.Group.Sid.ToString());
 							lastIndex++;
 						}
 					}

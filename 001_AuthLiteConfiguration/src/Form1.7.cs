@@ -465,7 +465,8 @@ namespace AuthLiteConfiguration
                     uint i = 1;
                     foreach (PretendTwoFactorComputersGroupSelectorItem item in PretendTwoFactorComputersGroupSelector.Items)
                     {
-                        var isAll = item.Group == null;
+                        // As on Forced 2-Factor Computers: the first item is the "all" item.
+                        var isAll = item == PretendTwoFactorComputersGroupSelector.Items[0];
                         var suffix = isAll ? "" : "_" + i;
                         if (!item.IsEmpty())
                         {
@@ -473,7 +474,7 @@ namespace AuthLiteConfiguration
                             dm.SetPartitionSetting("PretendTwoFactorComputersIPRanges" + suffix, IPAddressRange.Serialize(Utils.BuildListFromICollection<IPAddressRange>(item.Ranges)), false);
                             if (!isAll)
                             {
-                                dm.SetPartitionSetting("PretendTwoFactorComputersSID" + suffix, item.Group.Sid.ToString(), false);
+                                dm.SetPartitionSetting("PretendTwoFactorComputersSID" + suffix, item.Group == null ? item.Name : item.Group.Sid.ToString(), false);
                                 i++;
                             }
                         }

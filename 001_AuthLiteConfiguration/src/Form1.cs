@@ -756,9 +756,10 @@ namespace AuthLiteConfiguration
                     uint i = 1;
                     foreach (TwoFactorComputersGroupSelectorItem item in TwoFactorComputersGroupSelector.Items)
                     {
-                        // The "all" item has a null Group and writes the unsuffixed setting names.
-                        // Every other item writes names ending in "_<num>".
-                        var isAll = item.Group == null;
+                        // The "all" item, always the first, writes the unsuffixed setting names.
+                        // Every other item writes names ending in "_<num>"; a group no longer
+                        // found in the domain has no Group and keeps its SID as its Name.
+                        var isAll = item == TwoFactorComputersGroupSelector.Items[0];
                         var sep = isAll ? "" : "_";
                         var num = isAll ? "" : i.ToString();
                         if (!item.IsEmpty(isAll))
@@ -780,7 +781,7 @@ namespace AuthLiteConfiguration
                             {
                                 dm.SetPartitionSetting(String.Format("{0}{1}",
                                     "TwoFactorComputersSID_", num),
-                                    item.Group.Sid.ToString(),
+                                    item.Group == null ? item.Name : item.Group.Sid.ToString(),
                                     false);
                                 i++;
                             }

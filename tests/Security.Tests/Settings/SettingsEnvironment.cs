@@ -1,9 +1,11 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
+using System.Windows.Forms;
 using Melvator.Util;
 using NUnit.Framework;
 using Security.Tests.DirectoryStore;
@@ -72,6 +74,22 @@ namespace Security.Tests.Settings
         public static void Click(object form, string handler)
         {
             form.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+        }
+
+        /// <summary>Runs an action, closing each message box it shows as its user would.</summary>
+        public static void AnsweringMessageBoxes(Action action)
+        {
+            using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                // Ticks in the message box's own message loop.
+                timer.Tick += (sender, e) =>
+                {
+                    foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                        form.Close();
+                };
+                timer.Start();
+                action();
+            }
         }
     }
 }

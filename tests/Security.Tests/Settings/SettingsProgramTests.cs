@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -103,6 +104,47 @@ namespace Security.Tests.Settings
             {
                 var shown = Get<ListBox>(form, "denyAllowOneFactorLogon").Items.Cast<object>().Select(o => o.ToString()).ToList();
                 Assert.That(shown, Is.EquivalentTo(new[] { "EXAMPLE\\AuthLite Users", "EXAMPLE\\WS1$", "10.1.0.0 - 10.1.255.255" }));
+            }
+        }
+
+        [Test]
+        public void GroupsNoLongerInTheDomainKeepTheirOwnSettingsOnSave()
+        {
+            const string gone = "S-1-5-21-1111-2222-3333-4444";
+            var settings = new Dictionary<string, string>
+            {
+                { "Force2FCIPRanges", "10.9.0.0-10.9.255.255" }, { "TwoFactorComputersSID_1", gone }, { "Force2FCIPRanges_1", "10.7.0.0-10.7.255.255" },
+                { "PretendTwoFactorComputersIPRanges", "10.5.0.0-10.5.255.255" }, { "PretendTwoFactorComputersSID_1", gone },
+                { "PretendTwoFactorComputersIPRanges_1", "10.6.0.0-10.6.255.255" }
+            };
+            var dm = new DataStoreManager(null);
+            foreach (var setting in settings)
+                dm.SetPartitionSetting(setting.Key, setting.Value);
+            RegistryUtilities.SetRegistrySetting("TwoFactorProcessSID_1", gone);
+            RegistryUtilities.AddToRegistrySettingMultiString(RegistryUtilities.SETTINGS_PATH, "", "TwoFactorProcesses_1", "mstsc.exe");
+            try
+            {
+                AnsweringMessageBoxes(() =>
+                {
+                    using (var form = new Form1(new string[0]))
+                    {
+                        Click(form, "Forced2FCGo_Click");
+                        Click(form, "Pretend2FCGo_Click");
+                        Click(form, "TwoFactorProcessesGo_Click");
+                    }
+                });
+                foreach (var setting in settings)
+                    Assert.That(Partition(setting.Key), Is.EqualTo(setting.Value), setting.Key);
+                Assert.That(RegistryUtilities.GetRegistrySetting("TwoFactorProcessSID_1", ""), Is.EqualTo(gone));
+                Assert.That(RegistryUtilities.GetRegistrySettingMultiString(RegistryUtilities.SETTINGS_PATH, "", "TwoFactorProcesses", new string[0]), Is.Empty);
+            }
+            finally
+            {
+                foreach (var name in settings.Keys.Concat(new[] { "AllowOneFactorLogon_1", "Force2FAForUnknownHosts_1", "PretendTwoFactorComputers_1" }))
+                    dm.RemovePartitionSetting(name);
+                using (var key = Registry.LocalMachine.OpenSubKey(RegistryUtilities.SETTINGS_PATH, true))
+                    foreach (var name in new[] { "TwoFactorProcessSID_1", "TwoFactorProcesses_1", "TwoFactorProcessRDP_1", "TwoFactorProcessSystem_1" })
+                        key.DeleteValue(name, false);
             }
         }
 
