@@ -760,9 +760,10 @@ namespace AuthLiteConfiguration
 								qrCodeEncoder.QRCodeScale = 3;
 								qrCodeEncoder.QRCodeErrorCorrect = QRCodeEncoder.ERROR_CORRECTION.M;
 
-								// SHA1 and 6 digits are the otpauth defaults, so those parameters
-								// are left out. The URI gets no period parameter.
+								// SHA1, 6 digits and 30 seconds are the otpauth defaults, so those
+								// parameters are left out.
 								string algorithmParam = algorithm == AuthLiteTokenAlgorithm.SHA1 ? "" : "&algorithm=SHA256";
+								string periodParam = k.OathInterval.HasValue ? "&period=" + k.OathInterval.Value : "";
 								string digitsParam = "";
 								if (existingOtpDigits == "8")
 								{
@@ -774,12 +775,13 @@ namespace AuthLiteConfiguration
 								// UrlEncode turns spaces into "+", and these are replaced with
 								// "%20" for the otpauth label and issuer. Example: "CORP\alice
 								// online" becomes "CORP%5calice%20online".
-								string qrCode = String.Format("otpauth://totp/{0}?secret={1}&issuer={2}{3}{4}",
+								string qrCode = String.Format("otpauth://totp/{0}?secret={1}&issuer={2}{3}{4}{5}",
 									HttpUtility.UrlEncode(k.DescriptiveID).Replace("+", "%20"),
 									seedBase32,
 									HttpUtility.UrlEncode(issuer).Replace("+", "%20"),
 									algorithmParam,
-									digitsParam);
+									digitsParam,
+									periodParam);
 								// The QR version is picked from the URI length so that the whole
 								// string fits.
 								qrCodeEncoder.QRCodeVersion = QRUtil.VersionForString(qrCode);

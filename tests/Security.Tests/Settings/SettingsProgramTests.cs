@@ -2,20 +2,27 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Security.Principal;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using AuthLiteConfiguration;
 using Melvator.AuthLite.DataStore.ActiveDirectory;
+using Melvator.AuthLite.Protocol;
 using Melvator.AuthLite.Service.MessageHandlers.NpsRadius;
 using Melvator.AuthLite.Service.Settings;
 using Melvator.Configuration;
+using Melvator.Oath;
 using Melvator.Util;
 using Microsoft.Win32;
 using NUnit.Framework;
 using Security.Tests.DirectoryStore;
+using ThoughtWorks.QRCode.Codec;
 using static Security.Tests.Settings.SettingsEnvironment;
 
 namespace Security.Tests.Settings
@@ -145,6 +152,74 @@ namespace Security.Tests.Settings
                 using (var key = Registry.LocalMachine.OpenSubKey(RegistryUtilities.SETTINGS_PATH, true))
                     foreach (var name in new[] { "TwoFactorProcessSID_1", "TwoFactorProcesses_1", "TwoFactorProcessRDP_1", "TwoFactorProcessSystem_1" })
                         key.DeleteValue(name, false);
+            }
+        }
+
+        /// <summary>
+        /// Answers one request as the service answers a token set-up that succeeds.
+        /// </summary>
+        private static Task AnswerTokenSetUp(TcpListener listener)
+        {
+            return Task.Run(() =>
+            {
+                using (var client = listener.AcceptTcpClient())
+                using (var stream = client.GetStream())
+                {
+                    var reader = new BinaryReader(stream);
+                    reader.ReadBytes((int)reader.ReadUInt32());
+                    var protocol = new AuthLiteProtocol();
+                    protocol.Initialize();
+                    var reply = new MemoryStream();
+                    protocol.WriteMessage(reply, new AuthLiteMessage { ProvisionResponseMessage = new AuthLiteProvisionResponse { Status = AuthLiteProvisionStatus.SUCCESS } });
+                    var writer = new BinaryWriter(stream);
+                    writer.Write((uint)reply.Length);
+                    writer.Write(reply.ToArray());
+                    writer.Flush();
+                }
+            });
+        }
+
+        private static byte[] Png(Image image)
+        {
+            using (var png = new MemoryStream())
+            {
+                image.Save(png, ImageFormat.Png);
+                return png.ToArray();
+            }
+        }
+
+        [Test]
+        public void OathTokenWithAnotherIntervalHasItsPeriodInTheQrCode()
+        {
+            new DataStoreManager(null).SetPartitionSetting("OathOTPLength", "6");
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Environment.SetEnvironmentVariable("AUTHLITE_SERVICE", "127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+            try
+            {
+                Task service = AnswerTokenSetUp(listener);
+                AnsweringMessageBoxes(() =>
+                {
+                    using (var form = new Form1(new string[0]))
+                    {
+                        Get<TextBox>(form, "oathProvisionDomain").Text = "EXAMPLE";
+                        Get<TextBox>(form, "oathProvisionUsername").Text = "alice";
+                        Get<TextBox>(form, "oathProvisionKeyID").Text = "t1";
+                        Get<TextBox>(form, "oathProvisionInterval").Text = "60";
+                        Click(form, "oathProvisionGo_Click");
+                        Assert.That(service.Wait(10000), "the token set-up did not reach the service");
+
+                        string uri = "otpauth://totp/t1?secret=" + Get<TextBox>(form, "oathKeySecret").Text + "&issuer=EXAMPLE%20online&period=60";
+                        var encoder = new QRCodeEncoder { QRCodeEncodeMode = QRCodeEncoder.ENCODE_MODE.BYTE, QRCodeScale = 3,
+                            QRCodeErrorCorrect = QRCodeEncoder.ERROR_CORRECTION.M, QRCodeVersion = QRUtil.VersionForString(uri) };
+                        Assert.That(Png(Get<PictureBox>(form, "picEncoded").Image), Is.EqualTo(Png(encoder.Encode(uri))));
+                    }
+                });
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("AUTHLITE_SERVICE", null);
+                listener.Stop();
             }
         }
 
