@@ -343,6 +343,8 @@ namespace AuthLiteConfiguration
             }
             catch (UnauthorizedAccessException)
             {
+                // Accepted unread, as above: the caller skips the checks on a null entry.
+                groupOut = null;
                 return true;
             }
 

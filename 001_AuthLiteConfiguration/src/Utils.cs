@@ -149,10 +149,10 @@ namespace AuthLiteConfiguration
                 try
                 {
                     IdentityResolver p = new IdentityResolver(ace.SecurityIdentifier);
-                    // Only groups, well-known groups, aliases and users are loaded back; any other
-                    // account type is dropped without a message.
+                    // Only groups, well-known groups, aliases, users and computers are loaded back;
+                    // any other account type is dropped without a message.
                     if (p.AccountType == AccountType.Group || p.AccountType == AccountType.WellknownGroup ||
-                        p.AccountType == AccountType.Alias || p.AccountType == AccountType.User)
+                        p.AccountType == AccountType.Alias || p.AccountType == AccountType.User || p.AccountType == AccountType.Computer)
                     {
                         if (ace.AceType == AceType.AccessAllowed)
                         {
@@ -414,8 +414,7 @@ namespace AuthLiteConfiguration
                 }
 
                 IdentityResolver newItem = new IdentityResolver(new NTAccount(userName));
-                // Computer accounts are accepted here in addition to the types that are loaded
-                // from SDDL.
+                // The same types as are loaded from SDDL.
                 if (newItem.AccountType == AccountType.Group || newItem.AccountType == AccountType.WellknownGroup ||
                     newItem.AccountType == AccountType.Alias || newItem.AccountType == AccountType.User || newItem.AccountType == AccountType.Computer)
                 {
