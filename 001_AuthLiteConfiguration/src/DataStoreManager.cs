@@ -53,7 +53,7 @@ namespace AuthLiteConfiguration
                 // rights; if none can be located the search falls back to any controller.
                 dcName = Domain.GetComputerDomain().FindDomainController(LocatorOptions.WriteableRequired).Name;
             }
-            catch (ArgumentException)
+            catch (ActiveDirectoryObjectNotFoundException)
             {
                 dcName = Domain.GetComputerDomain().FindDomainController().Name;
             }

@@ -481,8 +481,7 @@ namespace AuthLiteConfiguration
         {
             try
             {
-                // BeginUpdate and EndUpdate stop the list redrawing for each item. If loading
-                // throws, EndUpdate is skipped.
+                // BeginUpdate and EndUpdate stop the list redrawing for each item.
                 ReplayWindowsList.BeginUpdate();
                 ReplayWindowsList.Items.Clear();
                 ReplayWindowsList.Items.AddRange(dm.GetReplayWindows().ToArray());
@@ -492,6 +491,7 @@ namespace AuthLiteConfiguration
             }
             catch (Exception ex)
             {
+                ReplayWindowsList.EndUpdate();
                 MessageBox.Show(ex.ToString());
             }
         }

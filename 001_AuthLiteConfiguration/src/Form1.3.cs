@@ -295,8 +295,10 @@ namespace AuthLiteConfiguration
 							try
 							{
 								// The arguments are the text after the last occurrence of the exe
-								// name. Example: "C:\x\a.exe /s" gives " /s".
-								exeargs = ap.commandLine.Substring(ap.commandLine.LastIndexOf(exename) + exename.Length);
+								// name, in any case; without it, the whole command line. Example:
+								// "C:\x\a.exe /s" gives " /s".
+								int exeAt = ap.commandLine.LastIndexOf(exename, StringComparison.OrdinalIgnoreCase);
+								exeargs = exeAt < 0 ? ap.commandLine : ap.commandLine.Substring(exeAt + exename.Length);
 							}
 							catch (ArgumentOutOfRangeException)
 							{
@@ -322,10 +324,12 @@ namespace AuthLiteConfiguration
 			catch (LsaOperationException lsaEx)
 			{
 				log.DebugFormat("{0}, LSA operation exception: {1}", errPrefix, lsaEx.ToString());
+				MessageBox.Show(String.Format("{0}, LSA exception: {1}", errPrefix, lsaEx.ToString()));
 			}
 			catch (Exception ex)
 			{
 				log.DebugFormat("{0}, exception {1}", errPrefix, ex.ToString());
+				MessageBox.Show(String.Format("{0}, exception: {1}", errPrefix, ex.ToString()));
 			}
 		}
 

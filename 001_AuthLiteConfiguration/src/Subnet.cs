@@ -21,7 +21,7 @@ namespace AuthLiteConfiguration {
         public string Name {
             get { return ToString(); }
         }
-        public string ToString()
+        public override string ToString()
         {
             return string.Format("{0} / {1}", _IPAddress, _SubnetBits);
         }
