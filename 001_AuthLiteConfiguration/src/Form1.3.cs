@@ -28,7 +28,7 @@ namespace AuthLiteConfiguration
 	public partial class Form1: System.Windows.Forms.Form
 	{
 		/// <summary>
-		/// Saves each selector item to registry values. The item with no group uses unsuffixed
+		/// Saves each selector item to registry values. The first item uses unsuffixed
 		/// names. Each non-empty group item gets a "_N" suffix, with N counting from 1 over
 		/// non-empty group items only, so the numbers stay contiguous. For example, groups A
 		/// (empty), B and C are saved as B under _1 and C under _2.
@@ -41,7 +41,7 @@ namespace AuthLiteConfiguration
 
 				foreach (TwoFactorProcessGroupSelectorItem item in TwoFactorProcessGroupSelector.Items)
 				{
-					var generic = item.Group == null;
+					var generic = item == TwoFactorProcessGroupSelector.Items[0];
 					var decoratorString = generic ? "" : "_";
 					var decoratorSid = generic ? "" : lastIndex.ToString();
 
@@ -71,7 +71,7 @@ namespace AuthLiteConfiguration
 						// written, so every used index has all four values.
 						if (!generic)
 						{
-							RegistryUtilities.SetRegistrySetting($"TwoFactorProcessSID_{decoratorSid}", item.Group.Sid.ToString());
+							RegistryUtilities.SetRegistrySetting($"TwoFactorProcessSID_{decoratorSid}", item.Group == null ? item.Name : item.Group.Sid.ToString());
 							lastIndex++;
 						}
 					}
@@ -295,8 +295,10 @@ namespace AuthLiteConfiguration
 							try
 							{
 								// The arguments are the text after the last occurrence of the exe
-								// name. Example: "C:\x\a.exe /s" gives " /s".
-								exeargs = ap.commandLine.Substring(ap.commandLine.LastIndexOf(exename) + exename.Length);
+								// name, in any case; without it, the whole command line. Example:
+								// "C:\x\a.exe /s" gives " /s".
+								int exeAt = ap.commandLine.LastIndexOf(exename, StringComparison.OrdinalIgnoreCase);
+								exeargs = exeAt < 0 ? ap.commandLine : ap.commandLine.Substring(exeAt + exename.Length);
 							}
 							catch (ArgumentOutOfRangeException)
 							{
@@ -322,10 +324,12 @@ namespace AuthLiteConfiguration
 			catch (LsaOperationException lsaEx)
 			{
 				log.DebugFormat("{0}, LSA operation exception: {1}", errPrefix, lsaEx.ToString());
+				MessageBox.Show(String.Format("{0}, LSA exception: {1}", errPrefix, lsaEx.ToString()));
 			}
 			catch (Exception ex)
 			{
 				log.DebugFormat("{0}, exception {1}", errPrefix, ex.ToString());
+				MessageBox.Show(String.Format("{0}, exception: {1}", errPrefix, ex.ToString()));
 			}
 		}
 
@@ -760,9 +764,10 @@ namespace AuthLiteConfiguration
 								qrCodeEncoder.QRCodeScale = 3;
 								qrCodeEncoder.QRCodeErrorCorrect = QRCodeEncoder.ERROR_CORRECTION.M;
 
-								// SHA1 and 6 digits are the otpauth defaults, so those parameters
-								// are left out. The URI gets no period parameter.
+								// SHA1, 6 digits and 30 seconds are the otpauth defaults, so those
+								// parameters are left out.
 								string algorithmParam = algorithm == AuthLiteTokenAlgorithm.SHA1 ? "" : "&algorithm=SHA256";
+								string periodParam = k.OathInterval.HasValue ? "&period=" + k.OathInterval.Value : "";
 								string digitsParam = "";
 								if (existingOtpDigits == "8")
 								{
@@ -774,12 +779,13 @@ namespace AuthLiteConfiguration
 								// UrlEncode turns spaces into "+", and these are replaced with
 								// "%20" for the otpauth label and issuer. Example: "CORP\alice
 								// online" becomes "CORP%5calice%20online".
-								string qrCode = String.Format("otpauth://totp/{0}?secret={1}&issuer={2}{3}{4}",
+								string qrCode = String.Format("otpauth://totp/{0}?secret={1}&issuer={2}{3}{4}{5}",
 									HttpUtility.UrlEncode(k.DescriptiveID).Replace("+", "%20"),
 									seedBase32,
 									HttpUtility.UrlEncode(issuer).Replace("+", "%20"),
 									algorithmParam,
-									digitsParam);
+									digitsParam,
+									periodParam);
 								// The QR version is picked from the URI length so that the whole
 								// string fits.
 								qrCodeEncoder.QRCodeVersion = QRUtil.VersionForString(qrCode);

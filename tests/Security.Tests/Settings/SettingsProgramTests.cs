@@ -1,20 +1,28 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Security.Principal;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using AuthLiteConfiguration;
 using Melvator.AuthLite.DataStore.ActiveDirectory;
+using Melvator.AuthLite.Protocol;
 using Melvator.AuthLite.Service.MessageHandlers.NpsRadius;
 using Melvator.AuthLite.Service.Settings;
 using Melvator.Configuration;
+using Melvator.Oath;
 using Melvator.Util;
 using Microsoft.Win32;
 using NUnit.Framework;
 using Security.Tests.DirectoryStore;
+using ThoughtWorks.QRCode.Codec;
 using static Security.Tests.Settings.SettingsEnvironment;
 
 namespace Security.Tests.Settings
@@ -103,6 +111,115 @@ namespace Security.Tests.Settings
             {
                 var shown = Get<ListBox>(form, "denyAllowOneFactorLogon").Items.Cast<object>().Select(o => o.ToString()).ToList();
                 Assert.That(shown, Is.EquivalentTo(new[] { "EXAMPLE\\AuthLite Users", "EXAMPLE\\WS1$", "10.1.0.0 - 10.1.255.255" }));
+            }
+        }
+
+        [Test]
+        public void GroupsNoLongerInTheDomainKeepTheirOwnSettingsOnSave()
+        {
+            const string gone = "S-1-5-21-1111-2222-3333-4444";
+            var settings = new Dictionary<string, string>
+            {
+                { "Force2FCIPRanges", "10.9.0.0-10.9.255.255" }, { "TwoFactorComputersSID_1", gone }, { "Force2FCIPRanges_1", "10.7.0.0-10.7.255.255" },
+                { "PretendTwoFactorComputersIPRanges", "10.5.0.0-10.5.255.255" }, { "PretendTwoFactorComputersSID_1", gone },
+                { "PretendTwoFactorComputersIPRanges_1", "10.6.0.0-10.6.255.255" }
+            };
+            var dm = new DataStoreManager(null);
+            foreach (var setting in settings)
+                dm.SetPartitionSetting(setting.Key, setting.Value);
+            RegistryUtilities.SetRegistrySetting("TwoFactorProcessSID_1", gone);
+            RegistryUtilities.AddToRegistrySettingMultiString(RegistryUtilities.SETTINGS_PATH, "", "TwoFactorProcesses_1", "mstsc.exe");
+            try
+            {
+                AnsweringMessageBoxes(() =>
+                {
+                    using (var form = new Form1(new string[0]))
+                    {
+                        Click(form, "Forced2FCGo_Click");
+                        Click(form, "Pretend2FCGo_Click");
+                        Click(form, "TwoFactorProcessesGo_Click");
+                    }
+                });
+                foreach (var setting in settings)
+                    Assert.That(Partition(setting.Key), Is.EqualTo(setting.Value), setting.Key);
+                Assert.That(RegistryUtilities.GetRegistrySetting("TwoFactorProcessSID_1", ""), Is.EqualTo(gone));
+                Assert.That(RegistryUtilities.GetRegistrySettingMultiString(RegistryUtilities.SETTINGS_PATH, "", "TwoFactorProcesses", new string[0]), Is.Empty);
+            }
+            finally
+            {
+                foreach (var name in settings.Keys.Concat(new[] { "AllowOneFactorLogon_1", "Force2FAForUnknownHosts_1", "PretendTwoFactorComputers_1" }))
+                    dm.RemovePartitionSetting(name);
+                using (var key = Registry.LocalMachine.OpenSubKey(RegistryUtilities.SETTINGS_PATH, true))
+                    foreach (var name in new[] { "TwoFactorProcessSID_1", "TwoFactorProcesses_1", "TwoFactorProcessRDP_1", "TwoFactorProcessSystem_1" })
+                        key.DeleteValue(name, false);
+            }
+        }
+
+        /// <summary>
+        /// Answers one request as the service answers a token set-up that succeeds.
+        /// </summary>
+        private static Task AnswerTokenSetUp(TcpListener listener)
+        {
+            return Task.Run(() =>
+            {
+                using (var client = listener.AcceptTcpClient())
+                using (var stream = client.GetStream())
+                {
+                    var reader = new BinaryReader(stream);
+                    reader.ReadBytes((int)reader.ReadUInt32());
+                    var protocol = new AuthLiteProtocol();
+                    protocol.Initialize();
+                    var reply = new MemoryStream();
+                    protocol.WriteMessage(reply, new AuthLiteMessage { ProvisionResponseMessage = new AuthLiteProvisionResponse { Status = AuthLiteProvisionStatus.SUCCESS } });
+                    var writer = new BinaryWriter(stream);
+                    writer.Write((uint)reply.Length);
+                    writer.Write(reply.ToArray());
+                    writer.Flush();
+                }
+            });
+        }
+
+        private static byte[] Png(Image image)
+        {
+            using (var png = new MemoryStream())
+            {
+                image.Save(png, ImageFormat.Png);
+                return png.ToArray();
+            }
+        }
+
+        [Test]
+        public void OathTokenWithAnotherIntervalHasItsPeriodInTheQrCode()
+        {
+            new DataStoreManager(null).SetPartitionSetting("OathOTPLength", "6");
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Environment.SetEnvironmentVariable("AUTHLITE_SERVICE", "127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+            try
+            {
+                Task service = AnswerTokenSetUp(listener);
+                AnsweringMessageBoxes(() =>
+                {
+                    using (var form = new Form1(new string[0]))
+                    {
+                        Get<TextBox>(form, "oathProvisionDomain").Text = "EXAMPLE";
+                        Get<TextBox>(form, "oathProvisionUsername").Text = "alice";
+                        Get<TextBox>(form, "oathProvisionKeyID").Text = "t1";
+                        Get<TextBox>(form, "oathProvisionInterval").Text = "60";
+                        Click(form, "oathProvisionGo_Click");
+                        Assert.That(service.Wait(10000), "the token set-up did not reach the service");
+
+                        string uri = "otpauth://totp/t1?secret=" + Get<TextBox>(form, "oathKeySecret").Text + "&issuer=EXAMPLE%20online&period=60";
+                        var encoder = new QRCodeEncoder { QRCodeEncodeMode = QRCodeEncoder.ENCODE_MODE.BYTE, QRCodeScale = 3,
+                            QRCodeErrorCorrect = QRCodeEncoder.ERROR_CORRECTION.M, QRCodeVersion = QRUtil.VersionForString(uri) };
+                        Assert.That(Png(Get<PictureBox>(form, "picEncoded").Image), Is.EqualTo(Png(encoder.Encode(uri))));
+                    }
+                });
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("AUTHLITE_SERVICE", null);
+                listener.Stop();
             }
         }
 
