@@ -107,10 +107,10 @@ namespace AuthLiteManagementUI.Task
                             success++;
                             Summary.Details.Add(string.Format("Success: {0}", key.PublicId));
                         }
-                        catch (DataStoreException ex)
+                        catch (Exception ex)
                         {
-                            // Only store errors are counted per line. Bad modhex, hex or cipher
-                            // input goes to the outer catch, which ends the whole file.
+                            // Store errors and bad modhex, hex or cipher input are counted per
+                            // line, and the next line is read.
                             failure++;
                             DirectoryServicesCOMException adEx = ex.InnerException as DirectoryServicesCOMException;
                             if (adEx != null && adEx.ExtendedError == 8305)

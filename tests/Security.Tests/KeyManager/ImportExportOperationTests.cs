@@ -80,6 +80,23 @@ namespace Security.Tests.KeyManager
         }
 
         [Test]
+        public void CsvImportCountsAMalformedLineAndGoesOn()
+        {
+            string csv = Path.Combine(folder, "keys.csv");
+            File.WriteAllLines(csv, new string[] {
+                "Yubico OTP,cccccccccccb,0a0b0c0d0e0f,00112233445566778899aabbccddeeff,,,EXAMPLE,alice",
+                "Yubico OTP,cccccccccccc,0a0b0c0d0e0f,0011223344556677889xaabbccddeeff,,,EXAMPLE,alice",
+                "Yubico OTP,cccccccccccd,0a0b0c0d0e10,00112233445566778899aabbccddee00,,,EXAMPLE,bob" });
+
+            CsvImportOperation op = new CsvImportOperation(csv, false, store);
+            op.RunOperation();
+
+            Assert.AreEqual("Successfully imported 2 keys; failed import of 1 keys.", op.Summary.Message);
+            Assert.AreEqual(3, op.Summary.TotalProcessed);
+            Assert.AreEqual("bob", store.RetrieveAuthLiteKey(OTHER_ID, AuthLiteKey.Fields.All).Username);
+        }
+
+        [Test]
         public void XmlExportWritesWhatXmlImportRestores()
         {
             foreach (string id in new string[] { KEY_ID, OTHER_ID })
