@@ -48,6 +48,7 @@ namespace AuthLiteManagementUI
 		private AuthLiteColumns columnSort = AuthLiteColumns.None;
 		private AuthLiteColumns currentSearchField = AuthLiteColumns.All;
 		private string currentSearch;
+		private string searchedText;
 
 		/// <summary>
 		/// Holds every loaded key in the current sort order; the list view may show only a filtered
@@ -499,17 +500,18 @@ namespace AuthLiteManagementUI
 
 		/// <summary>
 		/// Runs on the worker thread, reading allItems and the text stored in currentSearch by
-		/// DoSearch.
+		/// DoSearch, which it keeps in searchedText.
 		/// </summary>
 		private void searchWorker_DoWork(object sender, DoWorkEventArgs e)
 		{
-			e.Result = Filter(allItems, currentSearch, currentSearchField, false);
+			searchedText = currentSearch;
+			e.Result = Filter(allItems, searchedText, currentSearchField, false);
 			e.Cancel = searchWorker.CancellationPending;
 		}
 
 		private void searchWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
-			if (!e.Cancelled)
+			if (!e.Cancelled && searchedText == currentSearch)
 			{
 				List<AuthLiteKeyListViewItem> foundItems = e.Result as List<AuthLiteKeyListViewItem>;
 				usersListView.BeginUpdate();
@@ -524,7 +526,8 @@ namespace AuthLiteManagementUI
 				}
 			} else if (currentSearch != null && currentSearch != "")
 			{
-				// DoSearch cancelled this run for a newer search text, which runs now.
+				// DoSearch cancelled this run or replaced its text, also after it had filtered; the
+				// newer search text runs now.
 				searchWorker.RunWorkerAsync();
 			} else
 			{
@@ -1445,8 +1448,8 @@ namespace AuthLiteManagementUI
 			} else
 			{
 				statusProgressBar.Style = ProgressBarStyle.Blocks;
+				statusProgressBar.Value = e.ProgressPercentage;
 			}
-			statusProgressBar.Value = e.ProgressPercentage;
 			toolStripStatusLabel.Text = e.UserState.ToString();
 		}
 

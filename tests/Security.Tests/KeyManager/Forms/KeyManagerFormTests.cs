@@ -14,7 +14,8 @@ namespace Security.Tests.KeyManager.Forms
 {
     /// <summary>
     /// The key manager's window jobs, driven through its own handlers on keys in the registry
-    /// store: find by OTP, delete with the hash clean-up, tree actions, reassign.
+    /// store: find by OTP, search, import progress, delete with the hash clean-up, tree actions,
+    /// reassign.
     /// </summary>
     [TestFixture]
     [Apartment(ApartmentState.STA)]
@@ -79,6 +80,39 @@ namespace Security.Tests.KeyManager.Forms
             ListView list = Field<ListView>("usersListView");
             Assert.AreEqual(1, list.Items.Count);
             Assert.AreEqual(FIRST_ID, ((AuthLiteKeyListViewItem)list.Items[0]).Data.PublicId);
+        }
+
+        [Test]
+        public void SearchStartedWhileAnotherRunsListsTheNewerOne()
+        {
+            Load();
+            ToolStripTextBox search = Field<ToolStripTextBox>("quickSearchTextBox");
+            search.Text = FIRST_ID;
+            Call("DoSearch");
+            // the first search has filtered; its completion waits for the window's messages
+            Thread.Sleep(200);
+            search.Text = SECOND_ID;
+
+            Call("DoSearch");
+            WaitWhile(delegate { return Field<BackgroundWorker>("searchWorker").IsBusy || Status.StartsWith("Searching"); });
+
+            ListView list = Field<ListView>("usersListView");
+            Assert.AreEqual(1, list.Items.Count);
+            Assert.AreEqual(SECOND_ID, ((AuthLiteKeyListViewItem)list.Items[0]).Data.PublicId);
+        }
+
+        [Test]
+        public void ImportProgressWithoutAPercentageShowsAMarquee()
+        {
+            ToolStripProgressBar bar = Field<ToolStripProgressBar>("statusProgressBar");
+
+            Call("importExportWorker_ProgressChanged", null, new ProgressChangedEventArgs(-1, "Importing keys..."));
+            Assert.AreEqual(ProgressBarStyle.Marquee, bar.Style);
+            Assert.AreEqual("Importing keys...", Status);
+
+            Call("importExportWorker_ProgressChanged", null, new ProgressChangedEventArgs(50, "Imported 1 of 2."));
+            Assert.AreEqual(ProgressBarStyle.Blocks, bar.Style);
+            Assert.AreEqual(50, bar.Value);
         }
 
         [Test]
