@@ -897,8 +897,9 @@ namespace AuthLiteManagementUI
 		/// </summary>
 		public void ConnectToRegistry()
 		{
-			dataStore = new RegistryDataStore();
-			dataStore.Connect();
+			RegistryDataStore rs = new RegistryDataStore();
+			rs.Connect();
+			dataStore = rs;
 			connectionStatusLabel.Text = string.Format("Connected to local registry.");
 			connectionStatusLabel.ForeColor = Color.Green;
 		}
@@ -1493,12 +1494,13 @@ namespace AuthLiteManagementUI
 
 		private void importCSVToolStripMenuItem_Click(object sender, EventArgs e)
 		{
-			 ImportCsvDialog dlg =new ImportCsvDialog();
-			 	
-			 if(dlg.ShowDialog() == DialogResult.OK)
+			 using (ImportCsvDialog dlg =new ImportCsvDialog())
 			 {
-				 // ImportPrivateData decides whether secrets in the CSV are imported.
-				 ImportCSVKeys(dlg.FileName, dlg.ImportPrivateData);
+				 if(dlg.ShowDialog() == DialogResult.OK)
+				 {
+					 // ImportPrivateData decides whether secrets in the CSV are imported.
+					 ImportCSVKeys(dlg.FileName, dlg.ImportPrivateData);
+				 }
 			 }
 		}
 	}
