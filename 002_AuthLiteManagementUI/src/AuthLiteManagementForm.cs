@@ -48,6 +48,7 @@ namespace AuthLiteManagementUI
 		private AuthLiteColumns columnSort = AuthLiteColumns.None;
 		private AuthLiteColumns currentSearchField = AuthLiteColumns.All;
 		private string currentSearch;
+		private string searchedText;
 
 		/// <summary>
 		/// Holds every loaded key in the current sort order; the list view may show only a filtered
@@ -499,17 +500,18 @@ namespace AuthLiteManagementUI
 
 		/// <summary>
 		/// Runs on the worker thread, reading allItems and the text stored in currentSearch by
-		/// DoSearch.
+		/// DoSearch, which it keeps in searchedText.
 		/// </summary>
 		private void searchWorker_DoWork(object sender, DoWorkEventArgs e)
 		{
-			e.Result = Filter(allItems, currentSearch, currentSearchField, false);
+			searchedText = currentSearch;
+			e.Result = Filter(allItems, searchedText, currentSearchField, false);
 			e.Cancel = searchWorker.CancellationPending;
 		}
 
 		private void searchWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
-			if (!e.Cancelled)
+			if (!e.Cancelled && searchedText == currentSearch)
 			{
 				List<AuthLiteKeyListViewItem> foundItems = e.Result as List<AuthLiteKeyListViewItem>;
 				usersListView.BeginUpdate();
@@ -524,7 +526,8 @@ namespace AuthLiteManagementUI
 				}
 			} else if (currentSearch != null && currentSearch != "")
 			{
-				// DoSearch cancelled this run for a newer search text, which runs now.
+				// DoSearch cancelled this run or replaced its text, also after it had filtered; the
+				// newer search text runs now.
 				searchWorker.RunWorkerAsync();
 			} else
 			{
@@ -894,8 +897,9 @@ namespace AuthLiteManagementUI
 		/// </summary>
 		public void ConnectToRegistry()
 		{
-			dataStore = new RegistryDataStore();
-			dataStore.Connect();
+			RegistryDataStore rs = new RegistryDataStore();
+			rs.Connect();
+			dataStore = rs;
 			connectionStatusLabel.Text = string.Format("Connected to local registry.");
 			connectionStatusLabel.ForeColor = Color.Green;
 		}
@@ -1445,8 +1449,8 @@ namespace AuthLiteManagementUI
 			} else
 			{
 				statusProgressBar.Style = ProgressBarStyle.Blocks;
+				statusProgressBar.Value = e.ProgressPercentage;
 			}
-			statusProgressBar.Value = e.ProgressPercentage;
 			toolStripStatusLabel.Text = e.UserState.ToString();
 		}
 
@@ -1490,12 +1494,13 @@ namespace AuthLiteManagementUI
 
 		private void importCSVToolStripMenuItem_Click(object sender, EventArgs e)
 		{
-			 ImportCsvDialog dlg =new ImportCsvDialog();
-			 	
-			 if(dlg.ShowDialog() == DialogResult.OK)
+			 using (ImportCsvDialog dlg =new ImportCsvDialog())
 			 {
-				 // ImportPrivateData decides whether secrets in the CSV are imported.
-				 ImportCSVKeys(dlg.FileName, dlg.ImportPrivateData);
+				 if(dlg.ShowDialog() == DialogResult.OK)
+				 {
+					 // ImportPrivateData decides whether secrets in the CSV are imported.
+					 ImportCSVKeys(dlg.FileName, dlg.ImportPrivateData);
+				 }
 			 }
 		}
 	}
