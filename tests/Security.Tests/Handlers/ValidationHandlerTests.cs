@@ -139,11 +139,15 @@ namespace Security.Tests.Handlers
 		private class OverlappingContext : HandlerContext, ISecurity
 		{
 			private readonly Barrier barrier = new Barrier(2);
+			public readonly ManualResetEventSlim Reached = new ManualResetEventSlim();
 
 			public new AccessCheckStatus CheckAccessGranted(string setting, string username, string domain, string defaultSddl)
 			{
 				if (setting == "ReplayPermission_0")
+				{
+					Reached.Set();
 					barrier.SignalAndWait(1000);
+				}
 				return base.CheckAccessGranted(setting, username, domain, defaultSddl);
 			}
 		}
@@ -152,7 +156,8 @@ namespace Security.Tests.Handlers
 		public void TotpCodeSentTwiceAtOnceValidatesOnce()
 		{
 			context.Dispose();
-			context = new OverlappingContext();
+			OverlappingContext overlapping = new OverlappingContext();
+			context = overlapping;
 			context.Values["OathOTPLength"] = "6";
 			context.Values["ReplayName_0"] = "wifi";
 			context.Values["ReplayMS_0"] = "60000";
@@ -167,6 +172,9 @@ namespace Security.Tests.Handlers
 				int n = i;
 				requests[n] = new Thread(() => statuses[n] = Validate("bob" + code, AuthLiteValidationStrategy.STRICT, "alice").Status);
 				requests[n].Start();
+				// The second starts once the first waits in the check: Mono's registry fails
+				// reads of one key by two threads at once.
+				overlapping.Reached.Wait(5000);
 			}
 			foreach (Thread request in requests)
 				request.Join();
