@@ -52,17 +52,22 @@ namespace Security.Tests.KeyManager
             System.IO.Directory.Delete(folder, true);
         }
 
+        private CsvImportOperation ImportCsv(bool importSecrets, params string[] lines)
+        {
+            string csv = Path.Combine(folder, "keys.csv");
+            File.WriteAllLines(csv, lines);
+            CsvImportOperation op = new CsvImportOperation(csv, importSecrets, store);
+            op.RunOperation();
+            return op;
+        }
+
         [TestCase(false)]
         [TestCase(true)]
         public void CsvImportStoresEachKeyUnderItsHashedPublicId(bool importSecrets)
         {
-            string csv = Path.Combine(folder, "keys.csv");
-            File.WriteAllLines(csv, new string[] {
+            CsvImportOperation op = ImportCsv(importSecrets,
                 "Yubico OTP,cccccccccccb,0a0b0c0d0e0f,00112233445566778899aabbccddeeff,,,EXAMPLE,alice",
-                "too,short" });
-
-            CsvImportOperation op = new CsvImportOperation(csv, importSecrets, store);
-            op.RunOperation();
+                "too,short");
 
             Assert.AreEqual("Successfully imported 1 keys.", op.Summary.Message);
             Assert.AreEqual(1, op.Summary.TotalProcessed);
@@ -82,14 +87,10 @@ namespace Security.Tests.KeyManager
         [Test]
         public void CsvImportCountsAMalformedLineAndGoesOn()
         {
-            string csv = Path.Combine(folder, "keys.csv");
-            File.WriteAllLines(csv, new string[] {
+            CsvImportOperation op = ImportCsv(false,
                 "Yubico OTP,cccccccccccb,0a0b0c0d0e0f,00112233445566778899aabbccddeeff,,,EXAMPLE,alice",
                 "Yubico OTP,cccccccccccc,0a0b0c0d0e0f,0011223344556677889xaabbccddeeff,,,EXAMPLE,alice",
-                "Yubico OTP,cccccccccccd,0a0b0c0d0e10,00112233445566778899aabbccddee00,,,EXAMPLE,bob" });
-
-            CsvImportOperation op = new CsvImportOperation(csv, false, store);
-            op.RunOperation();
+                "Yubico OTP,cccccccccccd,0a0b0c0d0e10,00112233445566778899aabbccddee00,,,EXAMPLE,bob");
 
             Assert.AreEqual("Successfully imported 2 keys; failed import of 1 keys.", op.Summary.Message);
             Assert.AreEqual(3, op.Summary.TotalProcessed);
