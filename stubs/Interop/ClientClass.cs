@@ -1,5 +1,5 @@
 // Stand-in for the native LSA-side client COM server ("CSALcomClientLib", the ComImport
-// ClientClass of 004, which Mono cannot create: it has no COM). It answers the four calls the
+// ClientClass of Melvator.AuthLite.Interop, which Mono cannot create: it has no COM). It answers the four calls the
 // service makes from this machine's own data: GetSettingsBlob and CheckChallengeResponse from the
 // registry data store, LookupPublicId and OtpValidate5 from the AuthLite service on this machine
 // (127.0.0.1:7455). Every other call is not supported.
