@@ -59,20 +59,20 @@ namespace Melvator.AuthLite.Interop
         public virtual extern void GetPartitionSetting([In, MarshalAs(UnmanagedType.Interface)] lsaHandle lsaHandle, [In, MarshalAs(UnmanagedType.BStr)] string name, out uint GetPartitionSettingStatus, out uint ErrorStatus, [MarshalAs(UnmanagedType.BStr)] out string ErrorMessage, [MarshalAs(UnmanagedType.BStr)] out string value, out uint Status);
         
         /// <summary>
-        /// SizeConst=16 fixes the marshaled size of nTOWFv2 at 16 bytes in both directions. The
-        /// caller's array must hold at least 16 elements or the copy overruns. nTOWFv2Size travels
+        /// SizeConst=16 fixes the marshaled size of passwordHashHash at 16 bytes in both directions. The
+        /// caller's array must hold at least 16 elements or the copy overruns. passwordHashHashSize travels
         /// alongside it as a separate In/Out count.
         /// </summary>
         [MethodImpl(MethodImplOptions.InternalCall)]
-        public virtual extern void CheckChallengeResponse([In, MarshalAs(UnmanagedType.Interface)] lsaHandle lsaHandle, [In, MarshalAs(UnmanagedType.BStr)] string sourceServer, [In, MarshalAs(UnmanagedType.BStr)] string domain, [In, MarshalAs(UnmanagedType.BStr)] string username, [In, MarshalAs(UnmanagedType.LPArray)] byte[] challenge, [In] uint challengeSize, [In, MarshalAs(UnmanagedType.LPArray)] byte[] challengeResponse, [In] uint challengeResponseSize, [In, Out, MarshalAs(UnmanagedType.LPArray, SizeConst=16)] byte[] nTOWFv2, [In, Out] ref uint nTOWFv2Size, out uint Status);
+        public virtual extern void CheckChallengeResponse([In, MarshalAs(UnmanagedType.Interface)] lsaHandle lsaHandle, [In, MarshalAs(UnmanagedType.BStr)] string sourceServer, [In, MarshalAs(UnmanagedType.BStr)] string domain, [In, MarshalAs(UnmanagedType.BStr)] string username, [In, MarshalAs(UnmanagedType.LPArray)] byte[] challenge, [In] uint challengeSize, [In, MarshalAs(UnmanagedType.LPArray)] byte[] challengeResponse, [In] uint challengeResponseSize, [In, Out, MarshalAs(UnmanagedType.LPArray, SizeConst=16)] byte[] passwordHashHash, [In, Out] ref uint passwordHashHashSize, out uint Status);
         
         /// <summary>
-        /// passwordHashHash follows the same 16-byte SizeConst rule as nTOWFv2 in
-        /// CheckChallengeResponse. passwordHashHashSize is passed by reference so the native side
+        /// nTOWFv2 follows the same 16-byte SizeConst rule as passwordHashHash in
+        /// CheckChallengeResponse. nTOWFv2Size is passed by reference so the native side
         /// can report the size it wrote.
         /// </summary>
         [MethodImpl(MethodImplOptions.InternalCall)]
-        public virtual extern void ComputeNTOWFv2([In, MarshalAs(UnmanagedType.Interface)] lsaHandle lsaHandle, [In, MarshalAs(UnmanagedType.BStr)] string realDomain, [In, MarshalAs(UnmanagedType.BStr)] string realUsername, [In, MarshalAs(UnmanagedType.BStr)] string clientDomain, [In, MarshalAs(UnmanagedType.BStr)] string clientUsername, [In, Out, MarshalAs(UnmanagedType.LPArray, SizeConst=16)] byte[] passwordHashHash, [In, Out] ref uint passwordHashHashSize, out uint Status);
+        public virtual extern void ComputeNTOWFv2([In, MarshalAs(UnmanagedType.Interface)] lsaHandle lsaHandle, [In, MarshalAs(UnmanagedType.BStr)] string realDomain, [In, MarshalAs(UnmanagedType.BStr)] string realUsername, [In, MarshalAs(UnmanagedType.BStr)] string clientDomain, [In, MarshalAs(UnmanagedType.BStr)] string clientUsername, [In, Out, MarshalAs(UnmanagedType.LPArray, SizeConst=16)] byte[] nTOWFv2, [In, Out] ref uint nTOWFv2Size, out uint Status);
         
         [MethodImpl(MethodImplOptions.InternalCall)]
         public virtual extern void GetPolicyString([In, MarshalAs(UnmanagedType.Interface)] lsaHandle lsaHandle, [In, MarshalAs(UnmanagedType.BStr)] string valueName, [In, MarshalAs(UnmanagedType.BStr)] string valueDefault, [In] ushort checkPartition, [MarshalAs(UnmanagedType.BStr)] out string valueOut, out uint Status);
