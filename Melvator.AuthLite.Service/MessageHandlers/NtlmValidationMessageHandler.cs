@@ -207,7 +207,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 			byte[] actualResponse;
 			byte[] sessionBaseKey;
 
-			SSPI.Common.ComputeNTLMv3Response(
+			SSPI.Common.ComputeNTLMv2Response(
 				ntlmv2.ResponseType, ntlmv2.HiResponseType, ntowfv2, request.AuthenticatorChallenge,
 				ntlmv2.ClientChallenge, timestampBytes, ntlmv2.RawPairs,
 				out actualResponse, out sessionBaseKey);

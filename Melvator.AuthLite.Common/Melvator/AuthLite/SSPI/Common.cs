@@ -62,7 +62,7 @@ namespace Melvator.AuthLite.SSPI
 		/// NTProofStr = HMAC-MD5(NTOWFv2, ServerChallenge + temp), and the session base key is
 		/// HMAC-MD5(NTOWFv2, NTProofStr).
 		/// </summary>
-		public static void ComputeNTLMv3Response(byte responseType, byte hiResponseType, byte[] ntowfv2, byte[] serverChallenge,
+		public static void ComputeNTLMv2Response(byte responseType, byte hiResponseType, byte[] ntowfv2, byte[] serverChallenge,
 			byte[] clientChallenge, byte[] timestamp, byte[] rawPairs, out byte[] response, out byte[] sessionBaseKey)
 		{
 			byte[] temp = new byte[28 + rawPairs.Length];
