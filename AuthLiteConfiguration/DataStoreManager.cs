@@ -391,8 +391,8 @@ namespace AuthLiteConfiguration
                     window.sddlPermissions = permission;
                 if (initiator != "")
                     window.sddlInitiators = initiator;
-                window.ipRangesPermission = IPAddressRange.Serialize(ipRangePermission);
-                window.ipRangesInitiator = IPAddressRange.Serialize(ipRangeInitiator);
+                window.ipRangesPermission = IPAddressRange.Deserialize(ipRangePermission);
+                window.ipRangesInitiator = IPAddressRange.Deserialize(ipRangeInitiator);
                 window.overlapped = (overlapped == "true");
                 window.sameSession = (sameSession == "true");
 

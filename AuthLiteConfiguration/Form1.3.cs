@@ -347,7 +347,7 @@ namespace AuthLiteConfiguration
 				}
 
 				Utils.PopulateListFromSDDL(_canUseLdapOtpsSDDL, allowedLdap);
-				Utils.AddToListBoxFromList(allowedLdap, IPAddressRange.Serialize(dm.GetPartitionSetting("CanUseLdapOtpIPRanges", false)));
+				Utils.AddToListBoxFromList(allowedLdap, IPAddressRange.Deserialize(dm.GetPartitionSetting("CanUseLdapOtpIPRanges", false)));
 
 				string cacheSeconds = dm.GetPartitionSetting("LDAPCacheSeconds", false);
 				if (cacheSeconds == "")
@@ -462,7 +462,7 @@ namespace AuthLiteConfiguration
 				}
 
 				Utils.PopulateListFromSDDL(_canUseStickyOtpsSDDL, allowedStickyOtp);
-				Utils.AddToListBoxFromList(allowedStickyOtp, IPAddressRange.Serialize(dm.GetPartitionSetting("CanUseStickyOtpIPRanges", false)));
+				Utils.AddToListBoxFromList(allowedStickyOtp, IPAddressRange.Deserialize(dm.GetPartitionSetting("CanUseStickyOtpIPRanges", false)));
 			}
 			catch (Exception ex)
 			{

@@ -159,7 +159,7 @@ namespace AuthLiteConfiguration
                     item.Name = sid;
                 }
                 Utils.PopulateIListsFromSDDL(dm.GetPartitionSetting("LogonRestrictions_" + i, "D:AI", false), item.Symbolics, null);
-                item.Ranges = IPAddressRange.Serialize(dm.GetPartitionSetting("LogonRestrictionsIPRanges_" + i, false));
+                item.Ranges = IPAddressRange.Deserialize(dm.GetPartitionSetting("LogonRestrictionsIPRanges_" + i, false));
                 item.Restrict = dm.GetPartitionSetting("LogonRestrictionsRestrict_" + i, false) == "true";
                 log.DebugFormat("Adding {0}", HttpUtility.HtmlEncode(item.ToString()));
                 LogonRestrictionsGroupSelector.Items.Add(item);
@@ -348,7 +348,7 @@ namespace AuthLiteConfiguration
             var all = new PretendTwoFactorComputersGroupSelectorItem();
             all.Name = "(All AuthLite user groups)";
             Utils.PopulateIListsFromSDDL(dm.GetPartitionSetting("PretendTwoFactorComputers", "D:AI", false), all.SymbolicsAllow, all.Symbolics);
-            all.Ranges = IPAddressRange.Serialize(dm.GetPartitionSetting("PretendTwoFactorComputersIPRanges", false));
+            all.Ranges = IPAddressRange.Deserialize(dm.GetPartitionSetting("PretendTwoFactorComputersIPRanges", false));
             PretendTwoFactorComputersGroupSelector.Items.Add(all);
             for (uint i = 1; i < 1000; i++)
             {
@@ -373,7 +373,7 @@ namespace AuthLiteConfiguration
                     item.Name = sid;
                 }
                 Utils.PopulateIListsFromSDDL(dm.GetPartitionSetting("PretendTwoFactorComputers_" + i, "D:AI", false), item.SymbolicsAllow, item.Symbolics);
-                item.Ranges = IPAddressRange.Serialize(dm.GetPartitionSetting("PretendTwoFactorComputersIPRanges_" + i, false));
+                item.Ranges = IPAddressRange.Deserialize(dm.GetPartitionSetting("PretendTwoFactorComputersIPRanges_" + i, false));
                 PretendTwoFactorComputersGroupSelector.Items.Add(item);
             }
             foreach (var key in _1ftags.Keys)

@@ -536,7 +536,7 @@ namespace AuthLiteConfiguration
             // numbered read below passes the value through without this check.
             if (o1Range != null && o1Range != "")
             {
-                all.Ranges = Melvator.Util.IPAddressRange.Serialize(o1Range);
+                all.Ranges = Melvator.Util.IPAddressRange.Deserialize(o1Range);
             }
             // For the "all" item, an absent setting counts as true because only the literal
             // "false" turns it off. Numbered items below use the opposite default and need an
@@ -584,7 +584,7 @@ namespace AuthLiteConfiguration
                 }
                 Utils.PopulateIListsFromSDDL(oineaf, tfcgsi.SymbolicsAllow, tfcgsi.Symbolics);
                 var oinerange = dm.GetPartitionSetting(string.Format("{0}_{1}", "Force2FCIPRanges", i), false);
-                tfcgsi.Ranges = Melvator.Util.IPAddressRange.Serialize(oinerange);
+                tfcgsi.Ranges = Melvator.Util.IPAddressRange.Deserialize(oinerange);
                 tfcgsi.Force2FAForUnknownHosts = dm.GetPartitionSetting(string.Format("{0}_{1}", "Force2FAForUnknownHosts", i), false) == "true";
                 log.DebugFormat("Adding {0}", HttpUtility.HtmlEncode(tfcgsi.ToString()));
                 TwoFactorComputersGroupSelector.Items.Add(tfcgsi);

@@ -529,7 +529,7 @@ namespace Melvator.AuthLite.Service.Settings
             // nothing is cached.
             if (value != null && value.Length > 0)
             {
-                List<IPAddressRange> lr = IPAddressRange.Serialize(value);
+                List<IPAddressRange> lr = IPAddressRange.Deserialize(value);
                 AcquireWriteLock();
                 ipRangeLists[settingName] = lr;
                 // Another thread may already have stored the same list. The entry is simply

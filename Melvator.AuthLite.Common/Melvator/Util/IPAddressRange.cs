@@ -57,7 +57,7 @@ namespace Melvator.Util
         /// <summary>
         /// Reads a stored list of ranges; an empty or missing value gives an empty list.
         /// </summary>
-        public static List<IPAddressRange> Serialize(string value)
+        public static List<IPAddressRange> Deserialize(string value)
         {
             var ranges = new List<IPAddressRange>();
             if (string.IsNullOrEmpty(value))

@@ -257,7 +257,7 @@ namespace Security.Tests.Settings
                     name = "mail",
                     duration = 30,
                     sddlPermissions = "D:AI(A;;FR;;;WD)",
-                    ipRangesPermission = IPAddressRange.Serialize("192.168.5.0/24")
+                    ipRangesPermission = IPAddressRange.Deserialize("192.168.5.0/24")
                 });
                 Click(form, "ReplayWindowGo_Click");
             }
