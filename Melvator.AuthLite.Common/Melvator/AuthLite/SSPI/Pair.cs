@@ -23,7 +23,7 @@ namespace Melvator.AuthLite.SSPI
 		public string GetAsString()
 		{
 			ushort id = Convert.ToUInt16(Type);
-			if ((id >= 1 && id <= 5) || id == 9)
+			if ((id >= (ushort)NtlmPairType.MsvAvNbComputerName && id <= (ushort)NtlmPairType.MsvAvDnsTreeName) || id == (ushort)NtlmPairType.MsvAvTargetName)
 			{
 				return Encoding.Unicode.GetString(Value);
 			}
