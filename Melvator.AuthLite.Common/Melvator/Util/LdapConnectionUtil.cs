@@ -16,7 +16,7 @@ namespace Melvator.Util
     /// </summary>
     public static class LdapConnectionUtil
     {
-        private const BindingFlags Instance = BindingFlags.Instance | BindingFlags.NonPublic;
+        private const BindingFlags NonPublicInstance = BindingFlags.Instance | BindingFlags.NonPublic;
 
         /// <summary>
         /// Closes the connection of an LdapConnection, or the one a DirectoryEntry or
@@ -44,7 +44,7 @@ namespace Melvator.Util
         {
             for (Type type = o == null ? null : o.GetType(); type != null; type = type.BaseType)
             {
-                FieldInfo field = type.GetField(name, Instance);
+                FieldInfo field = type.GetField(name, NonPublicInstance);
                 if (field != null)
                     return field.GetValue(o);
             }
