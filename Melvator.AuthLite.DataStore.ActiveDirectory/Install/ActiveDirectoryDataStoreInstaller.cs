@@ -12,7 +12,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory.Install {
 
 		private PartitionInstaller partitionInstaller = null;
 		private SchemaInstaller schemaInstaller = null;
-		private PartitonReplicationInstaller replicationInstaller = null;
+		private PartitionReplicationInstaller replicationInstaller = null;
 
 		public override string HelpText {
 			get {
@@ -46,7 +46,7 @@ specifying over and over.
 		public ActiveDirectoryDataStoreInstaller() : base() {
 			this.partitionInstaller = new PartitionInstaller();
 			this.schemaInstaller = new SchemaInstaller();
-			this.replicationInstaller = new PartitonReplicationInstaller();
+			this.replicationInstaller = new PartitionReplicationInstaller();
 
 			this.Installers.Add(this.schemaInstaller);
 			this.Installers.Add(this.partitionInstaller);

@@ -13,7 +13,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory.Install
     /// Registers the DC named in the context as a replica of the partition, in the read-only or
     /// writable replica list depending on the local machine's role.
     /// </summary>
-    public class PartitonReplicationInstaller : InstallerBase
+    public class PartitionReplicationInstaller : InstallerBase
     {
 
         public override string HelpText
