@@ -1240,7 +1240,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
                 catch(System.DirectoryServices.DirectoryServicesCOMException comEx)
                 {
                     //Catch in case the user is already in the group so we dont report a false error
-                    if (comEx.ErrorCode != -2147019886)
+                    if (comEx.ErrorCode != LdifBuilder.ADS_ALREADY_EXISTS)
                         throw;
                 }
 

@@ -11,7 +11,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory {
 		private static readonly ILog log = LogManager.GetLogger(typeof(LdifBuilder));
 		private static readonly char[] LDIF_PART_SEPERATOR = new char[] { ':' };
 		private const string VAR_BASE_DN = "{BaseDN}";
-		private const int ADS_ALREADY_EXISTS = -2147019886;
+		internal const int ADS_ALREADY_EXISTS = -2147019886;
 
 		private string baseDn = null;
 		private bool ignoreAlreadyExists = false;

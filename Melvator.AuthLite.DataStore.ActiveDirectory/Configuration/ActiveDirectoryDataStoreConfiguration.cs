@@ -17,7 +17,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory.Configuration {
 	public class ActiveDirectoryDataStoreConfiguration {
 		private static readonly ILog log = LogManager.GetLogger(typeof(ActiveDirectoryDataStoreConfiguration));
 
-		private const uint DSROLE_PRIMARY_DS_READONLY = 8u;
+		internal const uint DSROLE_PRIMARY_DS_READONLY = 8u;
 
         private string dcName;
 		private string writeableDCName;

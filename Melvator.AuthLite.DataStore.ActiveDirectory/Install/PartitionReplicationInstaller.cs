@@ -60,7 +60,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory.Install
                     Melvator.Util.DomainConfigUtil.DomainInfo di = Melvator.Util.DomainConfigUtil.GetDomainInfo();
 
                     // DSROLE_PRIMARY_DS_READONLY
-                    if ((di.Flags & 0x00000008) == 8)
+                    if ((di.Flags & ActiveDirectoryDataStoreConfiguration.DSROLE_PRIMARY_DS_READONLY) == ActiveDirectoryDataStoreConfiguration.DSROLE_PRIMARY_DS_READONLY)
                     {
                         Context.LogMessage("Machine role reports DSROLE_PRIMARY_DS_READONLY " + di.Flags.ToString());
                         isRODC = true;
