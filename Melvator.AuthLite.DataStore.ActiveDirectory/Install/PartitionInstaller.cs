@@ -158,15 +158,15 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory.Install
 
                                 // Enterprise domain controllers S-1-5-9
                                 Context.LogMessage("Setting WDC access rules on partition.");
-                                SecurityIdentifier EnterpriseRodcSid = new SecurityIdentifier(WellKnownSidType.EnterpriseControllersSid, null);
+                                SecurityIdentifier enterpriseControllersSid = new SecurityIdentifier(WellKnownSidType.EnterpriseControllersSid, null);
                                 // GenericAll with full inheritance for S-1-5-9 lets every writable
                                 // DC replicate and manage the whole partition.
-                                ActiveDirectoryAccessRule r = new ActiveDirectoryAccessRule(EnterpriseRodcSid, ActiveDirectoryRights.GenericAll, System.Security.AccessControl.AccessControlType.Allow, ActiveDirectorySecurityInheritance.All);
+                                ActiveDirectoryAccessRule r = new ActiveDirectoryAccessRule(enterpriseControllersSid, ActiveDirectoryRights.GenericAll, System.Security.AccessControl.AccessControlType.Allow, ActiveDirectorySecurityInheritance.All);
                                 dirEnt.ObjectSecurity.AddAccessRule(r);
 
                                 // Enterprise RODC read access, unless NoRODCPermissions was given.
-                                SecurityIdentifier singleRODCSid = null;
-                                // With NoRODCPermissions, singleRODCSid stays null, and the
+                                SecurityIdentifier enterpriseRodcSid = null;
+                                // With NoRODCPermissions, enterpriseRodcSid stays null, and the
                                 // counter-write block below is skipped too.
                                 if( !skipRODC ) 
                                 {
@@ -182,7 +182,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory.Install
                                             // Builds the domain's guest SID (domain SID plus RID
                                             // 501) only to get the domain prefix in text form,
                                             // e.g. S-1-5-21-a-b-c-501.
-                                            string singleRODCSidText = new SecurityIdentifier(WellKnownSidType.AccountGuestSid, new SecurityIdentifier(domainSid,0)).ToString();
+                                            string guestSidText = new SecurityIdentifier(WellKnownSidType.AccountGuestSid, new SecurityIdentifier(domainSid,0)).ToString();
 
                                             // The RODC SID is derived from a well-known account SID of the domain.
                                             // From http://support.microsoft.com/kb/243330,
@@ -194,12 +194,12 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory.Install
                                             // S-1-5-21-a-b-c-498. If the text did not end in -501
                                             // it would pass through unchanged and name the wrong
                                             // account.
-                                            string rodcSidText = trailingSubstitute.Replace(singleRODCSidText, "-498");
+                                            string rodcSidText = trailingSubstitute.Replace(guestSidText, "-498");
 
-                                            Context.LogMessage("Created E-RODC SID " + rodcSidText + " from group sid " + singleRODCSidText);
+                                            Context.LogMessage("Created E-RODC SID " + rodcSidText + " from group sid " + guestSidText);
 
-                                            singleRODCSid = new SecurityIdentifier(rodcSidText);
-                                            r = new ActiveDirectoryAccessRule(singleRODCSid, ActiveDirectoryRights.GenericRead, System.Security.AccessControl.AccessControlType.Allow, ActiveDirectorySecurityInheritance.All);
+                                            enterpriseRodcSid = new SecurityIdentifier(rodcSidText);
+                                            r = new ActiveDirectoryAccessRule(enterpriseRodcSid, ActiveDirectoryRights.GenericRead, System.Security.AccessControl.AccessControlType.Allow, ActiveDirectorySecurityInheritance.All);
                                             // GenericRead only, so read-only DCs can hold the data
                                             // but get no general write right; narrower writes are
                                             // granted on the key container later.
@@ -292,9 +292,9 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory.Install
                                         ActiveDirectorySecurityInheritance.None
                                         ));
 
-                                // singleRODCSid is only set when the domain lookup above ran, so
+                                // enterpriseRodcSid is only set when the domain lookup above ran, so
                                 // this is true exactly when RODC permissions were added.
-                                if (!skipRODC && (singleRODCSid != null))
+                                if (!skipRODC && (enterpriseRodcSid != null))
                                 {
                                     // RODC needs WP so it can increment the OTP counter
                                     // This isn't so we can authenitcate them locally, but so the DC is the
@@ -329,16 +329,16 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory.Install
                                             // Each rule grants a write on one attribute only, and
                                             // only on descendant objects of the key class, so
                                             // read-only DCs cannot change any other key data.
-                                            r = new ActiveDirectoryAccessRule(singleRODCSid, ActiveDirectoryRights.WriteProperty, System.Security.AccessControl.AccessControlType.Allow, tsGuid, ActiveDirectorySecurityInheritance.Descendents, keyClassGuid);
+                                            r = new ActiveDirectoryAccessRule(enterpriseRodcSid, ActiveDirectoryRights.WriteProperty, System.Security.AccessControl.AccessControlType.Allow, tsGuid, ActiveDirectorySecurityInheritance.Descendents, keyClassGuid);
                                             keyContainer.ObjectSecurity.AddAccessRule(r);
 
-                                            r = new ActiveDirectoryAccessRule(singleRODCSid, ActiveDirectoryRights.WriteProperty, System.Security.AccessControl.AccessControlType.Allow, ctrGuid, ActiveDirectorySecurityInheritance.Descendents, keyClassGuid);
+                                            r = new ActiveDirectoryAccessRule(enterpriseRodcSid, ActiveDirectoryRights.WriteProperty, System.Security.AccessControl.AccessControlType.Allow, ctrGuid, ActiveDirectorySecurityInheritance.Descendents, keyClassGuid);
                                             keyContainer.ObjectSecurity.AddAccessRule(r);
 
-                                            r = new ActiveDirectoryAccessRule(singleRODCSid, ActiveDirectoryRights.WriteProperty, System.Security.AccessControl.AccessControlType.Allow, driftGuid, ActiveDirectorySecurityInheritance.Descendents, keyClassGuid);
+                                            r = new ActiveDirectoryAccessRule(enterpriseRodcSid, ActiveDirectoryRights.WriteProperty, System.Security.AccessControl.AccessControlType.Allow, driftGuid, ActiveDirectorySecurityInheritance.Descendents, keyClassGuid);
                                             keyContainer.ObjectSecurity.AddAccessRule(r);
 
-                                            r = new ActiveDirectoryAccessRule(singleRODCSid, ActiveDirectoryRights.WriteProperty, System.Security.AccessControl.AccessControlType.Allow, updateGuid, ActiveDirectorySecurityInheritance.Descendents, keyClassGuid);
+                                            r = new ActiveDirectoryAccessRule(enterpriseRodcSid, ActiveDirectoryRights.WriteProperty, System.Security.AccessControl.AccessControlType.Allow, updateGuid, ActiveDirectorySecurityInheritance.Descendents, keyClassGuid);
                                             keyContainer.ObjectSecurity.AddAccessRule(r);
 
                                             keyContainer.CommitChanges();
