@@ -469,7 +469,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
                                 // For example, "Corp" and "Alice" become "corp\alice". The
                                 // backslash separator keeps ("a","b\c") and ("a\b","c") as the
                                 // same key only if a name itself holds a backslash.
-                                userKey = @domain + @"\" + @username;
+                                userKey = domain + @"\" + username;
 
                                 // Add the userKey to a distinct count of users
                                 userCount[userKey] = true;
@@ -1627,7 +1627,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory
             StringBuilder str = new StringBuilder(bytes.Length * 3);
             for (int i = 0; i < length; ++i)
             {
-                byte b = (byte)bytes[offset + i];
+                byte b = bytes[offset + i];
 
                 str.Append("\\");
                 str.Append(b.ToString("x2"));
