@@ -13,7 +13,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory.Install
     /// Registers the DC named in the context as a replica of the partition, in the read-only or
     /// writable replica list depending on the local machine's role.
     /// </summary>
-    public class PartitonReplicationInstaller : InstallerBase
+    public class PartitionReplicationInstaller : InstallerBase
     {
 
         public override string HelpText
@@ -60,7 +60,7 @@ namespace Melvator.AuthLite.DataStore.ActiveDirectory.Install
                     Melvator.Util.DomainConfigUtil.DomainInfo di = Melvator.Util.DomainConfigUtil.GetDomainInfo();
 
                     // DSROLE_PRIMARY_DS_READONLY
-                    if ((di.Flags & 0x00000008) == 8)
+                    if ((di.Flags & ActiveDirectoryDataStoreConfiguration.DSROLE_PRIMARY_DS_READONLY) == ActiveDirectoryDataStoreConfiguration.DSROLE_PRIMARY_DS_READONLY)
                     {
                         Context.LogMessage("Machine role reports DSROLE_PRIMARY_DS_READONLY " + di.Flags.ToString());
                         isRODC = true;
