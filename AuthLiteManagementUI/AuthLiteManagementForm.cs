@@ -1046,12 +1046,12 @@ namespace AuthLiteManagementUI
 		private void usersTreeView_NodeMouseDoubleClick(object sender, TreeNodeMouseClickEventArgs e)
 		{
 			//Did they double-click a key?
-			string fullPath = e.Node.Tag as string;
-			if (fullPath != null)
+			string keyId = e.Node.Tag as string;
+			if (keyId != null)
 			{
 				foreach (ListViewItem item in usersListView.Items)
 				{
-					if (((AuthLiteKeyListViewItem)item).Data.PublicId == fullPath)
+					if (((AuthLiteKeyListViewItem)item).Data.PublicId == keyId)
 					{
 						item.Selected = true;
 						item.EnsureVisible();
