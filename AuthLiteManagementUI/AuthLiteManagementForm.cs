@@ -154,8 +154,7 @@ namespace AuthLiteManagementUI
 			}
 
 			// Each item's Tag must be a View member name, as set in the designer.
-			View view = (View)Enum.Parse(typeof(View), e.ClickedItem.Tag.ToString());
-			usersListView.View = view;
+			usersListView.View = (View)Enum.Parse(typeof(View), e.ClickedItem.Tag.ToString());
 		}
 
 		public void RefreshView()

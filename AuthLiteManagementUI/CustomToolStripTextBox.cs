@@ -18,10 +18,9 @@ namespace AuthLiteManagementUI
 
         protected override bool ProcessCmdKey(ref Message m, Keys keyData)
         {
-            Keys keypressed = keyData;
             // Escape is consumed here so the toolbar never acts on it; every other key goes to the
             // base handler.
-            if (keypressed == Keys.Escape)
+            if (keyData == Keys.Escape)
             {
                 return true;
             }

@@ -72,10 +72,9 @@ namespace AuthLiteManagementUI.Task
                             // compute key data
                             byte[] publicId = ModHex.Decode(values[1]);
                             key.PublicId = ComputeMd5(publicId);
-                            byte[] paddedPublicId = publicId;
                             // Padding the public id to 16 bytes makes it usable as the 128-bit
                             // cipher key below.
-                            paddedPublicId = ByteUtil.Pad(paddedPublicId, 16);
+                            byte[] paddedPublicId = ByteUtil.Pad(publicId, 16);
                             // encrypt
                             byte[] privateId = Hex.Decode(values[3]);
                             // wrapped as every program stores AES keys, under the padded public id
