@@ -35,7 +35,7 @@ namespace AuthLiteManagementUI
 				this.Controls.Add(caption);
 				this.Controls.Add(value);
 			}
-			this.Text = string.Format("{0} Properties", item.SubItems[2].Text);
+			this.Text = string.Format("{0} Properties", item.SubItems[(int)AuthLiteColumns.PublicId].Text);
 		}
 
 		private void InitializeComponent(int rows)
