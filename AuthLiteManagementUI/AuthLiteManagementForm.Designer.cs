@@ -53,7 +53,7 @@ namespace AuthLiteManagementUI
 		private ToolStripMenuItem add600HashesToolStripMenuItem;
 		private ToolStripButton deleteKeysButton;
 		private ToolStripMenuItem deleteKeysToolStripMenuItem;
-		private ToolStripLabel toolStripLabel1;
+		private ToolStripLabel findOtpToolStripLabel;
 		private ToolStripSeparator toolStripSeparator4;
 		private FindOtpToolStripTextBox findOtpTextBox;
 		private ToolStripSeparator toolStripSeparator5;
@@ -125,7 +125,7 @@ namespace AuthLiteManagementUI
 			this.toolStripRefreshButton = new System.Windows.Forms.ToolStripButton();
 			this.deleteKeysButton = new System.Windows.Forms.ToolStripButton();
 			this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
-			this.toolStripLabel1 = new System.Windows.Forms.ToolStripLabel();
+			this.findOtpToolStripLabel = new System.Windows.Forms.ToolStripLabel();
 			this.findOtpTextBox = new AuthLiteManagementUI.FindOtpToolStripTextBox();
 			this.toolStripSeparator4 = new System.Windows.Forms.ToolStripSeparator();
 			this.toolStripSearchButton = new System.Windows.Forms.ToolStripButton();
@@ -392,7 +392,7 @@ namespace AuthLiteManagementUI
             this.toolStripRefreshButton,
             this.deleteKeysButton,
             this.toolStripSeparator1,
-            this.toolStripLabel1,
+            this.findOtpToolStripLabel,
             this.findOtpTextBox,
             this.toolStripSeparator4,
             this.toolStripSearchButton,
@@ -433,11 +433,11 @@ namespace AuthLiteManagementUI
 			this.toolStripSeparator1.Name = "toolStripSeparator1";
 			this.toolStripSeparator1.Size = new System.Drawing.Size(6, 25);
 			// 
-			// toolStripLabel1
+			// findOtpToolStripLabel
 			// 
-			this.toolStripLabel1.Name = "toolStripLabel1";
-			this.toolStripLabel1.Size = new System.Drawing.Size(59, 22);
-			this.toolStripLabel1.Text = "Find OTP:";
+			this.findOtpToolStripLabel.Name = "findOtpToolStripLabel";
+			this.findOtpToolStripLabel.Size = new System.Drawing.Size(59, 22);
+			this.findOtpToolStripLabel.Text = "Find OTP:";
 			// 
 			// findOtpTextBox
 			// 
