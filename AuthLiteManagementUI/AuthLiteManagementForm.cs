@@ -154,8 +154,7 @@ namespace AuthLiteManagementUI
 			}
 
 			// Each item's Tag must be a View member name, as set in the designer.
-			View view = (View)Enum.Parse(typeof(View), e.ClickedItem.Tag.ToString());
-			usersListView.View = view;
+			usersListView.View = (View)Enum.Parse(typeof(View), e.ClickedItem.Tag.ToString());
 		}
 
 		public void RefreshView()
@@ -1046,12 +1045,12 @@ namespace AuthLiteManagementUI
 		private void usersTreeView_NodeMouseDoubleClick(object sender, TreeNodeMouseClickEventArgs e)
 		{
 			//Did they double-click a key?
-			string fullPath = e.Node.Tag as string;
-			if (fullPath != null)
+			string keyId = e.Node.Tag as string;
+			if (keyId != null)
 			{
 				foreach (ListViewItem item in usersListView.Items)
 				{
-					if (((AuthLiteKeyListViewItem)item).Data.PublicId == fullPath)
+					if (((AuthLiteKeyListViewItem)item).Data.PublicId == keyId)
 					{
 						item.Selected = true;
 						item.EnsureVisible();
