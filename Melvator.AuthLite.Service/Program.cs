@@ -14,8 +14,7 @@ namespace Melvator.AuthLite.Service
 		static void Main(string[] args)
 		{
             // Runs as a Windows service, and ServiceBase.Run blocks until the service stops.
-            AuthLiteService client = new AuthLiteService();
-            ServiceBase.Run(client);
+            ServiceBase.Run(new AuthLiteService());
 		}
 	}
 }

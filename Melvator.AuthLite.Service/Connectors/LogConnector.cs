@@ -204,8 +204,7 @@ namespace Melvator.AuthLite.Service.Connectors {
                                 // Each message is written at Debug level under the sender's logger
                                 // name, so it appears only where that name's configured level
                                 // allows Debug.
-                                ILog log2 = LogManager.GetLogger(logName);
-                                log2.Debug(message);
+                                LogManager.GetLogger(logName).Debug(message);
                             
 
                             }

@@ -31,8 +31,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 		{
 			// The context argument is not passed on; the handler receives it later through
 			// HandleMessage.
-			CacheKeyMappingMessageHandler result = new CacheKeyMappingMessageHandler();
-			return result;
+			return new CacheKeyMappingMessageHandler();
 		}
 		#endregion
 	}

@@ -52,7 +52,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 
 		IMessageHandler IMessageHandlerFactory.CreateNewMessageHandler(IAuthContext context)
 		{
-			return (IMessageHandler)CreateNewMessageHandler(context);
+			return CreateNewMessageHandler(context);
 		}
 		#endregion
 

@@ -233,8 +233,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 		byte[] GenerateNtResponse(byte[] authenticatorChallenge, byte[] peerChallenge, byte[] passwordHash, string username)
 		{
 			byte[] challengeHash = ChallengeHash(authenticatorChallenge, peerChallenge, username);
-			byte[] ntResponse = SSPI.Common.DESL(passwordHash, challengeHash);
-			return ntResponse;
+			return SSPI.Common.DESL(passwordHash, challengeHash);
 		}
 
 		byte[] ChallengeHash(byte[] authenticatorChallenge, byte[] peerChallenge, string username)
@@ -260,9 +259,8 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 		{
 			MsChapV2Algorithm algo = new MsChapV2Algorithm();
 			byte[] usernameBytes = ASCIIEncoding.ASCII.GetBytes(username);
-			byte[] authenticatorResponse = algo.GenerateAuthenticatorResponse(passwordHashHash, ntResponse,
+			return algo.GenerateAuthenticatorResponse(passwordHashHash, ntResponse,
 				peerChallenge, authenticatorChallenge, usernameBytes);
-			return authenticatorResponse;
 		}
 
 		void DeriveMppeKeys(byte[] passwordHashHash, byte[] ntResponse, out byte[] sendingKey, out byte[] receivingKey)

@@ -36,8 +36,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 		public IMessageHandler CreateNewMessageHandler(IAuthContext context)
 		{
 			// The context is not used. The handler gets its Context through base.HandleMessage.
-			StandardLookupHandler MessageHandler = new StandardLookupHandler();
-			return MessageHandler;
+			return new StandardLookupHandler();
 		}
 	}
 }

@@ -44,7 +44,7 @@ namespace Melvator.AuthLite.Service.Connectors.Radius
 			{
             var attribute = packet.Attributes.Find(type);
 
-			return attribute == null ? (string)null : attribute.TextValue;
+			return attribute == null ? null : attribute.TextValue;
 			}
 
 		public static RadiusAttribute GetRequredAttribute(RadiusPacketBuffer packet, RadiusAttributeType type)
@@ -61,8 +61,7 @@ namespace Melvator.AuthLite.Service.Connectors.Radius
 
 		public static string GetRequiredTextAttribute(RadiusPacketBuffer packet, RadiusAttributeType type)
 			{
-			var attribute = GetRequredAttribute(packet, type);
-			return attribute.TextValue;
+			return GetRequredAttribute(packet, type).TextValue;
 			}
 
 		public static byte[] EncryptPassword(string password, byte[] authenticator, byte[] sharedSecret)
