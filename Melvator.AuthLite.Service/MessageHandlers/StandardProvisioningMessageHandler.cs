@@ -257,17 +257,17 @@ namespace Melvator.AuthLite.Service.MessageHandlers
                         {
                             UnprotectedYubiToken unprotectedToken;
                             token.OtpData.GetWorkingData(out unprotectedToken);
-                            byte[] data1;
+                            byte[] uniqueIdBytes;
                             using (unprotectedToken)
                             {
-                                data1 = ByteUtil.GetBytes(unprotectedToken.uniqueId);
+                                uniqueIdBytes = ByteUtil.GetBytes(unprotectedToken.uniqueId);
                             }
                             
                             // This represents the private UID for - the OTP...
                             
                             response.PrivateId = new byte[6];
                             
-                            System.Array.ConstrainedCopy(data1, 2, response.PrivateId, 0,
+                            System.Array.ConstrainedCopy(uniqueIdBytes, 2, response.PrivateId, 0,
                                 response.PrivateId.Length);
                         }
                     }

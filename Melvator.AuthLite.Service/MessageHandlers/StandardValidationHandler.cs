@@ -319,15 +319,15 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 				{
 					UnprotectedYubiToken workingYubiData;
 					token.OtpData.GetWorkingData(out workingYubiData);
-					byte[] unp;
+					byte[] uniqueIdBytes;
 					using (workingYubiData)
 					{
-						unp = ByteUtil.GetBytes(workingYubiData.uniqueId);
+						uniqueIdBytes = ByteUtil.GetBytes(workingYubiData.uniqueId);
 					}
 					response.PrivateId = new byte[6];
-					// Skips the first two bytes of the uid, leaving six bytes for PrivateId. unp
+					// Skips the first two bytes of the uid, leaving six bytes for PrivateId. uniqueIdBytes
 					// must therefore hold at least eight bytes.
-					System.Array.ConstrainedCopy(unp, 2, response.PrivateId, 0, response.PrivateId.Length);
+					System.Array.ConstrainedCopy(uniqueIdBytes, 2, response.PrivateId, 0, response.PrivateId.Length);
 				}
 				// A stored hash for this user reports USER; otherwise the user is only VERIFIED by
 				// the OTP.
@@ -709,20 +709,20 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 				if (recentOaths.ContainsKey(username))
 				{
 					log.Debug("we have the username key");
-					RecentOath ro = new RecentOath(username, otp, offset, interval, DateTime.Now);
-					RecentOath ro2;
-					recentOaths.TryGetValue(username, out ro2);
-					log.DebugFormat("Check user {0} for repeated oath: {1} == {2}?", username, otp, ro2.otp);
-					if (ro2.otp == otp)
+					RecentOath newOath = new RecentOath(username, otp, offset, interval, DateTime.Now);
+					RecentOath lastOath;
+					recentOaths.TryGetValue(username, out lastOath);
+					log.DebugFormat("Check user {0} for repeated oath: {1} == {2}?", username, otp, lastOath.otp);
+					if (lastOath.otp == otp)
 					{
 						return true;
 					}
 					// Compares the "ideal" time of the new code with the one stored, using
 					// RecentOath's own calculation. A code that lands earlier than the last
 					// accepted one counts as a replay even when its text differs.
-					if (ro.ideal < ro2.ideal)
+					if (newOath.ideal < lastOath.ideal)
 					{
-						log.DebugFormat("Going backwards in OTP time+deviation {0} to {1}", ro2.ideal, ro.ideal);
+						log.DebugFormat("Going backwards in OTP time+deviation {0} to {1}", lastOath.ideal, newOath.ideal);
 						return true;
 					}
 					return false;
@@ -897,7 +897,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 					// This second layout is the one that gets stored; line 839 undoes it for the
 					// next comparison, so the two must change together. Example: sessionCounter
 					// 0x0102 and useCounter 0x03 give 0x010203.
-					int receivedCounter2 = ((workingData.sessionCounter & 0xffff) << 8) | workingData.useCounter;
+					int receivedCounterAsStored = ((workingData.sessionCounter & 0xffff) << 8) | workingData.useCounter;
 					// The stored counter keeps the session counter's two bytes in the upper 16
 					// bits and the use counter in the low byte; this swaps the top two bytes so
 					// the value compares on the same scale as receivedCounter. Example: stored
@@ -972,7 +972,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 								this.OpenReplayWindows(DateTime.Now);
 							}
 						}
-						userData.OtpCounter = receivedCounter2;
+						userData.OtpCounter = receivedCounterAsStored;
 						userData.CounterUpdateTimestamp = DateTime.UtcNow;
 						userDataUpdated = true;
 					}

@@ -341,9 +341,9 @@ namespace Melvator.AuthLite.Service.MessageHandlers.NpsRadius
 
 			// The length defaults to 0, so without this setting the prefix step below never
 			// applies to a non-empty password.
-			int tototpLength = int.Parse(Context.Settings.GetString("OathOTPLength", "0"));
+			int oathOtpLength = int.Parse(Context.Settings.GetString("OathOTPLength", "0"));
 
-			if (password.Length == tototpLength)
+			if (password.Length == oathOtpLength)
 			{
 				log.Debug("Password field could be a bare OATH value; prefixing to make parsing function work");
 				// The dummy prefix gives the parser a password part in front of the OTP. Only the
