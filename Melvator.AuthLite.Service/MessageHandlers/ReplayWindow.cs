@@ -60,9 +60,8 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 			bool userMatch = false;
 			if (Source != null && Source.Length > 0)
 			{
-				// The user matches only when the access check result equals the zero value of
-				// AccessCheckStatus.
-				userMatch = (AccessCheckStatus)0 == context.Security.CheckAccessGranted(spec.permissionName, Source, context.PrimaryDomainName, "D:AI");
+				// The user matches only when the access check grants access.
+				userMatch = AccessCheckStatus.AccessGranted == context.Security.CheckAccessGranted(spec.permissionName, Source, context.PrimaryDomainName, "D:AI");
 			}
 			bool ipMatch = false;
 			if (ipSource != null)

@@ -434,7 +434,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 					}
 				}
 			}
-			replayWindowsLock.AcquireWriterLock(-1);
+			replayWindowsLock.AcquireWriterLock(Timeout.Infinite);
 			try
 			{
 				// This replaces every window for this lookup ID rather than adding to them, so an
@@ -453,14 +453,14 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 		/// </summary>
 		void CloseReplayWindows()
 		{
-			replayWindowsLock.AcquireReaderLock(-1);
+			replayWindowsLock.AcquireReaderLock(Timeout.Infinite);
 			try
 			{
 				if (replayWindows.ContainsKey(otpLookupID))
 				{
 					// Upgrading can let another writer in first, so the key must be checked again
 					// before it is removed.
-					replayWindowsLock.UpgradeToWriterLock(-1);
+					replayWindowsLock.UpgradeToWriterLock(Timeout.Infinite);
 					// double check in case that Upgrade spun away via some other Writer
 					if (replayWindows.ContainsKey(otpLookupID))
 					{
@@ -490,7 +490,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 
 			IList<ReplayWindow> windows;
 
-			replayWindowsLock.AcquireReaderLock(-1);
+			replayWindowsLock.AcquireReaderLock(Timeout.Infinite);
 
 			try
 			{
@@ -702,7 +702,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 		/// </summary>
 		bool CheckForRepeatedOath(string username, string otp, int offset, int interval)
 		{
-			replayWindowsLock.AcquireReaderLock(-1);
+			replayWindowsLock.AcquireReaderLock(Timeout.Infinite);
 
 			try
 			{
@@ -742,7 +742,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 		/// </summary>
 		void RecordRecentOath(string username, string otp, int offset, int interval, int window)
 		{
-			this.replayWindowsLock.AcquireWriterLock(-1);
+			this.replayWindowsLock.AcquireWriterLock(Timeout.Infinite);
 			try
 			{
 				// The window in minutes sets when the record expires; its ideal time is now plus the

@@ -80,7 +80,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 
 					log.DebugFormat( "Clearing all replay windows." );
 					// A timeout of -1 waits indefinitely for handlers to release the lock.
-					replayWindowsLock.AcquireWriterLock( -1 );
+					replayWindowsLock.AcquireWriterLock( Timeout.Infinite );
 					try
 					{
 						replayWindows.Clear();
@@ -160,7 +160,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 					log.Debug( "Replay window cleanup thread awake." );
 					uint truncatedReplayWindows = 0, truncatedOaths = 0;
 					// The writer lock blocks every handler while both collections are rebuilt.
-					replayWindowsLock.AcquireWriterLock( -1 );
+					replayWindowsLock.AcquireWriterLock( Timeout.Infinite );
 					try
 					{
 						// We copy the collection so we don't get a concurrent write
