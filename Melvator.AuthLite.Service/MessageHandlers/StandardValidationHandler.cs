@@ -894,7 +894,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 					receivedCounter = ((workingData.sessionCounter & 0xff) << 16) |
 						(workingData.sessionCounter & 0xff00) |
 						workingData.useCounter;
-					// This second layout is the one that gets stored; line 839 undoes it for the
+					// This second layout is the one that gets stored; storedCounter below undoes it for the
 					// next comparison, so the two must change together. Example: sessionCounter
 					// 0x0102 and useCounter 0x03 give 0x010203.
 					int receivedCounterAsStored = ((workingData.sessionCounter & 0xffff) << 8) | workingData.useCounter;
