@@ -79,7 +79,7 @@ namespace Security.Tests.Handlers
 		public void ReplayWindowConfiguredByTheSettingsToolLetsTheSameOtpThrough()
 		{
 			context.Provision(PUBLIC_ID, AES_KEY, "alice");
-			// The names and values the configuration tool (001 DataStoreManager) writes.
+			// The names and values the configuration tool (DataStoreManager) writes.
 			context.Values["ReplayName_0"] = "wifi";
 			context.Values["ReplayMS_0"] = "60000";
 			context.Values["ReplayPermission_0"] = "D:(A;;FR;;;WD)";

@@ -68,7 +68,7 @@ namespace Security.Tests.Radius
 		}
 
 		/// <summary>
-		/// Writes the RADIUS settings as the configuration tool's RADIUS page saves them (001 Form1.2.cs), or
+		/// Writes the RADIUS settings as the configuration tool's RADIUS page saves them (Form1.RadiusNpsReplayAdminGroupsPages.cs), or
 		/// leaves out the Authenticators section, then loads and starts the connector as the service does.
 		/// </summary>
 		private void StartConnector(bool pap, bool permitLaxDomainHandling = false, bool authenticators = true)

@@ -28,7 +28,7 @@ using static Security.Tests.Settings.SettingsEnvironment;
 namespace Security.Tests.Settings
 {
     /// <summary>
-    /// The settings program (001) against the stand-in directory: the command-line verb, and the
+    /// The settings program against the stand-in directory: the command-line verb, and the
     /// pages applying their settings and loading them back.
     /// </summary>
     [TestFixture]
