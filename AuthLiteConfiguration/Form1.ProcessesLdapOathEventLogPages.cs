@@ -531,10 +531,10 @@ namespace AuthLiteConfiguration
 				DirectoryEntry gentry = new DirectoryEntry(string.Format("LDAP://<SID={0}>", bootstrapGroupSid.Value));
 				log.Debug("bound to bootstrap group DirectoryEntry");
 				ActiveDs.NameTranslateClass translator = new ActiveDs.NameTranslateClass();
-				translator.Init(3, "");
+				translator.Init((int)ActiveDs.ADS_NAME_INITTYPE_ENUM.ADS_NAME_INITTYPE_GC, "");
 
-				translator.Set(3, string.Format("{0}\\{1}", domain, username));
-				string ndn = StringUtil.FixDNForADSI(translator.Get(1));
+				translator.Set((int)ActiveDs.ADS_NAME_TYPE_ENUM.ADS_NAME_TYPE_NT4, string.Format("{0}\\{1}", domain, username));
+				string ndn = StringUtil.FixDNForADSI(translator.Get((int)ActiveDs.ADS_NAME_TYPE_ENUM.ADS_NAME_TYPE_1779));
 				log.DebugFormat("translated {0}\\{1} to distinguished name {2}", domain, username, ndn);
 				gentry.Properties["member"].Add(ndn);
 				log.Debug("added member");

@@ -250,11 +250,11 @@ namespace AuthLiteConfiguration
             catch (KeyNotFoundException)
             {
                 var nt = new ActiveDs.NameTranslateClass();
-                nt.Init(3, "");
-                nt.Set(3, ir.Name);
+                nt.Init((int)ActiveDs.ADS_NAME_INITTYPE_ENUM.ADS_NAME_INITTYPE_GC, "");
+                nt.Set((int)ActiveDs.ADS_NAME_TYPE_ENUM.ADS_NAME_TYPE_NT4, ir.Name);
                 // The translated name is passed through FixDNForADSI before caching, because it is
                 // used to build an LDAP path.
-                var lookup = Melvator.Util.StringUtil.FixDNForADSI(nt.Get(1));
+                var lookup = Melvator.Util.StringUtil.FixDNForADSI(nt.Get((int)ActiveDs.ADS_NAME_TYPE_ENUM.ADS_NAME_TYPE_1779));
                 dns[ir.Name] = lookup;
             }
             return dns[ir.Name];
@@ -276,9 +276,9 @@ namespace AuthLiteConfiguration
             // unsigned so the bit tests work on the raw flags. Both groups start as global and are marked universal when bit
             // 0x8 is set.
             uint u = unchecked((uint)Convert.ToInt32(de1f.Properties["groupType"][0]));
-            if ((u & 0x8) != 0) gt1f = ActiveDs.ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_UNIVERSAL_GROUP;
+            if ((u & (uint)ActiveDs.ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_UNIVERSAL_GROUP) != 0) gt1f = ActiveDs.ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_UNIVERSAL_GROUP;
             u = unchecked((uint)Convert.ToInt32(de2f.Properties["groupType"][0]));
-            if ((u & 0x8) != 0) gt2f = ActiveDs.ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_UNIVERSAL_GROUP;
+            if ((u & (uint)ActiveDs.ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_UNIVERSAL_GROUP) != 0) gt2f = ActiveDs.ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_UNIVERSAL_GROUP;
             if (gt1f != gt2f)
             {
                 MessageBox.Show("The groups are not the same type (Global or Universal) so cannot be paired together.");
@@ -316,7 +316,7 @@ namespace AuthLiteConfiguration
                 LdapConnectionUtil.Close(de);
                 // The group is accepted if either bit 0x2 or bit 0x8 of groupType is set. Any
                 // other group type is rejected.
-                if ((u & 0x2) == 0 && (u & 0x8) == 0)
+                if ((u & (uint)ActiveDs.ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_GLOBAL_GROUP) == 0 && (u & (uint)ActiveDs.ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_UNIVERSAL_GROUP) == 0)
                 {
                     MessageBox.Show("The group " + ir.Name + " is not a Global or Universal group, so it cannot be used in the AuthLite Group Pairs. Please see documentation.");
                     return false;

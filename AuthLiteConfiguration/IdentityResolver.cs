@@ -88,7 +88,7 @@ namespace AuthLiteConfiguration
                     foreach (var c in entry.getAttribute("objectClass").StringValueArray)
                     {
                         if (c.Equals("group", StringComparison.OrdinalIgnoreCase))
-                            AccountType = (int.Parse(entry.getAttribute("groupType").StringValue) & 0x4) != 0 ? AccountType.Alias : AccountType.Group;
+                            AccountType = (int.Parse(entry.getAttribute("groupType").StringValue) & (int)ActiveDs.ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_DOMAIN_LOCAL_GROUP) != 0 ? AccountType.Alias : AccountType.Group;
                     }
                     return true;
                 }
@@ -112,7 +112,7 @@ namespace AuthLiteConfiguration
             string key = dc + "|" + user + "|" + password;
             if (connection != null && connection.Connected && connectionFor == key)
                 return connection;
-            int port = 389;
+            int port = LdapConnection.DEFAULT_PORT;
             string host = dc;
             int colon = dc.LastIndexOf(':');
             if (colon > 0)

@@ -316,7 +316,7 @@ namespace AuthLiteConfiguration
             try
             {
                 // If the name translator cannot start, the picker's display name is used instead.
-                translator.Init(3, "");
+                translator.Init((int)ADS_NAME_INITTYPE_ENUM.ADS_NAME_INITTYPE_GC, "");
             }
             catch (Exception)
             {
@@ -330,13 +330,13 @@ namespace AuthLiteConfiguration
                 if (translate)
                 {
                     string[] segs = sel.Path.Split('/');
-                    translator.Set(1, segs[segs.Length - 1]);
+                    translator.Set((int)ADS_NAME_TYPE_ENUM.ADS_NAME_TYPE_1779, segs[segs.Length - 1]);
                 }
 
                 string userName = sel.Name;
                 if (translate)
                 {
-                    userName = translator.Get(3);
+                    userName = translator.Get((int)ADS_NAME_TYPE_ENUM.ADS_NAME_TYPE_NT4);
                 }
 
                 return new IdentityResolver(new NTAccount(userName));
@@ -393,7 +393,7 @@ namespace AuthLiteConfiguration
             bool translate = true;
             try
             {
-                translator.Init(3, "");
+                translator.Init((int)ADS_NAME_INITTYPE_ENUM.ADS_NAME_INITTYPE_GC, "");
             }
             catch (Exception)
             {
@@ -404,13 +404,13 @@ namespace AuthLiteConfiguration
                 if (translate)
                 {
                     string[] segs = sel.Path.Split('/');
-                    translator.Set(1, segs[segs.Length - 1]);
+                    translator.Set((int)ADS_NAME_TYPE_ENUM.ADS_NAME_TYPE_1779, segs[segs.Length - 1]);
                 }
 
                 string userName = sel.Name;
                 if (translate)
                 {
-                    userName = translator.Get(3);
+                    userName = translator.Get((int)ADS_NAME_TYPE_ENUM.ADS_NAME_TYPE_NT4);
                 }
 
                 IdentityResolver newItem = new IdentityResolver(new NTAccount(userName));

@@ -98,7 +98,7 @@ namespace Tulpep.ActiveDirectoryObjectPicker
             // The application partition sits right below the domain: DC=AuthLite,<domain>.
             string domainDN = partition.Substring(partition.IndexOf(',') + 1);
             string host = dc;
-            int port = 389;
+            int port = LdapConnection.DEFAULT_PORT;
             int colon = dc.LastIndexOf(':');
             if (colon > 0)
             {
