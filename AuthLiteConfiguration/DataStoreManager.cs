@@ -171,14 +171,14 @@ namespace AuthLiteConfiguration
         /// </summary>
         public async Task<bool> WaitForRevisionChange(CancellationToken stop)
         {
-            var cn = _ds.GetSettingsLocalCommitNumber();
-            var cno = _ds.GetSecureSettingsLocalCommitNumber();
+            var settingsCommit = _ds.GetSettingsLocalCommitNumber();
+            var secureCommit = _ds.GetSecureSettingsLocalCommitNumber();
             while (!stop.IsCancellationRequested)
             {
-                var ncn = _ds.GetSettingsLocalCommitNumber();
-                var ncno = _ds.GetSecureSettingsLocalCommitNumber();
+                var newSettingsCommit = _ds.GetSettingsLocalCommitNumber();
+                var newSecureCommit = _ds.GetSecureSettingsLocalCommitNumber();
 
-                if (ncn != cn || ncno != cno)
+                if (newSettingsCommit != settingsCommit || newSecureCommit != secureCommit)
                     return true;
 
                 // Waiting on the cancellation as well as the delay lets a stop request end the
@@ -190,12 +190,12 @@ namespace AuthLiteConfiguration
 
         public void SetPartitionSetting(string name, string defaultValue, string newValue, bool secure = false)
         {
-            string temp = GetPartitionSetting(name, secure);
+            string stored = GetPartitionSetting(name, secure);
             // An explicit store happens when the new value differs from the default, or when
             // something other than the default is already stored; a default value over an empty
             // setting writes nothing, so defaults stay implicit and the partition holds only
             // changed values.
-            if (newValue != defaultValue || (temp != "" && temp != defaultValue))
+            if (newValue != defaultValue || (stored != "" && stored != defaultValue))
                 SetPartitionSetting(name, newValue, secure);
         }
 
@@ -559,14 +559,14 @@ namespace AuthLiteConfiguration
             for (int j = i; j < 1000; j++)
             {
                 var name = "SessionTagSid_" + j;
-                var name2 = "SessionAddSids_" + j;
+                var addSidsName = "SessionAddSids_" + j;
                 string old = this.GetPartitionSetting(name);
                 if (old != null && old.Length > 0)
                 {
                     if (log != null)
                         log.DebugFormat("Removing {0} with old value {1}", name, HttpUtility.HtmlEncode(old));
                     RemovePartitionSetting(name);
-                    RemovePartitionSetting(name2);
+                    RemovePartitionSetting(addSidsName);
                 }
                 else
                 {

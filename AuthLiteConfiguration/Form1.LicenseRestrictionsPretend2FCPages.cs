@@ -116,12 +116,12 @@ namespace AuthLiteConfiguration
         private void yubikeySelectUser_Click(object sender, EventArgs e)
         {
             Utils u = new Utils() { Owner = this };
-            IdentityResolver l = u.ChooseItem(ObjectTypes.Users, Locations.JoinedDomain);
-            if (l != null)
+            IdentityResolver chosen = u.ChooseItem(ObjectTypes.Users, Locations.JoinedDomain);
+            if (chosen != null)
             {
-                var n = l.Name.Split('\\');
-                domainName.Text = n[0];
-                userName.Text = n[1];
+                var parts = chosen.Name.Split('\\');
+                domainName.Text = parts[0];
+                userName.Text = parts[1];
             }
         }
 
@@ -132,7 +132,7 @@ namespace AuthLiteConfiguration
         private void tabLogonRestrictions_Enter(object sender, EventArgs e)
         {
             _lrUpdating = true;
-            var updatingAtStart = LogonRestrictionsGo.Enabled;
+            var wasEnabled = LogonRestrictionsGo.Enabled;
             var currentSelection = LogonRestrictionsGroupSelector.SelectedItem == null ? null : (LogonRestrictionsGroupSelector.SelectedItem as LogonRestrictionsGroupSelectorItem).Name;
             LogonRestrictionsGroupSelector.BeginUpdate();
             LogonRestrictionsGroupSelector.DisplayMember = "Name";
@@ -177,14 +177,14 @@ namespace AuthLiteConfiguration
                 LogonRestrictionsGroupSelector.SelectedIndex = 0;
             }
             LogonRestrictionsGroupSelector.EndUpdate();
-            LogonRestrictionsGo.Enabled = updatingAtStart;
+            LogonRestrictionsGo.Enabled = wasEnabled;
             PopulateLogonRestrictionsHelper();
             _lrUpdating = false;
         }
 
         private void PopulateLogonRestrictionsHelper()
         {
-            var updatingAtStart = LogonRestrictionsGo.Enabled;
+            var wasEnabled = LogonRestrictionsGo.Enabled;
             var sel = LogonRestrictionsGroupSelector.SelectedItem as LogonRestrictionsGroupSelectorItem;
             LogonRestrictionsControlGroup.Enabled = sel != null;
             LogonRestrictionsAllowList.BeginUpdate();
@@ -198,7 +198,7 @@ namespace AuthLiteConfiguration
                 LogonRestrictionsAllowAll.Checked = !sel.Restrict;
             }
             LogonRestrictionsAllowList.EndUpdate();
-            LogonRestrictionsGo.Enabled = updatingAtStart;
+            LogonRestrictionsGo.Enabled = wasEnabled;
         }
 
         private void LogonRestrictionsGroupSelector_SelectedIndexChanged(object sender, EventArgs e)
@@ -257,10 +257,10 @@ namespace AuthLiteConfiguration
         private void LogonRestrictionsAddIPRange_Click(object sender, EventArgs e)
         {
             var sel = LogonRestrictionsGroupSelector.SelectedItem as LogonRestrictionsGroupSelectorItem;
-            var e2 = new EditIPSubnet();
-            if (sel != null && e2.ShowDialog() == DialogResult.OK)
+            var dialog = new EditIPSubnet();
+            if (sel != null && dialog.ShowDialog() == DialogResult.OK)
             {
-                sel.Ranges.Add(e2.range);
+                sel.Ranges.Add(dialog.range);
                 _lrUpdating = true;
                 PopulateLogonRestrictionsHelper();
                 _lrUpdating = false;
@@ -340,7 +340,7 @@ namespace AuthLiteConfiguration
             // setting names.
             _p2fcUpdating = true;
             var tags = new Dictionary<string, bool>();
-            var updatingAtStart = Pretend2FCGo.Enabled;
+            var wasEnabled = Pretend2FCGo.Enabled;
             var currentSelection = PretendTwoFactorComputersGroupSelector.SelectedItem == null ? null : (PretendTwoFactorComputersGroupSelector.SelectedItem as PretendTwoFactorComputersGroupSelectorItem).Name;
             PretendTwoFactorComputersGroupSelector.BeginUpdate();
             PretendTwoFactorComputersGroupSelector.DisplayMember = "Name";
@@ -394,14 +394,14 @@ namespace AuthLiteConfiguration
                 }
             }
             PretendTwoFactorComputersGroupSelector.EndUpdate();
-            Pretend2FCGo.Enabled = updatingAtStart;
+            Pretend2FCGo.Enabled = wasEnabled;
             PopulatePretend2FCHelper();
             _p2fcUpdating = false;
         }
 
         private void PopulatePretend2FCHelper()
         {
-            var updatingAtStart = Pretend2FCGo.Enabled;
+            var wasEnabled = Pretend2FCGo.Enabled;
             var sel = PretendTwoFactorComputersGroupSelector.SelectedItem as PretendTwoFactorComputersGroupSelectorItem;
             allowPretend2FC.BeginUpdate();
             allowPretend2FC.DisplayMember = "Name";
@@ -409,7 +409,7 @@ namespace AuthLiteConfiguration
             allowPretend2FC.Items.AddRange(sel.SymbolicsAllow.Cast<object>().ToArray());
             allowPretend2FC.Items.AddRange(sel.Ranges.Cast<object>().ToArray());
             allowPretend2FC.EndUpdate();
-            Pretend2FCGo.Enabled = updatingAtStart;
+            Pretend2FCGo.Enabled = wasEnabled;
         }
 
         private void PretendTwoFactorComputersGroupSelector_SelectedIndexChanged(object sender, EventArgs e)
@@ -432,10 +432,10 @@ namespace AuthLiteConfiguration
         private void addPretend2FCNetRange_Click(object sender, EventArgs e)
         {
             var sel = PretendTwoFactorComputersGroupSelector.SelectedItem as PretendTwoFactorComputersGroupSelectorItem;
-            var e2 = new EditIPSubnet();
-            if (e2.ShowDialog() == DialogResult.OK)
+            var dialog = new EditIPSubnet();
+            if (dialog.ShowDialog() == DialogResult.OK)
             {
-                sel.Ranges.Add(e2.range);
+                sel.Ranges.Add(dialog.range);
                 PopulatePretend2FCHelper();
                 Pretend2FCGo.Enabled = true;
             }

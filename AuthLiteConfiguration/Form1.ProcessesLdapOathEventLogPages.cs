@@ -619,12 +619,12 @@ namespace AuthLiteConfiguration
 		private void oathSelectUser_Click(object sender, EventArgs e)
 		{
 			Utils u = new Utils();
-			IdentityResolver l = u.ChooseItem(ObjectTypes.Users, Locations.JoinedDomain);
-			if (l != null)
+			IdentityResolver chosen = u.ChooseItem(ObjectTypes.Users, Locations.JoinedDomain);
+			if (chosen != null)
 			{
-				var n = l.Name.Split('\\');
-				oathProvisionDomain.Text = n[0];
-				oathProvisionUsername.Text = n[1];
+				var parts = chosen.Name.Split('\\');
+				oathProvisionDomain.Text = parts[0];
+				oathProvisionUsername.Text = parts[1];
 			}
 		}
 
@@ -956,20 +956,20 @@ namespace AuthLiteConfiguration
 
 		private void PopulateEventLog()
 		{
-			string ls = dm.GetPartitionSetting("EventLogThreshold", false);
-			if (ls == null || ls == "")
+			string levelSetting = dm.GetPartitionSetting("EventLogThreshold", false);
+			if (levelSetting == null || levelSetting == "")
 			{
-				ls = "40000"; /* Informational */
+				levelSetting = "40000"; /* Informational */
 			}
 
 			// The scan maps the stored value to a slider position. If nothing matches, the slider
 			// keeps its previous value. If several positions match, the last one wins.
-			int l = int.Parse(ls);
+			int level = int.Parse(levelSetting);
 			/* This is a rudimentary loop that allows you to lookup an index in the EventLogLevelValues
 			 * and get backthe number that corresponds to the index. */
 			for (int c = 0; c < Melvator.AuthLite.Settings.Constants.EventLevelValueMap.Length; c++)
 			{
-				if (Melvator.AuthLite.Settings.Constants.EventLevelValueMap[c] == l)
+				if (Melvator.AuthLite.Settings.Constants.EventLevelValueMap[c] == level)
 				{
 					eventLevel.Value = c;
 				}

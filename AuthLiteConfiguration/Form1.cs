@@ -265,8 +265,8 @@ namespace AuthLiteConfiguration
             DirectoryEntry de1f;
             bool ok1f = VerifyGroupProperties(ir1f, false, out de1f);
             DirectoryEntry de2f;
-            bool v2f = VerifyGroupProperties(ir2f, true, out de2f);
-            if (!ok1f || !v2f) return false;
+            bool ok2f = VerifyGroupProperties(ir2f, true, out de2f);
+            if (!ok1f || !ok2f) return false;
             // A null entry means the group could not be read but was still accepted. The type and
             // domain checks are then skipped, and the pair is allowed.
             if (de1f == null || de2f == null) return true;
@@ -457,10 +457,10 @@ namespace AuthLiteConfiguration
             {
 
                 GroupPairsGo.Enabled = false;
-                var l = new List<GroupPairSetting>();
+                var pairSettings = new List<GroupPairSetting>();
                 foreach (IdentityResolverPair v in AuthLiteGroupPairs.Items)
                 {
-                    l.Add(new GroupPairSetting()
+                    pairSettings.Add(new GroupPairSetting()
                     {
                         OneFactorTag = v.one.Sid.Value,
                         TwoFactorTag = v.two.Sid.Value
@@ -468,22 +468,22 @@ namespace AuthLiteConfiguration
                 }
                 // Group pairs are written before NonAuthLiteUsers is rebuilt from the same list,
                 // so both settings reflect the same pairs.
-                dm.SetGroupPairs(l, true);
+                dm.SetGroupPairs(pairSettings, true);
 
-                var l2 = new List<IdentityResolver>();
+                var everyone = new List<IdentityResolver>();
                 // The world SID goes into the first list and every paired group, both one-factor
                 // and two-factor, into the second when the NonAuthLiteUsers SDDL is built.
-                l2.Add(new IdentityResolver(new SecurityIdentifier(WellKnownSidType.WorldSid, null)));
-                List<IdentityResolver> l3 = new List<IdentityResolver>();
+                everyone.Add(new IdentityResolver(new SecurityIdentifier(WellKnownSidType.WorldSid, null)));
+                List<IdentityResolver> pairedGroups = new List<IdentityResolver>();
                 foreach (IdentityResolverPair v in AuthLiteGroupPairs.Items)
                 {
-                    l3.Add(v.one);
-                    l3.Add(v.two);
+                    pairedGroups.Add(v.one);
+                    pairedGroups.Add(v.two);
                 }
                 dm.SetPartitionSetting("NonAuthLiteUsers",
                     Utils.BuildSDDLFromICollections(
-                        l2,
-                        l3),
+                        everyone,
+                        pairedGroups),
                     false);
 
                 // Set Nested2FTagSupport
@@ -513,7 +513,7 @@ namespace AuthLiteConfiguration
 
             // Rebuilding raises change events, so whether unsaved edits existed is captured here
             // and restored at the end.
-            var updatingAtStart = Forced2FCGo.Enabled;
+            var wasEnabled = Forced2FCGo.Enabled;
             // The selection is remembered by Name, because the items are recreated and the old
             // object references no longer match.
             var currentSelection = TwoFactorComputersGroupSelector.SelectedItem == null ? null : (TwoFactorComputersGroupSelector.SelectedItem as TwoFactorComputersGroupSelectorItem).Name;
@@ -523,20 +523,20 @@ namespace AuthLiteConfiguration
             var all = new TwoFactorComputersGroupSelectorItem();
             all.Name = "(All AuthLite user groups)";
             all.Group = null;
-            var o1af = dm.GetPartitionSetting("AllowOneFactorLogon", false);
+            var allSddl = dm.GetPartitionSetting("AllowOneFactorLogon", false);
             // An empty setting is replaced with this default SDDL before the lists are filled, so
             // the selector never shows an empty list for a missing setting.
-            if (o1af == "")
+            if (allSddl == "")
             {
-                o1af = "D:AI(A;;FR;;;WD)";
+                allSddl = "D:AI(A;;FR;;;WD)";
             }
-            Utils.PopulateIListsFromSDDL(o1af, all.SymbolicsAllow, all.Symbolics);
-            var o1Range = dm.GetPartitionSetting("Force2FCIPRanges", false);
+            Utils.PopulateIListsFromSDDL(allSddl, all.SymbolicsAllow, all.Symbolics);
+            var allRanges = dm.GetPartitionSetting("Force2FCIPRanges", false);
             // The unsuffixed range setting may be absent, and then Ranges keeps its default. The
             // numbered read below passes the value through without this check.
-            if (o1Range != null && o1Range != "")
+            if (allRanges != null && allRanges != "")
             {
-                all.Ranges = Melvator.Util.IPAddressRange.Serialize(o1Range);
+                all.Ranges = Melvator.Util.IPAddressRange.Serialize(allRanges);
             }
             // For the "all" item, an absent setting counts as true because only the literal
             // "false" turns it off. Numbered items below use the opposite default and need an
@@ -559,9 +559,9 @@ namespace AuthLiteConfiguration
                 var tfcgsi = new TwoFactorComputersGroupSelectorItem();
                 try
                 {
-                    var sid2 = new IdentityResolver(new SecurityIdentifier(sid));
-                    tfcgsi.Name = sid2.Name;
-                    tfcgsi.Group = sid2;
+                    var resolver = new IdentityResolver(new SecurityIdentifier(sid));
+                    tfcgsi.Name = resolver.Name;
+                    tfcgsi.Group = resolver;
                 }
                 catch (COMException ne)
                 {
@@ -577,14 +577,14 @@ namespace AuthLiteConfiguration
                         throw;
                     }
                 }
-                var oineaf = dm.GetPartitionSetting(string.Format("{0}_{1}", "AllowOneFactorLogon", i), false);
-                if (oineaf == "")
+                var itemSddl = dm.GetPartitionSetting(string.Format("{0}_{1}", "AllowOneFactorLogon", i), false);
+                if (itemSddl == "")
                 {
-                    oineaf = "D:AI(A;;FR;;;WD)";
+                    itemSddl = "D:AI(A;;FR;;;WD)";
                 }
-                Utils.PopulateIListsFromSDDL(oineaf, tfcgsi.SymbolicsAllow, tfcgsi.Symbolics);
-                var oinerange = dm.GetPartitionSetting(string.Format("{0}_{1}", "Force2FCIPRanges", i), false);
-                tfcgsi.Ranges = Melvator.Util.IPAddressRange.Serialize(oinerange);
+                Utils.PopulateIListsFromSDDL(itemSddl, tfcgsi.SymbolicsAllow, tfcgsi.Symbolics);
+                var itemRanges = dm.GetPartitionSetting(string.Format("{0}_{1}", "Force2FCIPRanges", i), false);
+                tfcgsi.Ranges = Melvator.Util.IPAddressRange.Serialize(itemRanges);
                 tfcgsi.Force2FAForUnknownHosts = dm.GetPartitionSetting(string.Format("{0}_{1}", "Force2FAForUnknownHosts", i), false) == "true";
                 log.DebugFormat("Adding {0}", HttpUtility.HtmlEncode(tfcgsi.ToString()));
                 TwoFactorComputersGroupSelector.Items.Add(tfcgsi);
@@ -600,9 +600,9 @@ namespace AuthLiteConfiguration
                     try
                     {
                         var tfcgsi = new TwoFactorComputersGroupSelectorItem();
-                        var sid2 = new IdentityResolver(new SecurityIdentifier(key));
-                        tfcgsi.Name = sid2.Name;
-                        tfcgsi.Group = sid2;
+                        var resolver = new IdentityResolver(new SecurityIdentifier(key));
+                        tfcgsi.Name = resolver.Name;
+                        tfcgsi.Group = resolver;
                         Utils.PopulateIListsFromSDDL(
                             "D:AI(A;;FR;;;WD)",
                             tfcgsi.SymbolicsAllow, tfcgsi.Symbolics);
@@ -633,7 +633,7 @@ namespace AuthLiteConfiguration
                 }
             }
             TwoFactorComputersGroupSelector.EndUpdate();
-            Forced2FCGo.Enabled = updatingAtStart;
+            Forced2FCGo.Enabled = wasEnabled;
             PopulateTwoFactorComputersHelper();
             _2fcUpdating = false;
         }
@@ -642,7 +642,7 @@ namespace AuthLiteConfiguration
         {
             // Repopulating the list raises events that can enable the save button, so its state is
             // kept and restored.
-            var updatingAtStart = Forced2FCGo.Enabled;
+            var wasEnabled = Forced2FCGo.Enabled;
             var sel = TwoFactorComputersGroupSelector.SelectedItem as TwoFactorComputersGroupSelectorItem;
             log.DebugFormat("Selecting {0}", HttpUtility.HtmlEncode(sel.ToString()));
             denyAllowOneFactorLogon.BeginUpdate();
@@ -658,7 +658,7 @@ namespace AuthLiteConfiguration
             }
             denyAllowOneFactorLogon.EndUpdate();
             Force2FAForUnknownHosts.Checked = sel.Force2FAForUnknownHosts;
-            Forced2FCGo.Enabled = updatingAtStart;
+            Forced2FCGo.Enabled = wasEnabled;
         }
 
         private void TwoFactorComputersGroupSelector_SelectedIndexChanged(object sender, EventArgs e)
@@ -692,12 +692,12 @@ namespace AuthLiteConfiguration
         private void add2FCNetRange_Click(object sender, EventArgs e)
         {
             var sel = TwoFactorComputersGroupSelector.SelectedItem as TwoFactorComputersGroupSelectorItem;
-            var e2 = new EditIPSubnet();
-            if (e2.ShowDialog() == DialogResult.OK)
+            var dialog = new EditIPSubnet();
+            if (dialog.ShowDialog() == DialogResult.OK)
             {
                 // Edits change the selected item in memory only. Nothing is persisted until
                 // Forced2FCGo_Click.
-                sel.Ranges.Add(e2.range);
+                sel.Ranges.Add(dialog.range);
                 _2fcUpdating = true;
                 PopulateTwoFactorComputersHelper();
                 _2fcUpdating = false;
