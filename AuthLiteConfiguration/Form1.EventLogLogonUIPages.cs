@@ -56,8 +56,7 @@ namespace AuthLiteConfiguration
                 // anything is written.
                 if (eventLevel.Value > 2)
                 {
-                    DialogResult DontDo = MessageBox.Show("Setting Debug/Trace on busy domains can DoS your Domain controllers, please don't do this unless you know what you're doing", "Are you sure?", MessageBoxButtons.OKCancel);
-                    if (DontDo == DialogResult.Cancel)
+                    if (MessageBox.Show("Setting Debug/Trace on busy domains can DoS your Domain controllers, please don't do this unless you know what you're doing", "Are you sure?", MessageBoxButtons.OKCancel) == DialogResult.Cancel)
                     {
                         return;
                     }

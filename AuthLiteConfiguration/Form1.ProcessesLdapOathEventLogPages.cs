@@ -210,8 +210,7 @@ namespace AuthLiteConfiguration
 		private void TwoFactorProcessAdd_Click(object sender, EventArgs e)
 		{
 			var n = new NewProcess();
-			DialogResult result = n.ShowDialog();
-			if (DialogResult.OK == result)
+			if (DialogResult.OK == n.ShowDialog())
 			{
 				// The list box and the item's Processes are updated together so that they stay in
 				// step.
@@ -977,18 +976,16 @@ namespace AuthLiteConfiguration
 
 			UNCLogPath.Text = dm.GetPartitionSetting("UNCLogPath", "", false);
 
-			var publicKeyBlob = dm.GetPartitionSetting("LogPublicKey", "", false);
-			logPublicKey = publicKeyBlob;
+			logPublicKey = dm.GetPartitionSetting("LogPublicKey", "", false);
 
 			debugFileRollLines = dm.GetPartitionSetting("DebugFileRollLines", "10000", false);
 			debugFileRollSeconds = dm.GetPartitionSetting("DebugFileRollSeconds", "3600", false);
 			traceOverride = dm.GetPartitionSetting("EventLogTraceOverride", "", false);
 			eventLogSquelch = dm.GetPartitionSetting("EventLogSquelchRegex", "", false);
 
-			string enableDumpKey = dm.GetPartitionSetting("EnableCrashDump", "false", false);
 			// Any value but exactly "false" turns crash dumps on. The same rule applies to logon
 			// process logging.
-			enableCrashDump = (enableDumpKey != "false");
+			enableCrashDump = (dm.GetPartitionSetting("EnableCrashDump", "false", false) != "false");
 
 			logLogonProcess = dm.GetPartitionSetting("LogLogonProcess", "false", false) != "false";
 

@@ -254,8 +254,7 @@ namespace AuthLiteConfiguration
                 nt.Set((int)ActiveDs.ADS_NAME_TYPE_ENUM.ADS_NAME_TYPE_NT4, ir.Name);
                 // The translated name is passed through FixDNForADSI before caching, because it is
                 // used to build an LDAP path.
-                var lookup = Melvator.Util.StringUtil.FixDNForADSI(nt.Get((int)ActiveDs.ADS_NAME_TYPE_ENUM.ADS_NAME_TYPE_1779));
-                dns[ir.Name] = lookup;
+                dns[ir.Name] = Melvator.Util.StringUtil.FixDNForADSI(nt.Get((int)ActiveDs.ADS_NAME_TYPE_ENUM.ADS_NAME_TYPE_1779));
             }
             return dns[ir.Name];
         }
@@ -285,9 +284,7 @@ namespace AuthLiteConfiguration
                 return false;
             }
             // Both groups must share a domain SID. Type alone is not enough to pair them.
-            var s1f = ir1f.Sid;
-            var s2f = ir2f.Sid;
-            if (!s1f.IsEqualDomainSid(s2f))
+            if (!ir1f.Sid.IsEqualDomainSid(ir2f.Sid))
             {
                 MessageBox.Show("The groups are not in the same Domain, so cannot be paired together.");
                 return false;
@@ -417,8 +414,7 @@ namespace AuthLiteConfiguration
                 AuthLiteGroupPairs.Items.Clear();
                 _1ftags.Clear();
                 AuthLiteGroupPairs.DisplayMember = "ToString";
-                var l = dm.GetGroupPairs();
-                foreach (var v in l)
+                foreach (var v in dm.GetGroupPairs())
                 {
                     var p = new IdentityResolverPair(
                         new IdentityResolver(new SecurityIdentifier(v.OneFactorTag)),

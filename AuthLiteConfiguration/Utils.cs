@@ -83,8 +83,7 @@ namespace AuthLiteConfiguration
                 // Exact type match, so items of a derived type are left out of the result.
                 if (o.GetType() == typeof(T))
                 {
-                    T ir = (T)o;
-                    ret.Add(ir);
+                    ret.Add((T)o);
                 }
             }
             return ret;
@@ -240,8 +239,7 @@ namespace AuthLiteConfiguration
                 // unchecked strings.
                 if (parts.Length == 2)
                 {
-                    Subnet sn = new Subnet(parts[0], parts[1]);
-                    subnets.Add(sn);
+                    subnets.Add(new Subnet(parts[0], parts[1]));
                 }
             }
         }
