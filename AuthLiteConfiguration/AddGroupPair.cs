@@ -12,8 +12,8 @@ namespace AuthLiteConfiguration
     {
         public Locations _locations;
         public Locations _defaultLocations;
-        public IdentityResolver one;
-        public IdentityResolver two;
+        public IdentityResolver oneFactorTag;
+        public IdentityResolver twoFactorTag;
 
         private TextBox oneText = new TextBox { Left = 12, Top = 30, Width = 260, ReadOnly = true };
         private TextBox twoText = new TextBox { Left = 12, Top = 86, Width = 260, ReadOnly = true };
@@ -27,13 +27,13 @@ namespace AuthLiteConfiguration
             ClientSize = new System.Drawing.Size(384, 160);
             var chooseOne = new Button { Text = "Choose...", Left = 284, Top = 28, Width = 88 };
             var chooseTwo = new Button { Text = "Choose...", Left = 284, Top = 84, Width = 88 };
-            chooseOne.Click += (s, e) => Choose(ref one, oneText);
-            chooseTwo.Click += (s, e) => Choose(ref two, twoText);
+            chooseOne.Click += (s, e) => Choose(ref oneFactorTag, oneText);
+            chooseTwo.Click += (s, e) => Choose(ref twoFactorTag, twoText);
             var ok = new Button { Text = "OK", Left = 216, Top = 124, Width = 75 };
             var cancel = new Button { Text = "Cancel", Left = 297, Top = 124, Width = 75, DialogResult = DialogResult.Cancel };
             ok.Click += (s, e) =>
             {
-                if (one == null || two == null)
+                if (oneFactorTag == null || twoFactorTag == null)
                     MessageBox.Show("Please choose both groups");
                 else
                     DialogResult = DialogResult.OK;

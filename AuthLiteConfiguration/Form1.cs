@@ -356,14 +356,14 @@ namespace AuthLiteConfiguration
             if (agp.ShowDialog() == DialogResult.OK)
             {
 
-                if (agp.one != null && agp.two != null)
+                if (agp.oneFactorTag != null && agp.twoFactorTag != null)
                 {
                     GroupPairsGo.Enabled = true;
                     // The save button is enabled even when verification rejects the pair and
                     // nothing is added.
-                    if (VerifyGroupPairProperties(agp.one, agp.two))
+                    if (VerifyGroupPairProperties(agp.oneFactorTag, agp.twoFactorTag))
                     {
-                        AuthLiteGroupPairs.Items.Add(new IdentityResolverPair(agp.one, agp.two));
+                        AuthLiteGroupPairs.Items.Add(new IdentityResolverPair(agp.oneFactorTag, agp.twoFactorTag));
                     }
                 }
             }
@@ -423,7 +423,7 @@ namespace AuthLiteConfiguration
                     // and later duplicates are still listed as pairs.
                     try
                     {
-                        _1ftags.Add(v.OneFactorTag, p.one);
+                        _1ftags.Add(v.OneFactorTag, p.oneFactorTag);
                     }
                     catch (ArgumentException)
                     {
@@ -432,7 +432,7 @@ namespace AuthLiteConfiguration
 
                     // Verification failures here only show messages. Stored pairs are listed
                     // whether or not they pass.
-                    VerifyGroupPairProperties(p.one, p.two, true);
+                    VerifyGroupPairProperties(p.oneFactorTag, p.twoFactorTag, true);
                     AuthLiteGroupPairs.Items.Add(p);
                 }
                 AuthLiteGroupPairs.EndUpdate();
@@ -458,8 +458,8 @@ namespace AuthLiteConfiguration
                 {
                     pairSettings.Add(new GroupPairSetting()
                     {
-                        OneFactorTag = v.one.Sid.Value,
-                        TwoFactorTag = v.two.Sid.Value
+                        OneFactorTag = v.oneFactorTag.Sid.Value,
+                        TwoFactorTag = v.twoFactorTag.Sid.Value
                     });
                 }
                 // Group pairs are written before NonAuthLiteUsers is rebuilt from the same list,
@@ -473,8 +473,8 @@ namespace AuthLiteConfiguration
                 List<IdentityResolver> pairedGroups = new List<IdentityResolver>();
                 foreach (IdentityResolverPair v in AuthLiteGroupPairs.Items)
                 {
-                    pairedGroups.Add(v.one);
-                    pairedGroups.Add(v.two);
+                    pairedGroups.Add(v.oneFactorTag);
+                    pairedGroups.Add(v.twoFactorTag);
                 }
                 dm.SetPartitionSetting("NonAuthLiteUsers",
                     Utils.BuildSDDLFromICollections(

@@ -2,19 +2,19 @@ namespace AuthLiteConfiguration
 {
     public class IdentityResolverPair 
     {
-        public IdentityResolver one;
-        public IdentityResolver two;
+        public IdentityResolver oneFactorTag;
+        public IdentityResolver twoFactorTag;
 
-        public IdentityResolverPair(IdentityResolver one, IdentityResolver two)
+        public IdentityResolverPair(IdentityResolver oneFactorTag, IdentityResolver twoFactorTag)
         {
-            this.one = one;
-            this.two = two;
+            this.oneFactorTag = oneFactorTag;
+            this.twoFactorTag = twoFactorTag;
         }
 
         public override string ToString()
         {
             // Throws if either resolver is null, because its Name is read directly.
-            return "[" + one.Name + "]  /  [" + two.Name + "]";
+            return "[" + oneFactorTag.Name + "]  /  [" + twoFactorTag.Name + "]";
         }
     }
 }
