@@ -660,7 +660,7 @@ namespace AuthLiteConfiguration
             // _2fpUpdating stays true while the controls are rebuilt and is cleared on every exit
             // path, including the rethrow paths.
             _2fpUpdating = true;
-            var _2farecords = new Dictionary<string, bool>();
+            var listedSids = new Dictionary<string, bool>();
             var wasEnabled = TwoFactorServicesGo.Enabled;
             // Selection is matched by display name after the rebuild, because the item objects are
             // recreated each time.
@@ -695,7 +695,7 @@ namespace AuthLiteConfiguration
                 // The dictionary records SIDs already listed, so the _1ftags loop below does not
                 // add the same group twice. Add throws if the registry holds the same SID under
                 // two numbers.
-                _2farecords.Add(sid, true);
+                listedSids.Add(sid, true);
                 var titem = new TwoFactorProcessGroupSelectorItem();
                 try
                 {
@@ -730,9 +730,9 @@ namespace AuthLiteConfiguration
             // and set up. Groups that cannot be resolved are skipped without a message.
             foreach (var tag in _1ftags.Keys)
             {
-                if (!_2farecords.ContainsKey(tag))
+                if (!listedSids.ContainsKey(tag))
                 {
-                    _2farecords.Add(tag, true);
+                    listedSids.Add(tag, true);
                     try
                     {
                         var titem = new TwoFactorProcessGroupSelectorItem();

@@ -371,13 +371,13 @@ namespace AuthLiteConfiguration
 
         private void RemoveGroupPairs_Click(object sender, EventArgs e)
         {
-            List<IdentityResolverPair> l = new List<IdentityResolverPair>();
+            List<IdentityResolverPair> toRemove = new List<IdentityResolverPair>();
             foreach (IdentityResolverPair irp in AuthLiteGroupPairs.SelectedItems)
             {
-                l.Add(irp);
+                toRemove.Add(irp);
             }
             AuthLiteGroupPairs.BeginUpdate();
-            foreach (var v in l)
+            foreach (var v in toRemove)
             {
                 AuthLiteGroupPairs.Items.Remove(v);
             }
