@@ -250,12 +250,11 @@ namespace AuthLiteConfiguration
             catch (KeyNotFoundException)
             {
                 var nt = new ActiveDs.NameTranslateClass();
-                nt.Init(3, "");
-                nt.Set(3, ir.Name);
+                nt.Init((int)ActiveDs.ADS_NAME_INITTYPE_ENUM.ADS_NAME_INITTYPE_GC, "");
+                nt.Set((int)ActiveDs.ADS_NAME_TYPE_ENUM.ADS_NAME_TYPE_NT4, ir.Name);
                 // The translated name is passed through FixDNForADSI before caching, because it is
                 // used to build an LDAP path.
-                var lookup = Melvator.Util.StringUtil.FixDNForADSI(nt.Get(1));
-                dns[ir.Name] = lookup;
+                dns[ir.Name] = Melvator.Util.StringUtil.FixDNForADSI(nt.Get((int)ActiveDs.ADS_NAME_TYPE_ENUM.ADS_NAME_TYPE_1779));
             }
             return dns[ir.Name];
         }
@@ -265,8 +264,8 @@ namespace AuthLiteConfiguration
             DirectoryEntry de1f;
             bool ok1f = VerifyGroupProperties(ir1f, false, out de1f);
             DirectoryEntry de2f;
-            bool v2f = VerifyGroupProperties(ir2f, true, out de2f);
-            if (!ok1f || !v2f) return false;
+            bool ok2f = VerifyGroupProperties(ir2f, true, out de2f);
+            if (!ok1f || !ok2f) return false;
             // A null entry means the group could not be read but was still accepted. The type and
             // domain checks are then skipped, and the pair is allowed.
             if (de1f == null || de2f == null) return true;
@@ -276,18 +275,16 @@ namespace AuthLiteConfiguration
             // unsigned so the bit tests work on the raw flags. Both groups start as global and are marked universal when bit
             // 0x8 is set.
             uint u = unchecked((uint)Convert.ToInt32(de1f.Properties["groupType"][0]));
-            if ((u & 0x8) != 0) gt1f = ActiveDs.ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_UNIVERSAL_GROUP;
+            if ((u & (uint)ActiveDs.ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_UNIVERSAL_GROUP) != 0) gt1f = ActiveDs.ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_UNIVERSAL_GROUP;
             u = unchecked((uint)Convert.ToInt32(de2f.Properties["groupType"][0]));
-            if ((u & 0x8) != 0) gt2f = ActiveDs.ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_UNIVERSAL_GROUP;
+            if ((u & (uint)ActiveDs.ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_UNIVERSAL_GROUP) != 0) gt2f = ActiveDs.ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_UNIVERSAL_GROUP;
             if (gt1f != gt2f)
             {
                 MessageBox.Show("The groups are not the same type (Global or Universal) so cannot be paired together.");
                 return false;
             }
             // Both groups must share a domain SID. Type alone is not enough to pair them.
-            var s1f = ir1f.Sid;
-            var s2f = ir2f.Sid;
-            if (!s1f.IsEqualDomainSid(s2f))
+            if (!ir1f.Sid.IsEqualDomainSid(ir2f.Sid))
             {
                 MessageBox.Show("The groups are not in the same Domain, so cannot be paired together.");
                 return false;
@@ -316,7 +313,7 @@ namespace AuthLiteConfiguration
                 LdapConnectionUtil.Close(de);
                 // The group is accepted if either bit 0x2 or bit 0x8 of groupType is set. Any
                 // other group type is rejected.
-                if ((u & 0x2) == 0 && (u & 0x8) == 0)
+                if ((u & (uint)ActiveDs.ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_GLOBAL_GROUP) == 0 && (u & (uint)ActiveDs.ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_UNIVERSAL_GROUP) == 0)
                 {
                     MessageBox.Show("The group " + ir.Name + " is not a Global or Universal group, so it cannot be used in the AuthLite Group Pairs. Please see documentation.");
                     return false;
@@ -359,14 +356,14 @@ namespace AuthLiteConfiguration
             if (agp.ShowDialog() == DialogResult.OK)
             {
 
-                if (agp.one != null && agp.two != null)
+                if (agp.oneFactorTag != null && agp.twoFactorTag != null)
                 {
                     GroupPairsGo.Enabled = true;
                     // The save button is enabled even when verification rejects the pair and
                     // nothing is added.
-                    if (VerifyGroupPairProperties(agp.one, agp.two))
+                    if (VerifyGroupPairProperties(agp.oneFactorTag, agp.twoFactorTag))
                     {
-                        AuthLiteGroupPairs.Items.Add(new IdentityResolverPair(agp.one, agp.two));
+                        AuthLiteGroupPairs.Items.Add(new IdentityResolverPair(agp.oneFactorTag, agp.twoFactorTag));
                     }
                 }
             }
@@ -374,13 +371,13 @@ namespace AuthLiteConfiguration
 
         private void RemoveGroupPairs_Click(object sender, EventArgs e)
         {
-            List<IdentityResolverPair> l = new List<IdentityResolverPair>();
+            List<IdentityResolverPair> toRemove = new List<IdentityResolverPair>();
             foreach (IdentityResolverPair irp in AuthLiteGroupPairs.SelectedItems)
             {
-                l.Add(irp);
+                toRemove.Add(irp);
             }
             AuthLiteGroupPairs.BeginUpdate();
-            foreach (var v in l)
+            foreach (var v in toRemove)
             {
                 AuthLiteGroupPairs.Items.Remove(v);
             }
@@ -417,8 +414,7 @@ namespace AuthLiteConfiguration
                 AuthLiteGroupPairs.Items.Clear();
                 _1ftags.Clear();
                 AuthLiteGroupPairs.DisplayMember = "ToString";
-                var l = dm.GetGroupPairs();
-                foreach (var v in l)
+                foreach (var v in dm.GetGroupPairs())
                 {
                     var p = new IdentityResolverPair(
                         new IdentityResolver(new SecurityIdentifier(v.OneFactorTag)),
@@ -427,7 +423,7 @@ namespace AuthLiteConfiguration
                     // and later duplicates are still listed as pairs.
                     try
                     {
-                        _1ftags.Add(v.OneFactorTag, p.one);
+                        _1ftags.Add(v.OneFactorTag, p.oneFactorTag);
                     }
                     catch (ArgumentException)
                     {
@@ -436,7 +432,7 @@ namespace AuthLiteConfiguration
 
                     // Verification failures here only show messages. Stored pairs are listed
                     // whether or not they pass.
-                    VerifyGroupPairProperties(p.one, p.two, true);
+                    VerifyGroupPairProperties(p.oneFactorTag, p.twoFactorTag, true);
                     AuthLiteGroupPairs.Items.Add(p);
                 }
                 AuthLiteGroupPairs.EndUpdate();
@@ -457,33 +453,33 @@ namespace AuthLiteConfiguration
             {
 
                 GroupPairsGo.Enabled = false;
-                var l = new List<GroupPairSetting>();
+                var pairSettings = new List<GroupPairSetting>();
                 foreach (IdentityResolverPair v in AuthLiteGroupPairs.Items)
                 {
-                    l.Add(new GroupPairSetting()
+                    pairSettings.Add(new GroupPairSetting()
                     {
-                        OneFactorTag = v.one.Sid.Value,
-                        TwoFactorTag = v.two.Sid.Value
+                        OneFactorTag = v.oneFactorTag.Sid.Value,
+                        TwoFactorTag = v.twoFactorTag.Sid.Value
                     });
                 }
                 // Group pairs are written before NonAuthLiteUsers is rebuilt from the same list,
                 // so both settings reflect the same pairs.
-                dm.SetGroupPairs(l, true);
+                dm.SetGroupPairs(pairSettings, true);
 
-                var l2 = new List<IdentityResolver>();
+                var everyone = new List<IdentityResolver>();
                 // The world SID goes into the first list and every paired group, both one-factor
                 // and two-factor, into the second when the NonAuthLiteUsers SDDL is built.
-                l2.Add(new IdentityResolver(new SecurityIdentifier(WellKnownSidType.WorldSid, null)));
-                List<IdentityResolver> l3 = new List<IdentityResolver>();
+                everyone.Add(new IdentityResolver(new SecurityIdentifier(WellKnownSidType.WorldSid, null)));
+                List<IdentityResolver> pairedGroups = new List<IdentityResolver>();
                 foreach (IdentityResolverPair v in AuthLiteGroupPairs.Items)
                 {
-                    l3.Add(v.one);
-                    l3.Add(v.two);
+                    pairedGroups.Add(v.oneFactorTag);
+                    pairedGroups.Add(v.twoFactorTag);
                 }
                 dm.SetPartitionSetting("NonAuthLiteUsers",
                     Utils.BuildSDDLFromICollections(
-                        l2,
-                        l3),
+                        everyone,
+                        pairedGroups),
                     false);
 
                 // Set Nested2FTagSupport
@@ -513,7 +509,7 @@ namespace AuthLiteConfiguration
 
             // Rebuilding raises change events, so whether unsaved edits existed is captured here
             // and restored at the end.
-            var updatingAtStart = Forced2FCGo.Enabled;
+            var wasEnabled = Forced2FCGo.Enabled;
             // The selection is remembered by Name, because the items are recreated and the old
             // object references no longer match.
             var currentSelection = TwoFactorComputersGroupSelector.SelectedItem == null ? null : (TwoFactorComputersGroupSelector.SelectedItem as TwoFactorComputersGroupSelectorItem).Name;
@@ -523,20 +519,20 @@ namespace AuthLiteConfiguration
             var all = new TwoFactorComputersGroupSelectorItem();
             all.Name = "(All AuthLite user groups)";
             all.Group = null;
-            var o1af = dm.GetPartitionSetting("AllowOneFactorLogon", false);
+            var allSddl = dm.GetPartitionSetting("AllowOneFactorLogon", false);
             // An empty setting is replaced with this default SDDL before the lists are filled, so
             // the selector never shows an empty list for a missing setting.
-            if (o1af == "")
+            if (allSddl == "")
             {
-                o1af = "D:AI(A;;FR;;;WD)";
+                allSddl = "D:AI(A;;FR;;;WD)";
             }
-            Utils.PopulateIListsFromSDDL(o1af, all.SymbolicsAllow, all.Symbolics);
-            var o1Range = dm.GetPartitionSetting("Force2FCIPRanges", false);
+            Utils.PopulateIListsFromSDDL(allSddl, all.SymbolicsAllow, all.Symbolics);
+            var allRanges = dm.GetPartitionSetting("Force2FCIPRanges", false);
             // The unsuffixed range setting may be absent, and then Ranges keeps its default. The
             // numbered read below passes the value through without this check.
-            if (o1Range != null && o1Range != "")
+            if (allRanges != null && allRanges != "")
             {
-                all.Ranges = Melvator.Util.IPAddressRange.Deserialize(o1Range);
+                all.Ranges = Melvator.Util.IPAddressRange.Deserialize(allRanges);
             }
             // For the "all" item, an absent setting counts as true because only the literal
             // "false" turns it off. Numbered items below use the opposite default and need an
@@ -559,9 +555,9 @@ namespace AuthLiteConfiguration
                 var tfcgsi = new TwoFactorComputersGroupSelectorItem();
                 try
                 {
-                    var sid2 = new IdentityResolver(new SecurityIdentifier(sid));
-                    tfcgsi.Name = sid2.Name;
-                    tfcgsi.Group = sid2;
+                    var resolver = new IdentityResolver(new SecurityIdentifier(sid));
+                    tfcgsi.Name = resolver.Name;
+                    tfcgsi.Group = resolver;
                 }
                 catch (COMException ne)
                 {
@@ -577,14 +573,14 @@ namespace AuthLiteConfiguration
                         throw;
                     }
                 }
-                var oineaf = dm.GetPartitionSetting(string.Format("{0}_{1}", "AllowOneFactorLogon", i), false);
-                if (oineaf == "")
+                var itemSddl = dm.GetPartitionSetting(string.Format("{0}_{1}", "AllowOneFactorLogon", i), false);
+                if (itemSddl == "")
                 {
-                    oineaf = "D:AI(A;;FR;;;WD)";
+                    itemSddl = "D:AI(A;;FR;;;WD)";
                 }
-                Utils.PopulateIListsFromSDDL(oineaf, tfcgsi.SymbolicsAllow, tfcgsi.Symbolics);
-                var oinerange = dm.GetPartitionSetting(string.Format("{0}_{1}", "Force2FCIPRanges", i), false);
-                tfcgsi.Ranges = Melvator.Util.IPAddressRange.Deserialize(oinerange);
+                Utils.PopulateIListsFromSDDL(itemSddl, tfcgsi.SymbolicsAllow, tfcgsi.Symbolics);
+                var itemRanges = dm.GetPartitionSetting(string.Format("{0}_{1}", "Force2FCIPRanges", i), false);
+                tfcgsi.Ranges = Melvator.Util.IPAddressRange.Deserialize(itemRanges);
                 tfcgsi.Force2FAForUnknownHosts = dm.GetPartitionSetting(string.Format("{0}_{1}", "Force2FAForUnknownHosts", i), false) == "true";
                 log.DebugFormat("Adding {0}", HttpUtility.HtmlEncode(tfcgsi.ToString()));
                 TwoFactorComputersGroupSelector.Items.Add(tfcgsi);
@@ -600,9 +596,9 @@ namespace AuthLiteConfiguration
                     try
                     {
                         var tfcgsi = new TwoFactorComputersGroupSelectorItem();
-                        var sid2 = new IdentityResolver(new SecurityIdentifier(key));
-                        tfcgsi.Name = sid2.Name;
-                        tfcgsi.Group = sid2;
+                        var resolver = new IdentityResolver(new SecurityIdentifier(key));
+                        tfcgsi.Name = resolver.Name;
+                        tfcgsi.Group = resolver;
                         Utils.PopulateIListsFromSDDL(
                             "D:AI(A;;FR;;;WD)",
                             tfcgsi.SymbolicsAllow, tfcgsi.Symbolics);
@@ -633,7 +629,7 @@ namespace AuthLiteConfiguration
                 }
             }
             TwoFactorComputersGroupSelector.EndUpdate();
-            Forced2FCGo.Enabled = updatingAtStart;
+            Forced2FCGo.Enabled = wasEnabled;
             PopulateTwoFactorComputersHelper();
             _2fcUpdating = false;
         }
@@ -642,7 +638,7 @@ namespace AuthLiteConfiguration
         {
             // Repopulating the list raises events that can enable the save button, so its state is
             // kept and restored.
-            var updatingAtStart = Forced2FCGo.Enabled;
+            var wasEnabled = Forced2FCGo.Enabled;
             var sel = TwoFactorComputersGroupSelector.SelectedItem as TwoFactorComputersGroupSelectorItem;
             log.DebugFormat("Selecting {0}", HttpUtility.HtmlEncode(sel.ToString()));
             denyAllowOneFactorLogon.BeginUpdate();
@@ -658,7 +654,7 @@ namespace AuthLiteConfiguration
             }
             denyAllowOneFactorLogon.EndUpdate();
             Force2FAForUnknownHosts.Checked = sel.Force2FAForUnknownHosts;
-            Forced2FCGo.Enabled = updatingAtStart;
+            Forced2FCGo.Enabled = wasEnabled;
         }
 
         private void TwoFactorComputersGroupSelector_SelectedIndexChanged(object sender, EventArgs e)
@@ -692,12 +688,12 @@ namespace AuthLiteConfiguration
         private void add2FCNetRange_Click(object sender, EventArgs e)
         {
             var sel = TwoFactorComputersGroupSelector.SelectedItem as TwoFactorComputersGroupSelectorItem;
-            var e2 = new EditIPSubnet();
-            if (e2.ShowDialog() == DialogResult.OK)
+            var dialog = new EditIPSubnet();
+            if (dialog.ShowDialog() == DialogResult.OK)
             {
                 // Edits change the selected item in memory only. Nothing is persisted until
                 // Forced2FCGo_Click.
-                sel.Ranges.Add(e2.range);
+                sel.Ranges.Add(dialog.range);
                 _2fcUpdating = true;
                 PopulateTwoFactorComputersHelper();
                 _2fcUpdating = false;

@@ -210,8 +210,7 @@ namespace AuthLiteConfiguration
 		private void TwoFactorProcessAdd_Click(object sender, EventArgs e)
 		{
 			var n = new NewProcess();
-			DialogResult result = n.ShowDialog();
-			if (DialogResult.OK == result)
+			if (DialogResult.OK == n.ShowDialog())
 			{
 				// The list box and the item's Processes are updated together so that they stay in
 				// step.
@@ -531,10 +530,10 @@ namespace AuthLiteConfiguration
 				DirectoryEntry gentry = new DirectoryEntry(string.Format("LDAP://<SID={0}>", bootstrapGroupSid.Value));
 				log.Debug("bound to bootstrap group DirectoryEntry");
 				ActiveDs.NameTranslateClass translator = new ActiveDs.NameTranslateClass();
-				translator.Init(3, "");
+				translator.Init((int)ActiveDs.ADS_NAME_INITTYPE_ENUM.ADS_NAME_INITTYPE_GC, "");
 
-				translator.Set(3, string.Format("{0}\\{1}", domain, username));
-				string ndn = StringUtil.FixDNForADSI(translator.Get(1));
+				translator.Set((int)ActiveDs.ADS_NAME_TYPE_ENUM.ADS_NAME_TYPE_NT4, string.Format("{0}\\{1}", domain, username));
+				string ndn = StringUtil.FixDNForADSI(translator.Get((int)ActiveDs.ADS_NAME_TYPE_ENUM.ADS_NAME_TYPE_1779));
 				log.DebugFormat("translated {0}\\{1} to distinguished name {2}", domain, username, ndn);
 				gentry.Properties["member"].Add(ndn);
 				log.Debug("added member");
@@ -619,12 +618,12 @@ namespace AuthLiteConfiguration
 		private void oathSelectUser_Click(object sender, EventArgs e)
 		{
 			Utils u = new Utils();
-			IdentityResolver l = u.ChooseItem(ObjectTypes.Users, Locations.JoinedDomain);
-			if (l != null)
+			IdentityResolver chosen = u.ChooseItem(ObjectTypes.Users, Locations.JoinedDomain);
+			if (chosen != null)
 			{
-				var n = l.Name.Split('\\');
-				oathProvisionDomain.Text = n[0];
-				oathProvisionUsername.Text = n[1];
+				var parts = chosen.Name.Split('\\');
+				oathProvisionDomain.Text = parts[0];
+				oathProvisionUsername.Text = parts[1];
 			}
 		}
 
@@ -956,20 +955,20 @@ namespace AuthLiteConfiguration
 
 		private void PopulateEventLog()
 		{
-			string ls = dm.GetPartitionSetting("EventLogThreshold", false);
-			if (ls == null || ls == "")
+			string levelSetting = dm.GetPartitionSetting("EventLogThreshold", false);
+			if (levelSetting == null || levelSetting == "")
 			{
-				ls = "40000"; /* Informational */
+				levelSetting = "40000"; /* Informational */
 			}
 
 			// The scan maps the stored value to a slider position. If nothing matches, the slider
 			// keeps its previous value. If several positions match, the last one wins.
-			int l = int.Parse(ls);
+			int level = int.Parse(levelSetting);
 			/* This is a rudimentary loop that allows you to lookup an index in the EventLogLevelValues
 			 * and get backthe number that corresponds to the index. */
 			for (int c = 0; c < Melvator.AuthLite.Settings.Constants.EventLevelValueMap.Length; c++)
 			{
-				if (Melvator.AuthLite.Settings.Constants.EventLevelValueMap[c] == l)
+				if (Melvator.AuthLite.Settings.Constants.EventLevelValueMap[c] == level)
 				{
 					eventLevel.Value = c;
 				}
@@ -977,18 +976,16 @@ namespace AuthLiteConfiguration
 
 			UNCLogPath.Text = dm.GetPartitionSetting("UNCLogPath", "", false);
 
-			var publicKeyBlob = dm.GetPartitionSetting("LogPublicKey", "", false);
-			logPublicKey = publicKeyBlob;
+			logPublicKey = dm.GetPartitionSetting("LogPublicKey", "", false);
 
 			debugFileRollLines = dm.GetPartitionSetting("DebugFileRollLines", "10000", false);
 			debugFileRollSeconds = dm.GetPartitionSetting("DebugFileRollSeconds", "3600", false);
 			traceOverride = dm.GetPartitionSetting("EventLogTraceOverride", "", false);
 			eventLogSquelch = dm.GetPartitionSetting("EventLogSquelchRegex", "", false);
 
-			string enableDumpKey = dm.GetPartitionSetting("EnableCrashDump", "false", false);
 			// Any value but exactly "false" turns crash dumps on. The same rule applies to logon
 			// process logging.
-			enableCrashDump = (enableDumpKey != "false");
+			enableCrashDump = (dm.GetPartitionSetting("EnableCrashDump", "false", false) != "false");
 
 			logLogonProcess = dm.GetPartitionSetting("LogLogonProcess", "false", false) != "false";
 
