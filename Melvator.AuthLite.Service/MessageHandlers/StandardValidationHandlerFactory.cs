@@ -79,7 +79,7 @@ namespace Melvator.AuthLite.Service.MessageHandlers
 					}
 
 					log.DebugFormat( "Clearing all replay windows." );
-					// A timeout of -1 waits indefinitely for handlers to release the lock.
+					// An infinite timeout waits for handlers to release the lock.
 					replayWindowsLock.AcquireWriterLock( Timeout.Infinite );
 					try
 					{
